@@ -1,0 +1,14 @@
+using System;
+
+namespace Fendavex.RundownExperiment.IL2CPPUtils;
+
+/// <summary>
+/// Marker attribute for methods; nothing in the code shown reads it.
+/// </summary>
+[AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
+public class IL2CPPVirtualAttribute : Attribute
+{
+    public IL2CPPVirtualAttribute()
+    {
+    }
+}

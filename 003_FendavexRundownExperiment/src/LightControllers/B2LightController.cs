@@ -1,0 +1,12 @@
+namespace Fendavex.RundownExperiment.LightControllers
+{
+    /// <summary>
+    /// Uses only the A2-dependent dimming, with no behaviour of its own.
+    /// </summary>
+    public class B2LightController : A2DependentLightController
+    {
+        public B2LightController(System.IntPtr value) : base(value)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Fendavex.RundownExperiment.Utils.CustomSNet;
+
+/// <summary>
+/// Any custom packet must report the player who sent it.
+/// </summary>
+public interface ICustomPacket
+{
+	pCustomPlayer GetSource();
+}
