@@ -3,7 +3,6 @@ using BepInEx.IL2CPP;
 using Fendavex.CustomLevelDifficulty.Data;
 using Gear;
 using HarmonyLib;
-using Il2CppSystem.IO;
 using MTFO.Managers;
 using Newtonsoft.Json;
 using Player;

@@ -1,18 +1,36 @@
-// Stand-in for the game's start-up: the states the game passes through from launch to an open lobby, with
-// frames ticking between them.
+// Stand-in for the game's start-up: the local player and its agent, then the states the game passes through
+// from launch to an open lobby that the local player joins, with frames ticking between them.
+using GameData;
+using Player;
+using SNetwork;
 using UnityEngine;
 
 public static class GameBoot
 {
     public static void Boot(int framesPerState = 3)
     {
+        var agent = new GameObject("LocalPlayerAgent").AddComponent<PlayerAgent>();
+        agent.FPItemHolder = agent.gameObject.AddComponent<FirstPersonItemHolder>();
+        agent.PlayerData = new PlayerDataBlock();
+        PlayerManager.m_localPlayerAgent = agent;
+
         foreach (var state in new[] { eGameStateName.Offline, eGameStateName.Startup, eGameStateName.NoLobby, eGameStateName.Lobby })
         {
             GameStateManager.ChangeState(state);
-            for (int i = 0; i < framesPerState; i++)
+            if (state == eGameStateName.Lobby)
             {
-                EngineLoop.Tick();
+                SNet.Lobby = new SNet_Lobby();
+                SNet.Lobby.PlayerJoined(SNet.LocalPlayer);
             }
+            Frames(framesPerState);
+        }
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineLoop.Tick();
         }
     }
 }

@@ -8,7 +8,9 @@ public enum eGameStateName
     Offline,
     Startup,
     NoLobby,
-    Lobby
+    Lobby,
+    Generating,
+    InLevel
 }
 
 public class GS_Base
@@ -23,21 +25,43 @@ public class GS_Base
 public class GS_Offline : GS_Base
 {
     public override void Enter() { }
+
+    public override void Exit() { }
 }
 
 public class GS_Startup : GS_Base
 {
     public override void Enter() { }
+
+    public override void Exit() { }
 }
 
 public class GS_NoLobby : GS_Base
 {
     public override void Enter() { }
+
+    public override void Exit() { }
 }
 
 public class GS_Lobby : GS_Base
 {
     public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_Generating : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_InLevel : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
 }
 
 public class GameStateManager : MonoBehaviour
@@ -47,7 +71,9 @@ public class GameStateManager : MonoBehaviour
         [eGameStateName.Offline] = new GS_Offline(),
         [eGameStateName.Startup] = new GS_Startup(),
         [eGameStateName.NoLobby] = new GS_NoLobby(),
-        [eGameStateName.Lobby] = new GS_Lobby()
+        [eGameStateName.Lobby] = new GS_Lobby(),
+        [eGameStateName.Generating] = new GS_Generating(),
+        [eGameStateName.InLevel] = new GS_InLevel()
     };
 
     public static GameStateManager Current { get; private set; }

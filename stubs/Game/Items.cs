@@ -1,17 +1,43 @@
 // Stand-in for the game's items and data blocks (global namespace, GameData): the syringe held in first
 // person and its apply coroutine, stepped through MoveNext as the game does.
+using System.Collections.Generic;
 using GameData;
 using Player;
 using UnityEngine;
 
 namespace GameData
 {
-    public class GameDataBlockBase<T>
+    public class GameDataBlockBase<T> where T : GameDataBlockBase<T>
     {
+        private static readonly Dictionary<uint, T> s_blockByID = new();
+
         public uint persistentID;
+
+        public static T GetBlock(uint persistentID) => s_blockByID.TryGetValue(persistentID, out var block) ? block : null;
+
+        /// <summary>
+        /// Stand-in for the game's data block loading: makes a block known by its persistent ID.
+        /// </summary>
+        public static void AddBlock(T block) => s_blockByID[block.persistentID] = block;
     }
 
-    public class ItemDataBlock : GameDataBlockBase<ItemDataBlock> { }
+    public class ItemDataBlock : GameDataBlockBase<ItemDataBlock>
+    {
+        public InventorySlot inventorySlot;
+    }
+
+    public class PlayerDataBlock : GameDataBlockBase<PlayerDataBlock>
+    {
+        public float health;
+
+        public float healthRegenStartDelayAfterDamage;
+
+        public float healthRegenRelMax;
+
+        public float healthRegenDelay;
+
+        public float healthRegenPerSecond;
+    }
 }
 
 public class SyringeFirstPerson : MonoBehaviour

@@ -1,6 +1,8 @@
-// Stand-in for the game's player classes (Player): the agent, its first-person item holder and the local
-// backpack's slots.
+// Stand-in for the game's player classes (Player): the agents, their first-person item holder, and the
+// backpacks with the gear in each slot.
 using System.Collections.Generic;
+using GameData;
+using SNetwork;
 using UnityEngine;
 
 namespace Player
@@ -18,6 +20,15 @@ namespace Player
     public class PlayerAgent : MonoBehaviour
     {
         public FirstPersonItemHolder FPItemHolder;
+
+        public PlayerDataBlock PlayerData;
+    }
+
+    public static class PlayerManager
+    {
+        public static PlayerAgent m_localPlayerAgent;
+
+        public static PlayerAgent GetLocalPlayerAgent() => m_localPlayerAgent;
     }
 
     public class FirstPersonItemHolder : MonoBehaviour
@@ -35,18 +46,47 @@ namespace Player
         }
     }
 
-    public class BackpackItem { }
+    public class BackpackItem
+    {
+        public GearIDRange GearIDRange;
+    }
 
     public class PlayerBackpack
     {
         public readonly Dictionary<InventorySlot, BackpackItem> Slots = new();
 
         public bool TryGetBackpackItem(InventorySlot slot, out BackpackItem backpackItem) => Slots.TryGetValue(slot, out backpackItem);
+
+        public bool HasGear(GearIDRange gear, InventorySlot slot) => Slots.TryGetValue(slot, out var item) && item.GearIDRange?.PlayfabItemInstanceId == gear.PlayfabItemInstanceId;
     }
 
     public static class PlayerBackpackManager
     {
+        /// <summary>
+        /// The backpacks of the other players in the lobby.
+        /// </summary>
+        public static readonly Dictionary<SNet_Player, PlayerBackpack> m_backpacks = new();
+
         public static PlayerBackpack LocalBackpack { get; } = new();
+
+        public static bool TryGetBackpack(SNet_Player player, ref PlayerBackpack backpack)
+        {
+            if (player.IsLocal)
+            {
+                backpack = LocalBackpack;
+                return true;
+            }
+            return m_backpacks.TryGetValue(player, out backpack);
+        }
+
+        public static void EquipLocalGear(GearIDRange gearSetup)
+        {
+            var slot = GameDataBlockBase<ItemDataBlock>.GetBlock(gearSetup.GetCompID(eGearComponent.BaseItem)).inventorySlot;
+            LocalBackpack.Slots[slot] = new BackpackItem { GearIDRange = gearSetup };
+        }
+
+        // Ammo is not in the stand-in.
+        public static void ResetLocalAmmoStorage(bool fillUp) { }
 
         public static void ClearLocalSlot(InventorySlot slot, bool sync, bool removeItem) => LocalBackpack.Slots.Remove(slot);
     }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): objects, game objects and their components.
 using System;
 using System.Collections.Generic;
+using UnhollowerRuntimeLib;
 
 namespace UnityEngine
 {
@@ -11,6 +12,9 @@ namespace UnityEngine
         public Object(IntPtr pointer) : base(pointer) { }
 
         public string name { get; set; } = string.Empty;
+
+        // There are no scenes in the stand-in, so every object already outlives a scene load.
+        public static void DontDestroyOnLoad(Object target) { }
     }
 
     public sealed class GameObject : Object
@@ -23,8 +27,12 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            // Injected types only have the (IntPtr) constructor, as in the interop.
+            // Injected types only have the (IntPtr) constructor, as in the interop, and must be registered first.
             var ctor = typeof(T).GetConstructor(Type.EmptyTypes);
+            if (ctor == null && !ClassInjector.IsRegistered(typeof(T)))
+            {
+                throw new InvalidOperationException($"{typeof(T).FullName} is not registered in Il2Cpp");
+            }
             T component = ctor != null ? (T)ctor.Invoke(null) : (T)Activator.CreateInstance(typeof(T), IntPtr.Zero);
             component.gameObject = this;
             components.Add(component);

@@ -1,0 +1,25 @@
+// Stand-in for the game's rundown (global namespace): the expedition the lobby has chosen.
+public enum eRundownTier
+{
+    TierA = 1,
+    TierB,
+    TierC,
+    TierD,
+    TierE
+}
+
+public struct pActiveExpedition
+{
+    public eRundownTier tier;
+
+    public int expeditionIndex;
+}
+
+public static class RundownManager
+{
+    private static pActiveExpedition s_activeExpedition;
+
+    public static pActiveExpedition GetActiveExpeditionData() => s_activeExpedition;
+
+    public static void SetActiveExpedition(pActiveExpedition expPackage) => s_activeExpedition = expPackage;
+}
