@@ -1,4 +1,5 @@
 using System;
+using GameData;
 using LevelGeneration;
 using SNetwork;
 

@@ -1,4 +1,6 @@
 // Stand-in for the game's rundown (global namespace): the expedition the lobby has chosen.
+using GameData;
+
 public enum eRundownTier
 {
     TierA = 1,
@@ -19,7 +21,13 @@ public static class RundownManager
 {
     private static pActiveExpedition s_activeExpedition;
 
+    public static ExpeditionInTierData ActiveExpedition { get; private set; } = new();
+
     public static pActiveExpedition GetActiveExpeditionData() => s_activeExpedition;
 
-    public static void SetActiveExpedition(pActiveExpedition expPackage) => s_activeExpedition = expPackage;
+    public static void SetActiveExpedition(pActiveExpedition expPackage, ExpeditionInTierData expTierData = null)
+    {
+        s_activeExpedition = expPackage;
+        ActiveExpedition = expTierData ?? new();
+    }
 }

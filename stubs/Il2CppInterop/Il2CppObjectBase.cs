@@ -16,7 +16,27 @@ namespace UnhollowerBaseLib
 
         public T TryCast<T>() where T : Il2CppObjectBase => this as T;
 
-        public T Cast<T>() where T : Il2CppObjectBase => (T)this;
+        /// <summary>
+        /// As in the interop, a cast to a type the object isn't (an Il2Cpp interface) wraps the same native object.
+        /// </summary>
+        public T Cast<T>() where T : Il2CppObjectBase
+        {
+            if (this is T t)
+            {
+                return t;
+            }
+            var ctor = typeof(T).GetConstructor(new[] { typeof(IntPtr) }) ?? throw new InvalidCastException($"{GetType()} is not {typeof(T)}");
+            return (T)ctor.Invoke(new object[] { Pointer });
+        }
+
+        public T Unbox<T>() where T : unmanaged => throw new InvalidCastException($"{GetType()} is not a boxed value");
+
+        public Il2CppSystem.Type GetIl2CppType() => new(GetType());
+
+        // Wrappers of one native object are the same object to Il2Cpp (list searches, dictionary keys).
+        public override bool Equals(object obj) => obj is Il2CppObjectBase other && other.Pointer == Pointer;
+
+        public override int GetHashCode() => Pointer.GetHashCode();
     }
 }
 

@@ -44,6 +44,9 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() where T : Component => components.Find(c => c is T) as T;
+
+        // The stand-in's game objects have no children, so only the object's own components are searched.
+        public T GetComponentInChildren<T>() where T : Component => GetComponent<T>();
     }
 
     public class Component : Object
@@ -54,6 +57,8 @@ namespace UnityEngine
 
         public GameObject gameObject { get; internal set; }
     }
+
+    public class Transform : Component { }
 
     public class Behaviour : Component
     {

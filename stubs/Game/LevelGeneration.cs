@@ -1,0 +1,286 @@
+// Stand-in for the game's level generation (LevelGeneration, AIGraph, GameData's expedition data): layers and
+// zones, the factory that runs build jobs batch by batch, the job that places warden objectives, and the
+// function marker builder that spawns a terminal and sets it up.
+using System;
+using System.Collections.Generic;
+using AIGraph;
+using GameData;
+using LevelGeneration;
+using UnityEngine;
+
+namespace GameData
+{
+    public enum eLocalZoneIndex
+    {
+        Zone_0,
+        Zone_1,
+        Zone_2,
+        Zone_3,
+        Zone_4,
+        Zone_5,
+        Zone_6,
+        Zone_7
+    }
+
+    public enum ExpeditionFunction
+    {
+        None,
+        Terminal
+    }
+
+    public class ZonePlacementWeights { }
+
+    public class ZonePlacementData
+    {
+        public eLocalZoneIndex LocalIndex;
+
+        public ZonePlacementWeights Weights = new();
+    }
+
+    public class LayerObjectiveData
+    {
+        public Il2CppSystem.Collections.Generic.List<Il2CppSystem.Collections.Generic.List<ZonePlacementData>> ZonePlacementDatas = new();
+    }
+
+    public class ExpeditionLayerData
+    {
+        public LayerObjectiveData ObjectiveData = new();
+    }
+
+    public class ExpeditionInTierData
+    {
+        public ExpeditionLayerData MainLayerData = new();
+
+        public ExpeditionLayerData SecondaryLayerData = new();
+
+        public ExpeditionLayerData ThirdLayerData = new();
+    }
+
+    public class TerminalLogFileData
+    {
+        public string FileName;
+
+        public string FileContent;
+    }
+
+    public class TerminalStartStateData { }
+}
+
+namespace AIGraph
+{
+    public class AIG_CourseNode
+    {
+        public LG_Zone m_zone;
+
+        public LG_LayerType LayerType => m_zone.m_layer.m_type;
+    }
+}
+
+namespace LevelGeneration
+{
+    public enum LG_LayerType : byte
+    {
+        MainLayer,
+        SecondaryLayer,
+        ThirdLayer
+    }
+
+    public enum LG_NavInfoFormat
+    {
+        ZoneNames_And_ServerDistance
+    }
+
+    public class LG_ZoneNavInfo
+    {
+        public int Number;
+
+        public string GetFormattedText(LG_NavInfoFormat format) => "ZONE_" + Number;
+    }
+
+    public class LG_Layer
+    {
+        public LG_LayerType m_type;
+
+        public Il2CppSystem.Collections.Generic.List<LG_Zone> m_zones = new();
+
+        public LG_Zone AddZone(eLocalZoneIndex localIndex, int number)
+        {
+            var zone = new GameObject("Zone_" + number).AddComponent<LG_Zone>();
+            zone.m_layer = this;
+            zone.LocalIndex = localIndex;
+            zone.NavInfo.Number = number;
+            m_zones.Add(zone);
+            return zone;
+        }
+    }
+
+    public class LG_Zone : MonoBehaviour
+    {
+        public LG_Layer m_layer;
+
+        public eLocalZoneIndex LocalIndex;
+
+        public LG_ZoneNavInfo NavInfo = new();
+
+        public Il2CppSystem.Collections.Generic.List<LG_ComputerTerminal> TerminalsSpawnedInZone = new();
+
+        /// <summary>
+        /// The log files the zone's data gives its terminals.
+        /// </summary>
+        public Il2CppSystem.Collections.Generic.List<TerminalLogFileData> m_localTerminalLogFiles = new();
+    }
+
+    public class SeededRandom
+    {
+        private readonly System.Random random;
+
+        public SeededRandom(int seed) => random = new System.Random(seed);
+
+        public int Range(int min, int max, string debugReason) => random.Next(min, max);
+    }
+
+    public static class Builder
+    {
+        public static SeededRandom SessionSeedRandom = new(0);
+    }
+
+    public abstract class LG_FactoryJob
+    {
+        public abstract bool Build();
+    }
+
+    /// <summary>
+    /// Runs the injected jobs, lowest batch first; a job may inject more.
+    /// </summary>
+    public static class LG_Factory
+    {
+        public enum BatchName
+        {
+            Distribution,
+            FunctionMarkers
+        }
+
+        private static readonly SortedDictionary<BatchName, Queue<LG_FactoryJob>> batches = new();
+
+        public static void InjectJob(LG_FactoryJob job, BatchName batch)
+        {
+            if (!batches.TryGetValue(batch, out var jobs))
+            {
+                batches[batch] = jobs = new();
+            }
+            jobs.Enqueue(job);
+        }
+
+        public static void BuildJobs()
+        {
+            while (batches.Count > 0)
+            {
+                foreach (var (batch, jobs) in batches)
+                {
+                    jobs.Dequeue().Build();
+                    if (jobs.Count == 0)
+                    {
+                        batches.Remove(batch);
+                    }
+                    break;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Places the layer's warden objective. The game's own placement, a terminal in the first zone of each
+    /// placement group, stands in for the game's rules.
+    /// </summary>
+    public class LG_Distribute_WardenObjective : LG_FactoryJob
+    {
+        public LG_Layer m_layer;
+
+        public WardenObjectiveDataBlock m_dataBlockData;
+
+        public LayerObjectiveData m_objDataForLayer;
+
+        public LG_Distribute_WardenObjective(LG_Layer layer) => m_layer = layer;
+
+        public override bool Build()
+        {
+            if (!WardenObjectiveManager.TryGetWardenObjectiveDataForLayer(m_layer.m_type, out m_dataBlockData))
+            {
+                return true;
+            }
+            var expedition = RundownManager.ActiveExpedition;
+            m_objDataForLayer = m_layer.m_type switch
+            {
+                LG_LayerType.MainLayer => expedition.MainLayerData.ObjectiveData,
+                LG_LayerType.SecondaryLayer => expedition.SecondaryLayerData.ObjectiveData,
+                _ => expedition.ThirdLayerData.ObjectiveData
+            };
+            foreach (var group in m_objDataForLayer.ZonePlacementDatas)
+            {
+                var zone = m_layer.m_zones.Find(z => z.LocalIndex == group[0].LocalIndex);
+                if (zone != null)
+                {
+                    FindFunctionMarkerInZoneAndUseAsWardenObjective(zone, group[0].Weights, m_dataBlockData, expedition, ExpeditionFunction.Terminal);
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Takes a function marker in the zone for the objective: its builder is injected to spawn the item.
+        /// </summary>
+        public void FindFunctionMarkerInZoneAndUseAsWardenObjective(LG_Zone zone, ZonePlacementWeights weights, WardenObjectiveDataBlock data, ExpeditionInTierData expData, ExpeditionFunction function)
+        {
+            var marker = new LG_FunctionMarkerBuilder
+            {
+                m_node = new AIG_CourseNode { m_zone = zone },
+                m_function = function,
+                m_isWardenObjective = true,
+                m_localTerminalLogFiles = zone.m_localTerminalLogFiles
+            };
+            LG_Factory.InjectJob(marker, LG_Factory.BatchName.FunctionMarkers);
+        }
+    }
+
+    public class LG_FunctionMarkerBuilder : LG_FactoryJob
+    {
+        public AIG_CourseNode m_node;
+
+        public ExpeditionFunction m_function;
+
+        public bool m_isWardenObjective;
+
+        public TerminalStartStateData m_terminalStartStateData = new();
+
+        public Il2CppSystem.Collections.Generic.List<TerminalLogFileData> m_localTerminalLogFiles = new();
+
+        /// <summary>
+        /// Spawns the function's object (a terminal) in the marker's zone and sets it up.
+        /// </summary>
+        public override bool Build()
+        {
+            var go = new GameObject(m_function.ToString());
+            if (m_function == ExpeditionFunction.Terminal)
+            {
+                go.AddComponent<LG_ComputerTerminal>().SpawnNode = m_node;
+            }
+            SetupFunctionGO(m_node.LayerType, go);
+            return true;
+        }
+
+        public void SetupFunctionGO(LG_LayerType layer, GameObject GO)
+        {
+            var terminal = GO.GetComponentInChildren<LG_ComputerTerminal>();
+            if (terminal == null)
+            {
+                return;
+            }
+            terminal.Setup(m_terminalStartStateData);
+            m_node.m_zone.TerminalsSpawnedInZone.Add(terminal);
+            foreach (var file in m_localTerminalLogFiles)
+            {
+                terminal.AddLocalLog(file);
+            }
+        }
+    }
+}

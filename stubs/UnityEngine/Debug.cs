@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine's log (UnityEngine.Debug): writes to the console.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) => Console.WriteLine($"[Unity  :     Debug] {message}");
+
+        public static void LogWarning(object message) => Console.WriteLine($"[Unity  :   Warning] {message}");
+
+        public static void LogError(object message) => Console.WriteLine($"[Unity  :     Error] {message}");
+    }
+}

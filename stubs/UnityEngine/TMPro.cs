@@ -1,0 +1,10 @@
+// Stand-in for TextMesh Pro (TMPro): a text component that keeps its text.
+using UnityEngine;
+
+namespace TMPro
+{
+    public class TextMeshPro : MonoBehaviour
+    {
+        public string text { get; set; } = string.Empty;
+    }
+}
