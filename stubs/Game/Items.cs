@@ -13,6 +13,8 @@ namespace GameData
 
         public uint persistentID;
 
+        public string name;
+
         public static T GetBlock(uint persistentID) => s_blockByID.TryGetValue(persistentID, out var block) ? block : null;
 
         /// <summary>

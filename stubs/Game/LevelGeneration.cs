@@ -3,6 +3,7 @@
 // function marker builder that spawns a terminal and sets it up.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using AIGraph;
 using GameData;
 using LevelGeneration;
@@ -101,6 +102,8 @@ namespace LevelGeneration
     {
         public LG_LayerType m_type;
 
+        public LG_LayerBuildData m_buildData = new();
+
         public Il2CppSystem.Collections.Generic.List<LG_Zone> m_zones = new();
 
         public LG_Zone AddZone(eLocalZoneIndex localIndex, int number)
@@ -117,6 +120,18 @@ namespace LevelGeneration
     public class LG_Zone : MonoBehaviour
     {
         public LG_Layer m_layer;
+
+        public LG_Layer Layer => m_layer;
+
+        public int ID;
+
+        public int Alias;
+
+        public LG_ZoneSettings m_settings = new();
+
+        public LG_ZoneExpander m_sourceExpander;
+
+        public LG_Gate m_sourceGate;
 
         public eLocalZoneIndex LocalIndex;
 
@@ -137,27 +152,56 @@ namespace LevelGeneration
         public SeededRandom(int seed) => random = new System.Random(seed);
 
         public int Range(int min, int max, string debugReason) => random.Next(min, max);
+
+        public float Value(string debugReason) => (float)random.NextDouble();
     }
 
     public static class Builder
     {
         public static SeededRandom SessionSeedRandom = new(0);
+
+        public static SeededRandom BuildSeedRandom = new(0);
+
+        public static ComplexResourceSetDataBlock ComplexResourceSetBlock;
+
+        public static Il2CppSystem.Collections.Generic.List<LG_LayerBuildData> LayerBuildDatas = new();
     }
 
     public abstract class LG_FactoryJob
     {
+        /// <summary>
+        /// True when the job is done; false has the factory poll it again.
+        /// </summary>
         public abstract bool Build();
+
+        public virtual string GetName() => GetType().Name;
     }
 
     /// <summary>
-    /// Runs the injected jobs, lowest batch first; a job may inject more.
+    /// Runs the injected jobs, lowest batch first; a job may inject more. A job that is not done stops the run,
+    /// and the next run polls it again.
     /// </summary>
     public static class LG_Factory
     {
         public enum BatchName
         {
+            Setup,
+            SecDoorAndDimensionTransition,
+            Geo_AreaSetup,
+            Geo_CullCheck,
+            Plug,
+            PlugToGate,
+            Gate,
+            Door,
+            Nav,
+            Cull,
             Distribution,
             FunctionMarkers
+        }
+
+        public enum LogDetailLevel
+        {
+            Highest = 10
         }
 
         private static readonly SortedDictionary<BatchName, Queue<LG_FactoryJob>> batches = new();
@@ -171,21 +215,33 @@ namespace LevelGeneration
             jobs.Enqueue(job);
         }
 
-        public static void BuildJobs()
+        /// <summary>
+        /// Runs jobs until all are done (true) or one is not done yet (false).
+        /// </summary>
+        public static bool BuildJobs()
         {
             while (batches.Count > 0)
             {
-                foreach (var (batch, jobs) in batches)
+                var (batch, jobs) = batches.First();
+                if (!jobs.Peek().Build())
                 {
-                    jobs.Dequeue().Build();
-                    if (jobs.Count == 0)
-                    {
-                        batches.Remove(batch);
-                    }
-                    break;
+                    return false;
+                }
+                jobs.Dequeue();
+                if (jobs.Count == 0)
+                {
+                    batches.Remove(batch);
                 }
             }
+            return true;
         }
+
+        public static void DEBUG_LOG(int detailLevel, string message) => Debug.Log(message);
+
+        public static void DEBUG_LOG(LogDetailLevel detailLevel, string message) => Debug.Log(message);
+
+        // The game's selectors and spawners place the props and markers inside a prefab, which the stand-in has not.
+        public static void FindAndBuildSelectorsAndSpawners(GameObject go, bool debug) { }
     }
 
     /// <summary>

@@ -69,5 +69,5 @@ public class WardenObjectiveManager : MonoBehaviour
 
 public static class Deb
 {
-    public static string LG(string message, float time) => $"LG [{time}] {message}";
+    public static string LG(string message, float time = 0f) => $"LG [{time}] {message}";
 }

@@ -23,6 +23,8 @@ public static class RundownManager
 
     public static ExpeditionInTierData ActiveExpedition { get; private set; } = new();
 
+    public static ExpeditionBalanceData ActiveExpeditionBalanceData = new();
+
     public static pActiveExpedition GetActiveExpeditionData() => s_activeExpedition;
 
     public static void SetActiveExpedition(pActiveExpedition expPackage, ExpeditionInTierData expTierData = null)

@@ -21,6 +21,8 @@ namespace UnhollowerBaseLib
 
         public static implicit operator Il2CppReferenceArray<T>(T[] items) => items == null ? null : new Il2CppReferenceArray<T>(items);
 
+        public static implicit operator T[](Il2CppReferenceArray<T> array) => array?.items;
+
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)items).GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();

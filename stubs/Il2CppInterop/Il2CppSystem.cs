@@ -8,6 +8,18 @@ namespace Il2CppSystem
 
         public System.Type ManagedType { get; }
     }
+
+    // The interop's delegate, made from a managed one.
+    public class Action : Object
+    {
+        private readonly System.Action action;
+
+        public Action(System.Action action) => this.action = action;
+
+        public static implicit operator Action(System.Action action) => new(action);
+
+        public void Invoke() => action();
+    }
 }
 
 namespace Il2CppSystem.Collections.Generic

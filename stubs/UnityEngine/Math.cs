@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine's maths types (UnityEngine).
+// Stand-in for the Unity engine's maths types (UnityEngine): vectors, rotations, colours and Mathf.
+using System;
+
 namespace UnityEngine
 {
     public struct Vector3
@@ -13,6 +15,18 @@ namespace UnityEngine
             this.y = y;
             this.z = z;
         }
+
+        public static Vector3 zero => new(0f, 0f, 0f);
+
+        public static Vector3 up => new(0f, 1f, 0f);
+
+        public static Vector3 forward => new(0f, 0f, 1f);
+
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
+
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
+
+        public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
     }
 
     public struct Quaternion
@@ -21,5 +35,75 @@ namespace UnityEngine
         public float y;
         public float z;
         public float w;
+
+        public Quaternion(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+
+        public static Quaternion identity => new(0f, 0f, 0f, 1f);
+
+        /// <summary>
+        /// Rotation about Z, then X, then Y, in degrees.
+        /// </summary>
+        public static Quaternion Euler(Vector3 euler)
+        {
+            static Quaternion Axis(float degrees, float ax, float ay, float az)
+            {
+                float half = degrees * MathF.PI / 360f;
+                float s = MathF.Sin(half);
+                return new(ax * s, ay * s, az * s, MathF.Cos(half));
+            }
+            return Axis(euler.y, 0f, 1f, 0f) * Axis(euler.x, 1f, 0f, 0f) * Axis(euler.z, 0f, 0f, 1f);
+        }
+
+        /// <summary>
+        /// Turns about the up axis only, to face the forward direction's heading.
+        /// </summary>
+        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) => Euler(new Vector3(0f, MathF.Atan2(forward.x, forward.z) * 180f / MathF.PI, 0f));
+
+        public static Quaternion operator *(Quaternion a, Quaternion b) => new(
+            a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+            a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+            a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+            a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            var r = q * new Quaternion(v.x, v.y, v.z, 0f) * new Quaternion(-q.x, -q.y, -q.z, q.w);
+            return new(r.x, r.y, r.z);
+        }
+    }
+
+    public struct Color
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+
+        public Color(float r, float g, float b, float a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public static Color magenta => new(1f, 0f, 1f, 1f);
+    }
+
+    public static class Mathf
+    {
+        public static float Abs(float f) => Math.Abs(f);
+
+        public static int Min(int a, int b) => Math.Min(a, b);
+
+        public static int Max(int a, int b) => Math.Max(a, b);
+
+        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
     }
 }

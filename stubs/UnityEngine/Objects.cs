@@ -1,6 +1,9 @@
-// Stand-in for the Unity engine (UnityEngine): objects, game objects and their components.
+// Stand-in for the Unity engine (UnityEngine): objects, game objects with their transform hierarchy and
+// components, and Instantiate, which clones a game object and its components' fields.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnhollowerRuntimeLib;
 
 namespace UnityEngine
@@ -13,27 +16,59 @@ namespace UnityEngine
 
         public string name { get; set; } = string.Empty;
 
+        public static implicit operator bool(Object exists) => exists is not null;
+
         // There are no scenes in the stand-in, so every object already outlives a scene load.
         public static void DontDestroyOnLoad(Object target) { }
+
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent = null)
+        {
+            var clone = new GameObject(original.name + "(Clone)");
+            foreach (var component in original.components.Where(c => c is not Transform))
+            {
+                var copy = clone.AddComponent(component.GetType());
+                for (var type = component.GetType(); type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
+                {
+                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        field.SetValue(copy, field.GetValue(component));
+                    }
+                }
+            }
+            clone.transform.position = position;
+            clone.transform.rotation = rotation;
+            clone.transform.SetParent(parent, true);
+            return clone;
+        }
     }
 
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new();
 
-        public GameObject() { }
+        public GameObject()
+        {
+            transform = new Transform { gameObject = this };
+            components.Add(transform);
+        }
 
-        public GameObject(string name) => this.name = name;
+        public GameObject(string name) : this() => this.name = name;
 
-        public T AddComponent<T>() where T : Component
+        public Transform transform { get; }
+
+        public bool activeInHierarchy => true;
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
         {
             // Injected types only have the (IntPtr) constructor, as in the interop, and must be registered first.
-            var ctor = typeof(T).GetConstructor(Type.EmptyTypes);
-            if (ctor == null && !ClassInjector.IsRegistered(typeof(T)))
+            var ctor = type.GetConstructor(Type.EmptyTypes);
+            if (ctor == null && !ClassInjector.IsRegistered(type))
             {
-                throw new InvalidOperationException($"{typeof(T).FullName} is not registered in Il2Cpp");
+                throw new InvalidOperationException($"{type.FullName} is not registered in Il2Cpp");
             }
-            T component = ctor != null ? (T)ctor.Invoke(null) : (T)Activator.CreateInstance(typeof(T), IntPtr.Zero);
+            var component = ctor != null ? (Component)ctor.Invoke(null) : (Component)Activator.CreateInstance(type, IntPtr.Zero);
             component.gameObject = this;
             components.Add(component);
             if (component is MonoBehaviour behaviour)
@@ -45,8 +80,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component => components.Find(c => c is T) as T;
 
-        // The stand-in's game objects have no children, so only the object's own components are searched.
-        public T GetComponentInChildren<T>() where T : Component => GetComponent<T>();
+        public T GetComponentInChildren<T>() where T : Component => GetComponentsInChildren<T>().FirstOrDefault();
+
+        public T[] GetComponentsInChildren<T>() where T : Component => components.OfType<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
     }
 
     public class Component : Object
@@ -56,9 +92,38 @@ namespace UnityEngine
         public Component(IntPtr pointer) : base(pointer) { }
 
         public GameObject gameObject { get; internal set; }
+
+        public Transform transform => gameObject.transform;
+
+        public T GetComponentInChildren<T>() where T : Component => gameObject.GetComponentInChildren<T>();
     }
 
-    public class Transform : Component { }
+    /// <summary>
+    /// Keeps world and local values side by side; the stand-in does no hierarchy maths.
+    /// </summary>
+    public class Transform : Component
+    {
+        internal readonly List<Transform> children = new();
+
+        public Vector3 position { get; set; }
+
+        public Quaternion rotation { get; set; } = Quaternion.identity;
+
+        public Vector3 localPosition { get; set; }
+
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+
+        public Vector3 forward => rotation * Vector3.forward;
+
+        public Transform parent { get; private set; }
+
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            this.parent?.children.Remove(this);
+            this.parent = parent;
+            parent?.children.Add(this);
+        }
+    }
 
     public class Behaviour : Component
     {

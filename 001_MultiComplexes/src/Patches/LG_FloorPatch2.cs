@@ -209,7 +209,7 @@ namespace MultiComplexes.Patches
                 {
                     // The tile is picked by shape and subcomplex from the multi-complex data block
                     // instead of the game's single complex.
-                    var tile = datablock.GetGeomorphTile(newTile.m_shape.m_type, zone.m_settings.m_zoneData.SubComplex);
+                    var tile = datablock.GetGeomorphTile(newTile.m_shape.m_type, (ExtendedSubComplex)zone.m_settings.m_zoneData.SubComplex);
                     LevelGeneration.LG_LevelBuilder.Current.PlaceRoot(instance, newTile, tile);
                 }
 

@@ -1,9 +1,7 @@
 using HarmonyLib;
 using LevelGeneration;
 using System.Linq;
-using Units;
 using UnityEngine;
-using Unity;
 using Vector3 = UnityEngine.Vector3;
 
 namespace MultiComplexes.Patches

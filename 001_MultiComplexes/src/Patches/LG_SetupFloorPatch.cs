@@ -27,7 +27,7 @@ namespace MultiComplexes.Patches
             // zones, All is used.
             if (LevelGeneration.Builder.LayerBuildDatas[0].m_zoneBuildDatas != null && LevelGeneration.Builder.LayerBuildDatas[0].m_zoneBuildDatas.Count > 0)
             {
-                subCom = LevelGeneration.Builder.LayerBuildDatas[0].m_zoneBuildDatas[0].SubComplex;
+                subCom = (ExtendedSubComplex)LevelGeneration.Builder.LayerBuildDatas[0].m_zoneBuildDatas[0].SubComplex;
             }
 
 

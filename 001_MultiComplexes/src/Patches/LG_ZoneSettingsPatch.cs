@@ -17,7 +17,7 @@ namespace MultiComplexes.Patches
             {
                 if (__instance.HasCustomGeomorphPrefab)
                 {
-                    var geo = multiComplexDataBlock.GetCustomGeomorph(__instance.m_zoneData.CustomGeomorph, __instance.m_zoneData.SubComplex);
+                    var geo = multiComplexDataBlock.GetCustomGeomorph(__instance.m_zoneData.CustomGeomorph, (ExtendedSubComplex)__instance.m_zoneData.SubComplex);
 
                     if (geo != null)
                     {

@@ -4,7 +4,6 @@ using LevelGeneration;
 using CullingSystem;
 using UnhollowerBaseLib;
 using UnityEngine;
-using MultiComplexes.Datablocks;
 
 namespace MultiComplexes.Patches
 {
@@ -24,7 +23,7 @@ namespace MultiComplexes.Patches
                 // The outer array is indexed by the sub-area's enum value, so each entry of
                 // resourceArray must line up with Expedition.SubComplex ordering. The extended
                 // entry for that sub-area is created on first use.
-                __result = complex.GetOrAddSubComplex(subcomplex).GetRandomPrefab(resourceArray[(int)subcomplex]);
+                __result = complex.GetOrAddSubComplex((ExtendedSubComplex)subcomplex).GetRandomPrefab(resourceArray[(int)subcomplex]);
                 // Returning false skips the game's method, so __result must already hold the
                 // chosen prefab.
                 return false;
@@ -159,7 +158,7 @@ namespace MultiComplexes.Patches
                             {
                                 // Ordinary weak doors are the only door prefabs chosen per
                                 // sub-area, taken from the zone the gate links from.
-                                doorPrefab = datablock.GetWeakGate(instance.m_gate.Type, instance.m_gate.m_linksFrom.m_zone.m_settings.m_zoneData.SubComplex);
+                                doorPrefab = datablock.GetWeakGate(instance.m_gate.Type, (ExtendedSubComplex)instance.m_gate.m_linksFrom.m_zone.m_settings.m_zoneData.SubComplex);
                             }
 
                             Vector3 position = instance.m_gate.transform.position;
@@ -298,9 +297,9 @@ namespace MultiComplexes.Patches
             // Cap style picks the prefab: AllDestroyed, AllDestroyedWithWall, else a plain wall
             // cap, each looked up by the gate's own sub-area.
             GameObject gameObject= GameObject.Instantiate(
-                instance.m_gate.CapStyle == eGateCapStyle.AllDestroyed ? datablock.GetGateDestroyedCap(instance.m_gate.Type, instance.m_gate.m_subComplex) :
-                instance.m_gate.CapStyle == eGateCapStyle.AllDestroyedWithWall ? datablock.GetGateWallAndDestroyedCap(instance.m_gate.Type, instance.m_gate.m_subComplex) :
-                datablock.GetGateWallCap(instance.m_gate.Type,instance.m_gate.m_subComplex),
+                instance.m_gate.CapStyle == eGateCapStyle.AllDestroyed ? datablock.GetGateDestroyedCap(instance.m_gate.Type, (ExtendedSubComplex)instance.m_gate.m_subComplex) :
+                instance.m_gate.CapStyle == eGateCapStyle.AllDestroyedWithWall ? datablock.GetGateWallAndDestroyedCap(instance.m_gate.Type, (ExtendedSubComplex)instance.m_gate.m_subComplex) :
+                datablock.GetGateWallCap(instance.m_gate.Type,(ExtendedSubComplex)instance.m_gate.m_subComplex),
                 instance.m_gate.transform.position, instance.m_gate.transform.rotation,
                 instance.m_gate.transform);
             instance.SetupSpawners(gameObject);
@@ -379,7 +378,7 @@ namespace MultiComplexes.Patches
             if (instance.m_plug.ExpanderStatus == LG_ZoneExpanderStatus.Blocked || instance.m_plug.m_pariedWith == null ||
                 !instance.m_plug.m_pariedWith.m_linksFrom.gameObject.activeInHierarchy)
             {
-                GameObject prefab = datablock.GetPlugCap(instance.m_plug.m_subComplex);
+                GameObject prefab = datablock.GetPlugCap((ExtendedSubComplex)instance.m_plug.m_subComplex);
                 Vector3 position = instance.m_plug.transform.position;
                 Quaternion rotation = instance.m_plug.transform.rotation;
                 LG_Factory.FindAndBuildSelectorsAndSpawners(SpawnPlug(instance.m_plug, prefab, position, rotation, string.Empty), false);
@@ -388,7 +387,7 @@ namespace MultiComplexes.Patches
             }
             // Defaults to this plug's own sub-area; only pairs across the three area groups switch
             // to a transition piece.
-            ExtendedSubComplex plugDoubleDrop = instance.m_plug.m_subComplex;
+            ExtendedSubComplex plugDoubleDrop = (ExtendedSubComplex)instance.m_plug.m_subComplex;
             if (instance.m_plug.m_subComplex != instance.m_plug.m_pariedWith.m_subComplex)
             {
                 // Gets DoubleDrops
