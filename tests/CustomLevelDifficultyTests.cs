@@ -68,7 +68,7 @@ namespace Fendavex.Tests
         {
             var restriction = Assert.Single(GameInfo.DifficultyData.WeaponRestrictions);
             Assert.Equal("OfflineGear_ID_5", restriction.PlayfabInstanceID);
-            Assert.Equal(eRundownTier.TierB, Assert.Single(GameInfo.DifficultyData.PlayerOverrides).Tier);
+            Assert.Equal(eRundownTier.TierD, Assert.Single(GameInfo.DifficultyData.PlayerOverrides).Tier);
         }
 
         [Fact]
@@ -81,12 +81,12 @@ namespace Fendavex.Tests
             GameStateManager.ChangeState(eGameStateName.InLevel);
             Assert.Equal(25, agent.PlayerData.health);
 
-            Generate(eRundownTier.TierB, 2);
+            Generate(eRundownTier.TierD, 2);
             GameStateManager.ChangeState(eGameStateName.InLevel);
             Assert.Equal(25, agent.PlayerData.health);
 
-            Generate(eRundownTier.TierB, 0);
-            Assert.Equal(eRundownTier.TierB, GameInfo.Tier);
+            Generate(eRundownTier.TierD, 0);
+            Assert.Equal(eRundownTier.TierD, GameInfo.Tier);
             GameStateManager.ChangeState(eGameStateName.InLevel);
             Assert.Equal(50, agent.PlayerData.health);
             Assert.Equal(0.01f, agent.PlayerData.healthRegenPerSecond);

@@ -9,6 +9,7 @@ namespace Fendavex.RundownExperiment
 		Startup,
 		Offline,
 		Lobby = 4,
+		InLobby = Lobby,
 		InLevel = 8,
 		AfterLevel = 16,
 		InLevelLate = 24,

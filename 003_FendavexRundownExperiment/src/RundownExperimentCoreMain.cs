@@ -17,12 +17,9 @@ using Fendavex.RundownExperiment.Utils.CustomSNet;
 namespace Fendavex.RundownExperiment
 {
     /// <summary>
-    /// Both hard dependencies must load first, since Load registers syringes and puzzles with their
-    /// handlers.
+    /// The first generation's entry, loaded through RundownExperimentPlugin, whose hard dependencies make the
+    /// syringe and terminal puzzle handlers exist when Load registers syringes and puzzles with them.
     /// </summary>
-    [BepInPlugin(GUID, MODNAME, VERSION)]
-    [BepInDependency("dev.fendavex.gtfo.CustomSyringes", BepInDependency.DependencyFlags.HardDependency)]
-    [BepInDependency("dev.fendavex.gtfo.CustomTerminalPuzzles", BepInDependency.DependencyFlags.HardDependency)]
     public class RundownExperimentCoreMain : BasePlugin
     {
         public const string MODNAME = "RundownExperimentCore";

@@ -80,7 +80,7 @@ namespace Fendavex.RundownExperiment
 
             /// <summary>
             /// One-time setup on the first rundown page placement. The static flag keeps later page
-            /// visits from creating a second handler object or progression instance.
+            /// visits from creating a second progression instance.
             /// </summary>
             public static void Postfix()
             {
@@ -90,13 +90,6 @@ namespace Fendavex.RundownExperiment
                     RundownExperimentCoreMain.LogInfo($"Welcome prisoner #{SteamManager.LocalPlayerID}");
 
                     CustomWeaponManager.Initialize();
-
-                    // Register coroutine handler
-                    GameObject gameObject = new GameObject("Coroutine Handler");
-                    // This object is kept across scene loads, so coroutines queued through
-                    // CoroutineHandler survive level changes.
-                    gameObject.AddComponent<CoroutineHandler>();
-                    GameObject.DontDestroyOnLoad(gameObject);
 
                     // LevelProgression.Instance is used by the level and lobby events, so those
                     // events assume this has already run.

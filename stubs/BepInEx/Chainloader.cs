@@ -17,6 +17,8 @@ namespace BepInEx.IL2CPP
         public ManualLogSource Log { get; }
 
         public abstract void Load();
+
+        public virtual bool Unload() => false;
     }
 
     public static class IL2CPPChainloader

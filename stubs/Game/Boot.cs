@@ -1,5 +1,7 @@
 // Stand-in for the game's start-up: the local player and its agent, then the states the game passes through
-// from launch to an open lobby that the local player joins, with frames ticking between them.
+// from launch to an open lobby that the local player joins, with frames ticking between them. The main menu
+// places the rundown page before the lobby opens.
+using CellMenu;
 using GameData;
 using Player;
 using SNetwork;
@@ -10,13 +12,17 @@ public static class GameBoot
     public static void Boot(int framesPerState = 3)
     {
         var agent = new GameObject("LocalPlayerAgent").AddComponent<PlayerAgent>();
-        agent.FPItemHolder = agent.gameObject.AddComponent<FirstPersonItemHolder>();
         agent.PlayerData = new PlayerDataBlock();
+        agent.Setup(SNet.LocalPlayer);
         PlayerManager.m_localPlayerAgent = agent;
 
-        foreach (var state in new[] { eGameStateName.Offline, eGameStateName.Startup, eGameStateName.NoLobby, eGameStateName.Lobby })
+        foreach (var state in new[] { eGameStateName.Startup, eGameStateName.Offline, eGameStateName.NoLobby, eGameStateName.Lobby })
         {
             GameStateManager.ChangeState(state);
+            if (state == eGameStateName.NoLobby)
+            {
+                new GameObject("Rundown").AddComponent<CM_PageRundown_New>().PlaceRundown();
+            }
             if (state == eGameStateName.Lobby)
             {
                 SNet.Lobby = new SNet_Lobby();

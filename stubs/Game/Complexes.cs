@@ -9,34 +9,6 @@ using UnityEngine;
 
 namespace GameData
 {
-    public static class Expedition
-    {
-        public enum Complex
-        {
-            Mining,
-            Tech,
-            Service,
-            Expedition_Start,
-            ALL,
-            None
-        }
-
-        /// <summary>
-        /// The plug-in compares these with its own sub-complex enum by number.
-        /// </summary>
-        public enum SubComplex
-        {
-            DigSite,
-            Refinery,
-            Storage,
-            DataCenter,
-            Lab,
-            All,
-            Floodways,
-            Gardens
-        }
-    }
-
     public enum AssetBundleName
     {
         NONE,
@@ -99,6 +71,10 @@ namespace GameData
 
     public class ExpeditionZoneData
     {
+        public eLocalZoneIndex LocalIndex;
+
+        public eLocalZoneIndex BuildFromLocalIndex;
+
         public Expedition.SubComplex SubComplex;
 
         public eSecurityGateType SecurityGateToEnter;
@@ -200,10 +176,47 @@ namespace GameData
     }
 }
 
+namespace LevelGeneration
+{
+    public static class Expedition
+    {
+        public enum Complex
+        {
+            Mining,
+            Tech,
+            Service,
+            Expedition_Start,
+            ALL,
+            None
+        }
+
+        /// <summary>
+        /// The plug-in compares these with its own sub-complex enum by number.
+        /// </summary>
+        public enum SubComplex
+        {
+            DigSite,
+            Refinery,
+            Storage,
+            DataCenter,
+            Lab,
+            All,
+            Floodways,
+            Gardens
+        }
+    }
+}
+
 namespace AssetShards
 {
     public static class AssetShardManager
     {
+        public static Il2CppSystem.Action OnSharedAsssetLoaded;
+
+        public static Il2CppSystem.Action OnEnemyAssetsLoaded;
+
+        public static Il2CppSystem.Action OnStartupAssetsLoaded;
+
         /// <summary>
         /// The bundles loaded, in load order.
         /// </summary>
@@ -238,6 +251,21 @@ public static class EnumUtil
 
 public static class GOUtil
 {
+    public static T CreateChildWithComponent<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent?.transform, true);
+        return go.AddComponent<T>();
+    }
+
+    public static T GetInterfaceFromComp<T>(Component comp) where T : Component => comp?.GetComponent<T>();
+
+    public static T SpawnChildAndGetComp<T>(GameObject prefab, Transform parent) where T : Component
+    {
+        var go = UnityEngine.Object.Instantiate(prefab, parent.position, parent.rotation, parent);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
     public static T SpawnChildAndGetComp<T>(this GameObject prefab, Vector3 position, Quaternion rotation) where T : Component
     {
         var go = UnityEngine.Object.Instantiate(prefab, position, rotation);

@@ -5,12 +5,22 @@ using UnityEngine;
 
 public enum eGameStateName
 {
-    Offline,
     Startup,
+    Offline,
+    FakeLobby,
     NoLobby,
     Lobby,
     Generating,
-    InLevel
+    ReadyToStopElevatorRide,
+    StopElevatorRide,
+    ReadyToStartLevel,
+    InLevel,
+    AfterLevel,
+    Slim,
+    CaptureRecall,
+    ExpeditionSuccess,
+    ExpeditionFail,
+    ExpeditionAbort
 }
 
 public class GS_Base
@@ -20,6 +30,18 @@ public class GS_Base
     public virtual void Exit() { }
 
     public virtual void Update() { }
+
+    /// <summary>
+    /// The local player's networking is ready once the lobby exists.
+    /// </summary>
+    public bool PlayerHasNetworkReadyToEnterLobby(ref SNetwork.E_NetworkErrorCodes errorCode) => SNetwork.SNet.Lobby != null;
+}
+
+public class GS_Startup : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
 }
 
 public class GS_Offline : GS_Base
@@ -29,7 +51,7 @@ public class GS_Offline : GS_Base
     public override void Exit() { }
 }
 
-public class GS_Startup : GS_Base
+public class GS_FakeLobby : GS_Base
 {
     public override void Enter() { }
 
@@ -57,7 +79,70 @@ public class GS_Generating : GS_Base
     public override void Exit() { }
 }
 
+public class GS_ReadyToStopElevatorRide : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_StopElevatorRide : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_ReadyToStartLevel : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
 public class GS_InLevel : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_AfterLevel : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_Slim : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_CaptureRecall : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_ExpeditionSuccess : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_ExpeditionFail : GS_Base
+{
+    public override void Enter() { }
+
+    public override void Exit() { }
+}
+
+public class GS_ExpeditionAbort : GS_Base
 {
     public override void Enter() { }
 
@@ -68,12 +153,22 @@ public class GameStateManager : MonoBehaviour
 {
     private static readonly Dictionary<eGameStateName, GS_Base> states = new()
     {
-        [eGameStateName.Offline] = new GS_Offline(),
         [eGameStateName.Startup] = new GS_Startup(),
+        [eGameStateName.Offline] = new GS_Offline(),
+        [eGameStateName.FakeLobby] = new GS_FakeLobby(),
         [eGameStateName.NoLobby] = new GS_NoLobby(),
         [eGameStateName.Lobby] = new GS_Lobby(),
         [eGameStateName.Generating] = new GS_Generating(),
-        [eGameStateName.InLevel] = new GS_InLevel()
+        [eGameStateName.ReadyToStopElevatorRide] = new GS_ReadyToStopElevatorRide(),
+        [eGameStateName.StopElevatorRide] = new GS_StopElevatorRide(),
+        [eGameStateName.ReadyToStartLevel] = new GS_ReadyToStartLevel(),
+        [eGameStateName.InLevel] = new GS_InLevel(),
+        [eGameStateName.AfterLevel] = new GS_AfterLevel(),
+        [eGameStateName.Slim] = new GS_Slim(),
+        [eGameStateName.CaptureRecall] = new GS_CaptureRecall(),
+        [eGameStateName.ExpeditionSuccess] = new GS_ExpeditionSuccess(),
+        [eGameStateName.ExpeditionFail] = new GS_ExpeditionFail(),
+        [eGameStateName.ExpeditionAbort] = new GS_ExpeditionAbort()
     };
 
     public static GameStateManager Current { get; private set; }

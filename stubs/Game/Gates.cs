@@ -149,6 +149,10 @@ namespace LevelGeneration
     {
         public LG_Zone m_zone;
 
+        public AIG_CourseNode m_courseNode;
+
+        public LG_ZoneNavInfo m_navInfo = new();
+
         public LG_Geomorph m_geomorph;
 
         public Il2CppSystem.Collections.Generic.List<LG_Gate> m_gates = new();
@@ -185,6 +189,8 @@ namespace LevelGeneration
         public LG_Area ProgressionSourceArea;
         public iLG_Door_Core SpawnedDoor;
 
+        public LG_Area OriginalParentArea => m_linksFrom;
+
         public void EnableGateWallRemover() => m_gateWallRemoverEnabled = true;
 
         public LG_Area GetOppositeArea(LG_Area area) => area == m_linksFrom ? m_linksTo : m_linksFrom;
@@ -207,27 +213,6 @@ namespace LevelGeneration
         public bool m_isCustom;
 
         public LG_Gate GetGate() => GetComponentInChildren<LG_Gate>();
-    }
-
-    public class iLG_Door_Core : MonoBehaviour
-    {
-        public LG_Gate m_gate;
-
-        public void Setup(LG_Gate gate) => m_gate = gate;
-    }
-
-    public class LG_SecurityDoor : iLG_Door_Core
-    {
-        public ActiveEnemyWaveData m_activeEnemyWaveData;
-
-        public void SetupActiveEnemyWaveData(ActiveEnemyWaveData data) => m_activeEnemyWaveData = data;
-    }
-
-    public class LG_WeakDoor : iLG_Door_Core
-    {
-        public eWeakLockType m_lockType;
-
-        public void SetupWeakLock(eWeakLockType lockType) => m_lockType = lockType;
     }
 
     public class LG_LoadComplexDataSetResourcesJob : LG_FactoryJob
@@ -397,7 +382,7 @@ namespace LevelGeneration
     /// <summary>
     /// A floor of the level. Its cell grid is not in the stand-in: no plug leads to an external cell.
     /// </summary>
-    public class LG_Floor : MonoBehaviour
+    public partial class LG_Floor : MonoBehaviour
     {
         public static int m_geoStepID;
 

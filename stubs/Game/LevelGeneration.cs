@@ -50,6 +50,12 @@ namespace GameData
 
     public class ExpeditionInTierData
     {
+        public uint LevelLayoutData;
+
+        public uint SecondaryLayout;
+
+        public uint ThirdLayout;
+
         public ExpeditionLayerData MainLayerData = new();
 
         public ExpeditionLayerData SecondaryLayerData = new();
@@ -62,6 +68,12 @@ namespace GameData
         public string FileName;
 
         public string FileContent;
+
+        public uint AttachedAudioFile;
+
+        public int AttachedAudioByteSize;
+
+        public uint PlayerDialogToTriggerAfterAudio;
     }
 
     public class TerminalStartStateData { }
@@ -72,6 +84,8 @@ namespace AIGraph
     public class AIG_CourseNode
     {
         public LG_Zone m_zone;
+
+        public LG_Area m_area;
 
         public LG_LayerType LayerType => m_zone.m_layer.m_type;
     }
@@ -88,14 +102,44 @@ namespace LevelGeneration
 
     public enum LG_NavInfoFormat
     {
-        ZoneNames_And_ServerDistance
+        ZoneNames_And_ServerDistance,
+        Long,
+        Full_And_Number_With_Underscore,
+        Underscores_And_Capitals,
+        Brackets_And_Capitals
     }
 
     public class LG_ZoneNavInfo
     {
         public int Number;
 
+        public string Suffix;
+
         public string GetFormattedText(LG_NavInfoFormat format) => "ZONE_" + Number;
+    }
+
+    /// <summary>
+    /// The level's floor: its layers, and the game objects built on it.
+    /// </summary>
+    public partial class LG_Floor
+    {
+        public Il2CppSystem.Collections.Generic.List<LG_Layer> m_layers = new();
+
+        public bool TryGetLayer(LG_LayerType type, out LG_Layer layer)
+        {
+            layer = m_layers.Find(l => l.m_type == type);
+            return layer != null;
+        }
+
+        public bool TryGetZoneByLocalIndex(LG_LayerType type, eLocalZoneIndex index, ref LG_Zone zone)
+        {
+            if (TryGetLayer(type, out var layer) && layer.m_zonesByLocalIndex.TryGetValue(index, out var found))
+            {
+                zone = found;
+                return true;
+            }
+            return false;
+        }
     }
 
     public class LG_Layer
@@ -106,13 +150,25 @@ namespace LevelGeneration
 
         public Il2CppSystem.Collections.Generic.List<LG_Zone> m_zones = new();
 
+        public Il2CppSystem.Collections.Generic.Dictionary<eLocalZoneIndex, LG_Zone> m_zonesByLocalIndex = new();
+
+        /// <summary>
+        /// Stand-in for the game's zone build: a zone of the layer with one area.
+        /// </summary>
         public LG_Zone AddZone(eLocalZoneIndex localIndex, int number)
         {
             var zone = new GameObject("Zone_" + number).AddComponent<LG_Zone>();
             zone.m_layer = this;
             zone.LocalIndex = localIndex;
+            zone.Alias = number;
             zone.NavInfo.Number = number;
+            var area = new GameObject("Area").AddComponent<LG_Area>();
+            area.m_zone = zone;
+            area.m_courseNode = new AIG_CourseNode { m_zone = zone, m_area = area };
+            area.transform.SetParent(zone.transform, true);
+            zone.m_areas.Add(area);
             m_zones.Add(zone);
+            m_zonesByLocalIndex[localIndex] = zone;
             return zone;
         }
     }
@@ -137,6 +193,8 @@ namespace LevelGeneration
 
         public LG_ZoneNavInfo NavInfo = new();
 
+        public Il2CppSystem.Collections.Generic.List<LG_Area> m_areas = new();
+
         public Il2CppSystem.Collections.Generic.List<LG_ComputerTerminal> TerminalsSpawnedInZone = new();
 
         /// <summary>
@@ -160,6 +218,12 @@ namespace LevelGeneration
     {
         public static SeededRandom SessionSeedRandom = new(0);
 
+        public static LG_Floor CurrentFloor;
+
+        public static LG_Area m_elevatorArea;
+
+        public static LG_Area GetElevatorArea() => m_elevatorArea;
+
         public static SeededRandom BuildSeedRandom = new(0);
 
         public static ComplexResourceSetDataBlock ComplexResourceSetBlock;
@@ -167,7 +231,7 @@ namespace LevelGeneration
         public static Il2CppSystem.Collections.Generic.List<LG_LayerBuildData> LayerBuildDatas = new();
     }
 
-    public abstract class LG_FactoryJob
+    public abstract class LG_FactoryJob : Il2CppSystem.Object
     {
         /// <summary>
         /// True when the job is done; false has the factory poll it again.
@@ -183,6 +247,8 @@ namespace LevelGeneration
     /// </summary>
     public static class LG_Factory
     {
+        public static Il2CppSystem.Action OnFactoryBuildDone;
+
         public enum BatchName
         {
             Setup,
@@ -196,7 +262,8 @@ namespace LevelGeneration
             Nav,
             Cull,
             Distribution,
-            FunctionMarkers
+            FunctionMarkers,
+            WardenObjectives_PostSpawn
         }
 
         public enum LogDetailLevel
@@ -216,10 +283,14 @@ namespace LevelGeneration
         }
 
         /// <summary>
-        /// Runs jobs until all are done (true) or one is not done yet (false).
+        /// Runs jobs until all are done (true, and the build-done callbacks run) or one is not done yet (false).
         /// </summary>
         public static bool BuildJobs()
         {
+            if (batches.Count == 0)
+            {
+                return true;
+            }
             while (batches.Count > 0)
             {
                 var (batch, jobs) = batches.First();
@@ -233,6 +304,7 @@ namespace LevelGeneration
                     batches.Remove(batch);
                 }
             }
+            OnFactoryBuildDone?.Invoke();
             return true;
         }
 
@@ -242,6 +314,34 @@ namespace LevelGeneration
 
         // The game's selectors and spawners place the props and markers inside a prefab, which the stand-in has not.
         public static void FindAndBuildSelectorsAndSpawners(GameObject go, bool debug) { }
+    }
+
+    /// <summary>
+    /// A job of the game's that builds a custom geomorph's logic late in the build.
+    /// </summary>
+    public class LG_LateGeomorphBuildJob : LG_FactoryJob
+    {
+        public iLG_CustomGeomorphLogic m_logic;
+
+        public Expedition.SubComplex m_subComplex;
+
+        public LG_LateGeomorphBuildJob(iLG_CustomGeomorphLogic logic, Expedition.SubComplex subComplex)
+        {
+            m_logic = logic;
+            m_subComplex = subComplex;
+        }
+
+        public override bool Build() => true;
+
+        public override string GetName() => nameof(LG_LateGeomorphBuildJob);
+    }
+
+    /// <summary>
+    /// The game's navigation info for the level's zones; the info itself is not in the stand-in.
+    /// </summary>
+    public class LG_GenerateNavigationInfoJob : LG_FactoryJob
+    {
+        public override bool Build() => true;
     }
 
     /// <summary>

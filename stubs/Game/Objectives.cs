@@ -10,29 +10,197 @@ namespace GameData
 {
     public enum eWardenObjectiveType
     {
-        None
+        None,
+        Reactor_Startup,
+        Reactor_Shutdown,
+        SurvivalWave
     }
 
+    /// <summary>
+    /// Two builds of the game name the item's name and location fragments two ways; each pair shares its value.
+    /// </summary>
     public enum eWardenTextFragment
     {
         ObjectiveItemName,
-        ObjectveItemLocation
+        ObjectveItemLocation,
+        ExtraObjective,
+        ExtractItemsCollected,
+        ExtractTerminalsSolvedCount,
+        TerminalsRequiredToSolve,
+        SecondaryCount,
+        SecondaryList,
+        S02X00_Gather,
+        UnityPlayerDestinationName,
+        ItemName = ObjectiveItemName,
+        ItemLocation = ObjectveItemLocation
+    }
+
+    public enum eRetrieveExitWaveTrigger
+    {
+        None,
+        OnObjectiveSolved
+    }
+
+    public enum eWardenObjectiveEventTrigger
+    {
+        None
+    }
+
+    public class WardenObjectiveEventData { }
+
+    public class GenericEnemyWaveData
+    {
+        public uint WaveSettings;
+
+        public uint WavePopulation;
     }
 
     public class WardenObjectiveDataBlock : GameDataBlockBase<WardenObjectiveDataBlock>
     {
         public eWardenObjectiveType Type;
+        public uint ChainedPuzzleToActive;
+        public bool StopAllWavesBeforeGotoWin;
+        public eRetrieveExitWaveTrigger WaveOnGotoWinTrigger;
+        public List<GenericEnemyWaveData> WavesOnGotoWin = new();
+        public List<WardenObjectiveEventData> EventsOnGotoWin = new();
     }
 }
 
-public class iWardenObjectiveItem : Il2CppSystem.Object
+/// <summary>
+/// An item of a warden objective (a terminal, a reactor): its name and whether it is solved.
+/// </summary>
+public class iWardenObjectiveItem : MonoBehaviour
 {
-    public iWardenObjectiveItem(IntPtr pointer) : base(pointer) { }
+    public bool ObjectiveItemSolved;
+
+    public virtual string PublicName => name;
+
+    public virtual void ActivateWardenObjectiveItem() { }
+
+    public virtual void DeactivateWardenObjectiveItem() { }
 }
 
+public enum eWardenObjectiveStatus
+{
+    WardenObjectiveStart,
+    WardenObjectiveDiscovered,
+    WardenObjectiveItemSolved,
+    AllWardenObjectiveItemsSolved,
+    WardenObjectiveSolved,
+    RetrievalWavesDone,
+    StartedNotSolved = WardenObjectiveStart
+}
+
+public enum eWardenSubObjectiveStatus
+{
+    Active,
+    GoTo,
+    GoToZone,
+    FindLocationInfo,
+    SolveItemHelp,
+    RetrievalSavingToBank,
+    RetrievalCloseDoor,
+    RetrievalItemScanned,
+    RetrievalOpenSilo,
+    RetrievalItemScanSecondary,
+    CentralProcessingUnit,
+    ReactivateBulkheads,
+    GoUploadData
+}
+
+public enum eWardenObjectiveInteractionType
+{
+    ActivateProximitySensor,
+    ChangeSubObjective,
+    FinishWardenObjectiveGoTo,
+    PlaceItem,
+    StartExtract
+}
+
+public struct pWardenObjectiveState
+{
+    public eWardenObjectiveStatus main_status;
+    public eWardenObjectiveStatus second_status;
+    public eWardenObjectiveStatus third_status;
+    public bool forceUpdate;
+    public LG_LayerType forceUpdateFromLayer;
+}
+
+public struct pWardenObjectiveInteraction
+{
+    public eWardenObjectiveInteractionType type;
+    public LG_LayerType inLayer;
+    public eWardenSubObjectiveStatus newSubObj;
+    public bool forceUpdate;
+    public byte itemIndexPlusOne;
+}
+
+public class WinConditionItem
+{
+    public readonly List<iWardenObjectiveItem> m_requiredScanItems = new();
+
+    public void AddRequiredScanItems(iWardenObjectiveItem[] items) => m_requiredScanItems.AddRange(items);
+}
+
+/// <summary>
+/// The warden objectives of the level. The game's own objective rules (which interaction moves which status) are
+/// not in the stand-in: interactions are recorded, and the checks the game polls answer from the state held.
+/// </summary>
 public class WardenObjectiveManager : MonoBehaviour
 {
     public static WardenObjectiveManager Current = new();
+
+    public static pWardenObjectiveState CurrentState;
+
+    public static int m_localLayer;
+
+    public static readonly Dictionary<LG_LayerType, float> m_lastSubObjectiveUpdateTime = new();
+
+    public static WinConditionItem m_elevatorExitWinConditionItem;
+
+    public static WinConditionItem m_customGeoExitWinConditionItem;
+
+    public readonly List<pWardenObjectiveInteraction> m_interactions = new();
+
+    public readonly Dictionary<LG_LayerType, iWardenObjectiveItem> m_wardenObjectiveItem = new();
+
+    public CellSoundPlayer m_sound = new();
+
+    public bool m_winConditionActive;
+
+    public void AttemptInteract(pWardenObjectiveInteraction interaction) => m_interactions.Add(interaction);
+
+    public static bool CheckExpeditionFailed() => false;
+
+    public static bool CheckWardenObjectiveCompleted(LG_LayerType layer) => false;
+
+    public void CheckWardenObjectiveStatus(bool isRecall, LG_LayerType layer, pWardenObjectiveState newState, eWardenObjectiveStatus oldStatus, eWardenObjectiveStatus newStatus, int oldIndex, int newIndex, eWardenSubObjectiveStatus oldSub, eWardenSubObjectiveStatus newSub) { }
+
+    public static void OnStateChange(pWardenObjectiveState oldState, pWardenObjectiveState newState, bool isRecall) => CurrentState = newState;
+
+    public static void OnLevelCleanup() { }
+
+    public static void UpdateObjectiveItemCollectionTextFragment(LG_LayerType layer) { }
+
+    public void SetObjectiveVisibility(LG_LayerType layer, eWardenObjectiveStatus status) { }
+
+    public void UpdateObjectiveGUI(LG_LayerType layer, pWardenObjectiveState state, bool isRecall, bool playSound) { }
+
+    public void ActivateWinCondition() => m_winConditionActive = true;
+
+    public void TriggerGotoWinWaveInCorrectCourseNode(LG_LayerType layer) { }
+
+    public static iWardenObjectiveItem[] GetObjectiveItemCollection(LG_LayerType layer) => Current.m_objectiveItemCollection.TryGetValue(layer, out var items) ? items.ToArray() : new iWardenObjectiveItem[0];
+
+    public static void StopAllWardenObjectiveEnemyWaves() => Mastermind.Mastermind.Current.m_events.Clear();
+
+    public static void StopAlarms() { }
+
+    public static bool HasValidWaveSettings(List<GenericEnemyWaveData> waves) => waves != null && waves.Count > 0;
+
+    public static void CheckAndExecuteEventsOnTrigger(List<WardenObjectiveEventData> events, eWardenObjectiveEventTrigger trigger, bool ignoreTrigger) { }
+
+    public static bool CompareToCurrentState(LG_LayerType layer, eWardenObjectiveStatus status, eWardenSubObjectiveStatus sub1, eWardenSubObjectiveStatus sub2) => false;
 
     public readonly Il2CppSystem.Collections.Generic.Dictionary<LG_LayerType, WardenObjectiveDataBlock> m_activeWardenObjectives = new();
 

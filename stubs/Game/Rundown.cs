@@ -25,6 +25,8 @@ public static class RundownManager
 
     public static ExpeditionBalanceData ActiveExpeditionBalanceData = new();
 
+    public static bool ExpeditionIsStarted;
+
     public static pActiveExpedition GetActiveExpeditionData() => s_activeExpedition;
 
     public static void SetActiveExpedition(pActiveExpedition expPackage, ExpeditionInTierData expTierData = null)

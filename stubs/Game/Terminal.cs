@@ -21,19 +21,36 @@ public enum MapperScanDataType
 
 public class BlinkingLight : MonoBehaviour { }
 
-public class iTerminalItem : Il2CppSystem.Object
+public enum eFloorInventoryObjectStatus
 {
-    public iTerminalItem(IntPtr pointer) : base(pointer) { }
+    Normal,
+    Flag
 }
 
-namespace ChainedPuzzles
+public enum eFloorInventoryObjectType
 {
-    public class ChainedPuzzleInstance : MonoBehaviour { }
+    Normal
+}
+
+/// <summary>
+/// An item listed on the terminals' floor inventory.
+/// </summary>
+public class iTerminalItem : MonoBehaviour
+{
+    public string TerminalItemKey;
+    public string FloorItemLocation;
+    public eFloorInventoryObjectStatus FloorItemStatus;
+    public eFloorInventoryObjectType FloorItemType;
+    public bool ShowInFloorInventory;
+    public AIG_CourseNode SpawnNode;
+    public Il2CppSystem.Func<Il2CppSystem.Collections.Generic.List<string>, Il2CppSystem.Collections.Generic.List<string>> OnWantDetailedInfo;
+
+    public void Setup(string key) => TerminalItemKey = key;
 }
 
 namespace Player
 {
-    public class PlayerLocomotion
+    public class PlayerLocomotion : MonoBehaviour
     {
         public enum PLOC_State
         {
@@ -67,9 +84,7 @@ namespace LevelGeneration
 
     public class TerminalUplinkPuzzle { }
 
-    public class LG_WardenObjective_Reactor : MonoBehaviour { }
-
-    public class LG_ComputerTerminal : MonoBehaviour
+    public class LG_ComputerTerminal : iWardenObjectiveItem
     {
         private static uint lastSyncID;
 
@@ -113,7 +128,6 @@ namespace LevelGeneration
         public uint SyncID;
         public BlinkingLight m_blinker;
         public GameObject m_screen;
-        public bool ObjectiveItemSolved;
         public PlayerAgent PickedUpByPlayer;
         public TMPro.TextMeshPro m_text;
         public LG_ComputerTerminalCommandInterpreter m_command;
@@ -123,7 +137,7 @@ namespace LevelGeneration
         public Component m_terminalItemComp;
         public GameObject m_interfaceScreen;
 
-        public string PublicName => ItemKey;
+        public override string PublicName => ItemKey;
 
         public void Awake() => m_command = new LG_ComputerTerminalCommandInterpreter(this);
 
@@ -195,9 +209,9 @@ namespace LevelGeneration
 
         public void DebugDraw() { }
 
-        public void ActivateWardenObjectiveItem() { }
+        public override void ActivateWardenObjectiveItem() { }
 
-        public void DeactivateWardenObjectiveItem() { }
+        public override void DeactivateWardenObjectiveItem() { }
 
         public void OnWardenObjectiveSpecialCommandDone() { }
     }
@@ -217,6 +231,11 @@ namespace LevelGeneration
         /// </summary>
         public readonly List<string> m_outputLines = new();
 
+        /// <summary>
+        /// Runs once the lines queued for the screen are shown; the stand-in shows them at once, so on the next output.
+        /// </summary>
+        public Il2CppSystem.Action OnEndOfQueue;
+
         public LG_ComputerTerminalCommandInterpreter(LG_ComputerTerminal terminal) => m_terminal = terminal;
 
         public void AddCommand(TERM_Command cmd, string cmdString, string helpString)
@@ -229,6 +248,9 @@ namespace LevelGeneration
 
         public void AddOutput(string line, bool spacing = true)
         {
+            var onEndOfQueue = OnEndOfQueue;
+            OnEndOfQueue = null;
+            onEndOfQueue?.Invoke();
             m_outputLines.Add(line);
             m_linesSinceCommand++;
             if (spacing)

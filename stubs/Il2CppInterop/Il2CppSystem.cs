@@ -7,18 +7,48 @@ namespace Il2CppSystem
         public Type(System.Type type) => ManagedType = type;
 
         public System.Type ManagedType { get; }
+
+        public string Name => ManagedType.Name;
+
+        public string FullName => ManagedType.FullName;
+
+        public Type[] GetGenericArguments() => System.Array.ConvertAll(ManagedType.GetGenericArguments(), t => new Type(t));
     }
 
-    // The interop's delegate, made from a managed one.
-    public class Action : Object
+    // The interop's delegates, made from managed ones.
+    public class Delegate : Object
     {
-        private readonly System.Action action;
+        internal System.Delegate managed;
+    }
 
-        public Action(System.Action action) => this.action = action;
+    public class MulticastDelegate : Delegate
+    {
+        public Delegate CombineImpl(Delegate follow)
+        {
+            var combined = (Delegate)MemberwiseClone();
+            combined.managed = System.Delegate.Combine(managed, follow?.managed);
+            return combined;
+        }
+    }
+
+    public class Action : MulticastDelegate
+    {
+        public Action(System.Action action) => managed = action;
 
         public static implicit operator Action(System.Action action) => new(action);
 
-        public void Invoke() => action();
+        public static Action operator +(Action a, Action b) => a == null ? b : (Action)a.CombineImpl(b);
+
+        public void Invoke() => ((System.Action)managed)?.Invoke();
+    }
+
+    public class Func<T, TResult> : MulticastDelegate
+    {
+        public Func(System.Func<T, TResult> func) => managed = func;
+
+        public static implicit operator Func<T, TResult>(System.Func<T, TResult> func) => new(func);
+
+        public TResult Invoke(T arg) => ((System.Func<T, TResult>)managed)(arg);
     }
 }
 

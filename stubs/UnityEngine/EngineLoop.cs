@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine's player loop: each Tick is one frame that calls Awake (on AddComponent),
-// Start, Update and FixedUpdate of the live MonoBehaviours, as Unity finds them by name.
+// Start, Update and FixedUpdate of the live MonoBehaviours, as Unity finds them by name, then steps the running
+// coroutines (a WaitForSeconds waits that long in game time; a yielded enumerator runs to its end first).
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -11,17 +14,30 @@ namespace UnityEngine
 
         private static readonly List<MonoBehaviour> behaviours = new();
         private static readonly HashSet<MonoBehaviour> started = new();
+        private static readonly List<Stack<IEnumerator>> coroutines = new();
 
-        internal static void Register(MonoBehaviour behaviour)
+        private static readonly List<Component> components = new();
+
+        internal static IEnumerable<MonoBehaviour> Behaviours => behaviours;
+
+        internal static IEnumerable<Component> Objects => components;
+
+        internal static void StartCoroutine(IEnumerator routine) => coroutines.Add(new Stack<IEnumerator>(new[] { routine }));
+
+        internal static void Register(Component component)
         {
-            behaviours.Add(behaviour);
-            Call(behaviour, "Awake");
+            components.Add(component);
+            if (component is MonoBehaviour behaviour)
+            {
+                behaviours.Add(behaviour);
+                Call(behaviour, "Awake");
+            }
         }
 
         public static void Tick(float deltaTime = 1f / 60f)
         {
-            Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
+            Time.deltaTime = deltaTime * Time.timeScale;
+            Time.time += Time.deltaTime;
             Time.frameCount++;
             foreach (var behaviour in behaviours.ToArray())
             {
@@ -35,6 +51,35 @@ namespace UnityEngine
                 }
                 Call(behaviour, "FixedUpdate");
                 Call(behaviour, "Update");
+            }
+            foreach (var stack in coroutines.ToArray())
+            {
+                var routine = stack.Peek();
+                if (!routine.MoveNext())
+                {
+                    stack.Pop();
+                }
+                else if (routine.Current is WaitForSeconds wait)
+                {
+                    stack.Push(Wait(wait.m_Seconds));
+                }
+                else if (routine.Current is IEnumerator nested)
+                {
+                    stack.Push(nested);
+                }
+                if (stack.Count == 0)
+                {
+                    coroutines.Remove(stack);
+                }
+            }
+        }
+
+        private static IEnumerator Wait(float seconds)
+        {
+            float end = Time.time + seconds;
+            while (Time.time < end)
+            {
+                yield return null;
             }
         }
 
@@ -59,5 +104,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
 
         public static int frameCount { get; internal set; }
+
+        public static float timeScale { get; set; } = 1f;
     }
 }

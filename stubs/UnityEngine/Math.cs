@@ -9,6 +9,8 @@ namespace UnityEngine
         public float y;
         public float z;
 
+        public Vector3(float x, float y) : this(x, y, 0f) { }
+
         public Vector3(float x, float y, float z)
         {
             this.x = x;
@@ -17,6 +19,16 @@ namespace UnityEngine
         }
 
         public static Vector3 zero => new(0f, 0f, 0f);
+
+        public static Vector3 one => new(1f, 1f, 1f);
+
+        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
+
+        public Vector3 normalized => magnitude > 0f ? this * (1f / magnitude) : zero;
+
+        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+
+        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 
         public static Vector3 up => new(0f, 1f, 0f);
 
@@ -27,6 +39,16 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
 
         public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
+
+        public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
+
+        public static bool operator ==(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
+
+        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+
+        public override bool Equals(object obj) => obj is Vector3 other && this == other;
+
+        public override int GetHashCode() => HashCode.Combine(x, y, z);
     }
 
     public struct Quaternion
@@ -63,6 +85,8 @@ namespace UnityEngine
         /// <summary>
         /// Turns about the up axis only, to face the forward direction's heading.
         /// </summary>
+        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
+
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) => Euler(new Vector3(0f, MathF.Atan2(forward.x, forward.z) * 180f / MathF.PI, 0f));
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => new(
@@ -85,6 +109,8 @@ namespace UnityEngine
         public float b;
         public float a;
 
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+
         public Color(float r, float g, float b, float a)
         {
             this.r = r;
@@ -94,11 +120,39 @@ namespace UnityEngine
         }
 
         public static Color magenta => new(1f, 0f, 1f, 1f);
+
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
     }
 
     public static class Mathf
     {
         public static float Abs(float f) => Math.Abs(f);
+
+        public static float Clamp01(float value) => Math.Clamp(value, 0f, 1f);
+
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+
+        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
+
+        public static float Min(float a, float b) => Math.Min(a, b);
+
+        public static float Max(float a, float b) => Math.Max(a, b);
+
+        public static float Sin(float f) => MathF.Sin(f);
+
+        public static float Cos(float f) => MathF.Cos(f);
+
+        public static float Pow(float f, float p) => MathF.Pow(f, p);
+
+        public static float Round(float f) => MathF.Round(f, MidpointRounding.ToEven);
+
+        public static int FloorToInt(float f) => (int)MathF.Floor(f);
+
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
         public static int Min(int a, int b) => Math.Min(a, b);
 

@@ -21,6 +21,10 @@ namespace UnityEngine
         // There are no scenes in the stand-in, so every object already outlives a scene load.
         public static void DontDestroyOnLoad(Object target) { }
 
+        public static T[] FindObjectsOfType<T>() where T : Object => EngineLoop.Objects.OfType<T>().ToArray();
+
+        public static T FindObjectOfType<T>() where T : Object => EngineLoop.Objects.OfType<T>().FirstOrDefault();
+
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent = null)
         {
             var clone = new GameObject(original.name + "(Clone)");
@@ -56,7 +60,17 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public bool activeInHierarchy => true;
+        public GameObject gameObject => this;
+
+        public bool activeSelf { get; private set; } = true;
+
+        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        public int layer;
+
+        public void SetActive(bool value) => activeSelf = value;
+
+        public T GetComponentInParent<T>() where T : Component => GetComponent<T>() ?? transform.parent?.gameObject.GetComponentInParent<T>();
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -71,10 +85,7 @@ namespace UnityEngine
             var component = ctor != null ? (Component)ctor.Invoke(null) : (Component)Activator.CreateInstance(type, IntPtr.Zero);
             component.gameObject = this;
             components.Add(component);
-            if (component is MonoBehaviour behaviour)
-            {
-                EngineLoop.Register(behaviour);
-            }
+            EngineLoop.Register(component);
             return component;
         }
 
@@ -95,7 +106,13 @@ namespace UnityEngine
 
         public Transform transform => gameObject.transform;
 
+        public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
+
         public T GetComponentInChildren<T>() where T : Component => gameObject.GetComponentInChildren<T>();
+
+        public T GetComponentInParent<T>() where T : Component => gameObject.GetComponentInParent<T>();
+
+        public T[] GetComponentsInChildren<T>() where T : Component => gameObject.GetComponentsInChildren<T>();
     }
 
     /// <summary>
@@ -113,14 +130,24 @@ namespace UnityEngine
 
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Vector3 localEulerAngles { get; set; }
+
         public Vector3 forward => rotation * Vector3.forward;
 
-        public Transform parent { get; private set; }
+        public Transform parent
+        {
+            get => m_parent;
+            set => SetParent(value, true);
+        }
+
+        private Transform m_parent;
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            this.parent?.children.Remove(this);
-            this.parent = parent;
+            m_parent?.children.Remove(this);
+            m_parent = parent;
             parent?.children.Add(this);
         }
     }
@@ -139,6 +166,8 @@ namespace UnityEngine
         public MonoBehaviour() { }
 
         public MonoBehaviour(IntPtr pointer) : base(pointer) { }
+
+        public void StartCoroutine(System.Collections.IEnumerator routine) => EngineLoop.StartCoroutine(routine);
     }
 
     public class YieldInstruction : Il2CppSystem.Object { }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Fendavex.RundownExperiment.UI;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

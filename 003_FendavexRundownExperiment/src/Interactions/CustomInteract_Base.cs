@@ -1,7 +1,6 @@
 using Agents;
 using GameData;
 using Gear;
-using Localization;
 using Player;
 using UnityEngine;
 

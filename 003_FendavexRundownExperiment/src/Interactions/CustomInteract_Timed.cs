@@ -1,8 +1,8 @@
 using AK;
 using Player;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 using UnityEngine;
-using Localization;
 using System.Collections;
 
 namespace Fendavex.RundownExperiment.Interactions

@@ -92,7 +92,7 @@ namespace Fendavex.RundownExperiment.Objectives
             // objective data or a type other than the terminal puzzle.
             if (wardenObjectiveStatus != eWardenObjectiveStatus.RetrievalWavesDone && WardenObjectiveManager.TryGetWardenObjectiveDataForLayer(layer, out wardenObjectiveData))
             {
-                switch (wardenObjectiveData.Type)
+                switch ((eCustomObjectiveType)wardenObjectiveData.Type)
                 {
                     case eCustomObjectiveType.RealisticReactor:
                         break;
@@ -142,7 +142,7 @@ namespace Fendavex.RundownExperiment.Objectives
             }
 
 
-            eCustomObjectiveType objectiveType = WardenObjectiveManager.Current.m_activeWardenObjectives[layer].Type;
+            eCustomObjectiveType objectiveType = (eCustomObjectiveType)WardenObjectiveManager.Current.m_activeWardenObjectives[layer].Type;
             switch (objectiveType)
             {
                 case eCustomObjectiveType.RealisticReactor:

@@ -44,17 +44,11 @@ namespace Fendavex.RundownExperiment.Patches
             //Timer For A2
             CreatePatch(typeof(WardenObjectiveManager), typeof(RundownExperimentHooks), "OnStateChange", null, null, null, "OnWardenObjectiveStateChange", null, null, null, null, null);
 
-            //Antimelee buff (pile)
-            CreatePatch(typeof(Gear.MWS_AttackHit), typeof(RundownExperimentHooks), "Exit", null, "AntiMeleeBuff", null, null, null, null, null, null, null);
-            // The prefix and the target method share a name. The second name refers to the hook
-            // method in RundownExperimentHooks.
-            CreatePatch(typeof(Gear.MeleeWeaponFirstPerson), typeof(RundownExperimentHooks), "DoAttackDamage", null, "DoAttackDamage", null, null, null, null, null, null, null);
+            // The melee hooks (attack-hit exit, item 160 tags) are the Patches/Gear classes.
 
             //Bypass Level Retry Screen (this is so scuffed)
             CreatePatch(typeof(WardenObjectiveManager), typeof(RundownExperimentHooks), "CheckExpeditionFailed", null, "CheckExpeditionFailed", null, null, null, null, null, null, null);
 
-            //Tag for melee swing
-            CreatePatch(typeof(Gear.MWS_Push), typeof(RundownExperimentHooks), "Enter", null, "TagMeleeSwing", null, null, null, null, null, null, null);
 
 
             //Register Custom Classes

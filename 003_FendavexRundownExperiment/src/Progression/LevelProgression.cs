@@ -1,6 +1,6 @@
-using BepInEx.IL2CPP.Utils;
 using Fendavex.RundownExperiment.Utils;
 using Fendavex.RundownExperiment.Utils.CustomSNet;
+using Fendavex.RundownExperiment.Utils.CustomSNet.Shared;
 using HarmonyLib;
 using MTFO.Managers;
 using Newtonsoft.Json;

@@ -8,6 +8,8 @@ using Fendavex.RundownExperiment.Patches;
 using Fendavex.RundownExperiment.Syringes;
 using Fendavex.RundownExperiment.UI;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
+using Fendavex.RundownExperiment;
 using HarmonyLib;
 using System;
 using System.Reflection;
@@ -24,7 +26,7 @@ namespace RundownExperimentCore
     [BepInDependency("dev.fendavex.gtfo.CustomSyringes", BepInDependency.DependencyFlags.HardDependency)]
     [BepInDependency("dev.fendavex.gtfo.CustomTerminalPuzzles", BepInDependency.DependencyFlags.HardDependency)]
     [BepInDependency("dev.fendavex.gtfo.CustomLevelProgression", BepInDependency.DependencyFlags.HardDependency)]
-    public class RundownExperimentPlugin : BasePlugin
+    public class RundownExperimentPlugin : RundownExperimentCoreMain
     {
         public const string GUID = "dev.fendavex.gtfo.RundownExperimentCore";
         public const string NAME = "Rundown Experiment Core";
@@ -35,10 +37,20 @@ namespace RundownExperimentCore
 
         public override void Load()
         {
+            // The first generation's hooks, custom packets, syringes and puzzles 75 and 78.
+            base.Load();
+
             // Il2Cpp types must be registered before any of them is added as a component, so
             // registration comes first in Load.
             Il2CppTypeRegistry.Load();
             Il2CppTypeRegistry.Register<CoroutineHandler>();
+
+            // Register coroutine handler
+            GameObject gameObject = new GameObject("Coroutine Handler");
+            // This object is kept across scene loads, so coroutines queued through
+            // CoroutineHandler survive level changes.
+            gameObject.AddComponent<CoroutineHandler>();
+            GameObject.DontDestroyOnLoad(gameObject);
             Il2CppTypeRegistry.Register<B2PuzzleComponent>();
 
             Il2CppTypeRegistry.Register<UI_IntroBase>();
@@ -96,10 +108,7 @@ namespace RundownExperimentCore
             {
                 Log.LogError("Bruh there's no native class pointer");
             }
-            // The syringe and puzzle IDs must not collide with IDs used by other registrations.
-            CustomSyringeHandler.RegisterSyringe(152, new IL2CPP_Syringe());
-            CustomSyringeHandler.RegisterSyringe(155, new IVx_Syringe());
-            CustomSyringeHandler.RegisterSyringe(156, new I4LP_Syringe());
+            // The puzzle ID must not collide with IDs used by other registrations.
             CustomTerminalPuzzleHandler.RegisterCustomPuzzle<B2TerminalPuzzle>(5111);
 
             // Patches are applied only after every patch instance and custom registration above

@@ -241,7 +241,7 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
             {
                 ushort id = 0;
 
-                if (SNetwork.SNet.Master && Mastermind.Current.TriggerSurvivalWave(terminal.Terminal.SpawnNode, settings[difficulty], populations[difficulty], ref id, SurvivalWaveSpawnType.InRelationToClosestAlivePlayer, 0f, true, false, default(Vector3)))
+                if (SNetwork.SNet.Master && Mastermind.Mastermind.Current.TriggerSurvivalWave(terminal.Terminal.SpawnNode, settings[difficulty], populations[difficulty], ref id, SurvivalWaveSpawnType.InRelationToClosestAlivePlayer, 0f, true, false, default(Vector3)))
                 {
                     while (state == PuzzleState.InProgress)
                     {
@@ -264,11 +264,11 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                         if (difficulty + 1 < populations.Length)
                         {
                             Mastermind.MastermindEvent ev = null;
-                            if (Mastermind.Current.TryGetEvent(id, ref ev)) ev.StopEvent();
+                            if (Mastermind.Mastermind.Current.TryGetEvent(id, out ev)) ev.StopEvent();
 
                             difficulty++;
 
-                            if (Mastermind.Current.TriggerSurvivalWave(terminal.Terminal.SpawnNode, settings[difficulty], populations[difficulty], ref id, SurvivalWaveSpawnType.InRelationToClosestAlivePlayer, 0f, true, false, default(Vector3)))
+                            if (Mastermind.Mastermind.Current.TriggerSurvivalWave(terminal.Terminal.SpawnNode, settings[difficulty], populations[difficulty], ref id, SurvivalWaveSpawnType.InRelationToClosestAlivePlayer, 0f, true, false, default(Vector3)))
                             {
                                 Console.WriteLine("> New survival wave");
                             }
@@ -286,7 +286,7 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                         Console.WriteLine("> Stop wave moment because root");
 
                         Mastermind.MastermindEvent ev = null;
-                        if (Mastermind.Current.TryGetEvent(id, ref ev)) ev.StopEvent();
+                        if (Mastermind.Mastermind.Current.TryGetEvent(id, out ev)) ev.StopEvent();
                     }
                 }
             }

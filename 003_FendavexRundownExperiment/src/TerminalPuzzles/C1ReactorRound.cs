@@ -9,7 +9,6 @@ using UnityEngine;
 using Fendavex.CustomTerminalPuzzles;
 using Fendavex.RundownExperiment.TerminalPuzzles;
 using HarmonyLib;
-using SteamWorks;
 
 namespace Fendavex.RundownExperiment.TerminalPuzzles
 {

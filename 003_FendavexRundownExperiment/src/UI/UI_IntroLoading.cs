@@ -1,7 +1,7 @@
 using Fendavex.RundownExperiment.CoolStuff.LoadTasks;
-using Fendavex.RundownExperiment.CoolStuff.CustomAssetLoader.Resources.RundownExperiment.Resources;
 using Fendavex.RundownExperiment.CoolStuff;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -264,11 +264,11 @@ namespace Fendavex.RundownExperiment.UI
             // A 128x128 container centred on the manager. It is created inactive.
             GameObject loadingTrove = UIUtil.Instantiate(manager.gameObject,
                     align: UIAlign.MiddleCenter,
-                    position: new Vector3(0, 0, 0),
+                    pos: new Vector3(0, 0, 0),
                     size: new Vector2(128, 128),
-                    spawnerPivot: new Vector2(0.5f, 0.5f),
-                    rectPivot: new Vector2(0.5f, 0.5f),
-                    anchor: new Vector2(0.5f, 0.5f),
+                    anchorMin: new Vector2(0.5f, 0.5f),
+                    anchorMax: new Vector2(0.5f, 0.5f),
+                    pivot: new Vector2(0.5f, 0.5f),
                     rotation: Vector3.zero,
                     scale: Vector3.one,
                     name: "Loading");
@@ -280,11 +280,11 @@ namespace Fendavex.RundownExperiment.UI
                 loadingTrove,
                 name: "BG Circle",
                 align: UIAlign.StretchStretch,
-                position: new Vector3(0, 0, 0),
+                pos: new Vector3(0, 0, 0),
                 size: new Vector2(0.0f, 0.0f),
-                spawnerPivot: Vector2.zero,
-                rectPivot: Vector2.one,
-                anchor: new Vector2(0.5f, 0.5f),
+                anchorMin: Vector2.zero,
+                anchorMax: Vector2.one,
+                pivot: new Vector2(0.5f, 0.5f),
                 rotation: Vector3.zero,
                 scale: Vector3.one
                 );
@@ -295,7 +295,7 @@ namespace Fendavex.RundownExperiment.UI
             bgCircleImage.color = new Color(0.2f, 0.2f, 0.2f, 1.0f);
             bgCircleImage.raycastTarget = false;
             bgCircleImage.maskable = true;
-            bgCircleImage.sprite = Icons.loading_circle;
+            bgCircleImage.sprite = CustomAssetLoader.Resources.RundownExperiment.Resources.Icons.loading_circle;
             bgCircleImage.type = Image.Type.Simple;
             bgCircleImage.preserveAspect = false;
             bgCircleImage.fillCenter = true;
@@ -310,11 +310,11 @@ namespace Fendavex.RundownExperiment.UI
                 loadingTrove,
                 name: "Loading Circle",
                 align: UIAlign.StretchStretch,
-                position: new Vector3(0, 0, 0),
+                pos: new Vector3(0, 0, 0),
                 size: new Vector2(0.0f, 0.0f),
-                spawnerPivot: Vector2.zero,
-                rectPivot: Vector2.one,
-                anchor: new Vector2(0.5f, 0.5f),
+                anchorMin: Vector2.zero,
+                anchorMax: Vector2.one,
+                pivot: new Vector2(0.5f, 0.5f),
                 rotation: Vector3.zero,
                 scale: Vector3.one
                 );
@@ -323,7 +323,7 @@ namespace Fendavex.RundownExperiment.UI
             loadingImage.color = new Color(0.5f, 0.5f, 0.5f, 1f);
             loadingImage.raycastTarget = false;
             loadingImage.maskable = true;
-            loadingImage.sprite = Icons.loading_circle;
+            loadingImage.sprite = CustomAssetLoader.Resources.RundownExperiment.Resources.Icons.loading_circle;
             // Type Filled makes fillAmount visible. The fill runs counter-clockwise from the top,
             // and Update writes progress into fillAmount.
             loadingImage.type = Image.Type.Filled;

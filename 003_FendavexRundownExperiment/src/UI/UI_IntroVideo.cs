@@ -1,6 +1,6 @@
-using Fendavex.RundownExperiment.CoolStuff.CustomAssetLoader.Resources.RundownExperiment.Resources;
 using Fendavex.RundownExperiment.CoolStuff;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -73,11 +73,11 @@ namespace Fendavex.RundownExperiment.UI
                    manager.gameObject,
                    name: "Intro Video",
                    align: UIAlign.StretchStretch,
-                   position: new Vector3(0, 0, 0),
+                   pos: new Vector3(0, 0, 0),
                    size: new Vector2(0.0f, 0.0f),
-                   spawnerPivot: Vector2.zero,
-                   rectPivot: Vector2.one,
-                   anchor: new Vector2(0.5f, 0.5f),
+                   anchorMin: Vector2.zero,
+                   anchorMax: Vector2.one,
+                   pivot: new Vector2(0.5f, 0.5f),
                    rotation: Vector3.zero,
                    scale: Vector3.one
             );
@@ -86,11 +86,11 @@ namespace Fendavex.RundownExperiment.UI
                     NavMarkerLayer,
                     name: "Render Texture",
                     align: UIAlign.StretchStretch,
-                    position: new Vector3(0, 0, 0),
+                    pos: new Vector3(0, 0, 0),
                     size: new Vector2(0.0f, 0.0f),
-                    spawnerPivot: Vector2.zero,
-                    rectPivot: Vector2.one,
-                    anchor: new Vector2(0.5f, 0.5f),
+                    anchorMin: Vector2.zero,
+                    anchorMax: Vector2.one,
+                    pivot: new Vector2(0.5f, 0.5f),
                     rotation: Vector3.zero,
                     scale: Vector3.one
                     );
@@ -104,7 +104,7 @@ namespace Fendavex.RundownExperiment.UI
             videoPlayer.renderMode = VideoRenderMode.RenderTexture;
 
             var postfix = NavMarkerLayer.AddComponent<UI_IntroVideo>();
-            postfix.intro = Videos.intro_video;
+            postfix.intro = CustomAssetLoader.Resources.RundownExperiment.Resources.Videos.intro_video;
             postfix.player = videoPlayer;
             postfix.render = renderTexture;
 

@@ -10,7 +10,7 @@ namespace Fendavex.RundownExperiment.UI
         /// Allocates a native CM_PopupOverlay object so the window can be constructed from managed
         /// code.
         /// </summary>
-        public UI_PrisonerWindow() : this(IL2CPP.il2cpp_object_new(Il2CppClassPointerStore<CM_PopupOverlay>.NativeClassPtr))
+        public UI_PrisonerWindow() : this(UnhollowerBaseLib.IL2CPP.il2cpp_object_new(Il2CppClassPointerStore<CM_PopupOverlay>.NativeClassPtr))
         {
         }
 

@@ -32,6 +32,16 @@ public class CoroutineHandler : MonoBehaviour {
     }
 
     /// <summary>
+    /// Adds an enumerator for execution on the handler once; a level routine is dropped when the game is back in
+    /// the lobby.
+    /// </summary>
+    public static void Add(IEnumerator enumerator, bool levelRoutine) {
+        if (enumerator == null) return;
+
+        instance.routines.Add(new Routine(enumerator) { LevelRoutine = levelRoutine });
+    }
+
+    /// <summary>
     /// Adds a corouting for execution on the handler once
     /// </summary>
     /// <param name="enumerator"></param>
@@ -58,6 +68,9 @@ public class CoroutineHandler : MonoBehaviour {
     /// Updates routines
     /// </summary>
     private void Update() {
+        if (GameStateManager.CurrentStateName == eGameStateName.Lobby)
+            routines.RemoveAll(routine => routine.LevelRoutine);
+
         // iterate through each routine
         for (int i = 0; i < routines.Count; ) {
             // check if complete
@@ -90,6 +103,8 @@ public class CoroutineHandler : MonoBehaviour {
     /// </summary>
     private class Routine {
         private List<IEnumerator> stack;
+
+        public bool LevelRoutine { get; init; }
 
         public Routine(IEnumerator enumerator) {
             stack = new List<IEnumerator>();

@@ -46,6 +46,10 @@ namespace Fendavex.RundownExperiment.Weapons
         /// </summary>
         Shotgun = 16,
         /// <summary>
+        /// The shotgun bit, set in every shotgun type.
+        /// </summary>
+        ShotgunFlag = Shotgun,
+        /// <summary>
         /// A Shotgun that is a local weapon type.
         /// </summary>
         ShotgunLocal = 17,

@@ -5,6 +5,7 @@ using System.IO;
 using System;
 using System.Reflection;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 using MTFO.Managers;
 using System.Text;
 using System.Diagnostics;

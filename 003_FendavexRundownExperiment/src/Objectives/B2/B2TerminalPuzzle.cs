@@ -2,6 +2,7 @@ using Fendavex.CustomTerminalPuzzles;
 using Fendavex.RundownExperiment.Objectives.B2.Commands;
 using Fendavex.RundownExperiment.Objectives.B2.Rounds;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 using GameData;
 using LevelGeneration;
 using System;
@@ -14,6 +15,8 @@ using CustomLevelProgression.Networking;
 
 namespace Fendavex.RundownExperiment.Objectives.B2
 {
+    using GameInfo = Fendavex.RundownExperiment.Utilities.GameInfo;
+
     /// <summary>
     /// Terminal puzzle whose timed rounds and attempt count are synced from the master, also acting
     /// as a custom objective item.

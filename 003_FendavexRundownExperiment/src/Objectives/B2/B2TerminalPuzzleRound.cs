@@ -7,6 +7,8 @@ using UnityEngine;
 
 namespace Fendavex.RundownExperiment.Objectives.B2
 {
+    using GameInfo = Fendavex.RundownExperiment.Utilities.GameInfo;
+
     /// <summary>
     /// One round of the puzzle: per attempt it holds a code and the terminal showing it, both
     /// indexed by attempt number minus one. Setup must run before any other member, since the

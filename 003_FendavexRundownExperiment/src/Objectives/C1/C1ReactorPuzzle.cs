@@ -14,7 +14,6 @@ using System.Security.Cryptography.X509Certificates;
 using UnhollowerBaseLib.Attributes;
 using UnhollowerRuntimeLib;
 using UnityEngine;
-using Fendavex.RundownExperiment.Behavior;
 using Player;
 using UnityEngine.UI;
 using TMPro;
@@ -24,17 +23,19 @@ using GameData;
 using Fendavex.RundownExperiment.Objectives.C1;
 using CustomLevelProgression;
 using CustomLevelProgression.Networking;
-using UnityEngine.Events;
 using ChainedPuzzles;
 using System.IO;
 using MTFO.Managers;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 
 using Data = Fendavex.RundownExperiment.Objectives.C1.Config;
 using Fendavex.RundownExperiment.Objectives.C1.Config;
 
 namespace Fendavex.RundownExperiment.Objectives.C1
 {
+    using GameInfo = Fendavex.RundownExperiment.Utilities.GameInfo;
+
     /// <summary>
     /// Runs the reactor startup objective. Every state change goes through the state replicator, so
     /// each client applies it in OnStateChange rather than where it was requested.

@@ -4,6 +4,7 @@ using Fendavex.CustomTerminalPuzzles;
 using Fendavex.RundownExperiment.Objectives.C1.Commands;
 using Fendavex.RundownExperiment.Objectives.C1.Config;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 using LevelGeneration;
 using Player;
 using System;
@@ -383,7 +384,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
 
         public void AttemptUpload(string ip, string code)
         {
-            Round.Reactor.AttemptInteract(eC1ReactorInteractionType.ReactorUpload, code, ip);
+            Round.Reactor.AttemptInteract(eC1ReactorInteractionType.UploadCode, code, ip);
         }
 
         /// <summary>
@@ -432,7 +433,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             ushort outSeed = 0;
             if (!running && NET.IsMaster)
                 foreach (var settings in Settings.Spawns)
-                    if (Mastermind.Current.TriggerSurvivalWave(Reactor.ConnectedReactor.SpawnNode, settings.SettingsID, settings.PopulationID, ref outSeed, SurvivalWaveSpawnType.InRelationToClosestAlivePlayer, Settings.Delay, true, false, default(Vector3)))
+                    if (Mastermind.Mastermind.Current.TriggerSurvivalWave(Reactor.ConnectedReactor.SpawnNode, settings.SettingsID, settings.PopulationID, ref outSeed, SurvivalWaveSpawnType.InRelationToClosestAlivePlayer, Settings.Delay, true, false, default(Vector3)))
                     {
                         running = true;
                         eventIDS.Add(outSeed);
@@ -472,7 +473,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             {
                 if (Settings.StopWaveOnEnd || force)
                     foreach (var id in eventIDS)
-                        if (Mastermind.Current.TryGetEvent(id, out var @event))
+                        if (Mastermind.Mastermind.Current.TryGetEvent(id, out var @event))
                             @event.StopEvent();
                 running = false;
                 eventIDS.Clear();

@@ -2,10 +2,14 @@ using GameData;
 using Fendavex.RundownExperiment.IL2CPPUtils;
 
 using Fendavex.RundownExperiment.Utilities;
-using Fendavex.RundownExperiment.CrazyGameStates;
+using Fendavex.RundownExperiment.Objectives.C1;
+using Fendavex.RundownExperiment.UI;
 
 namespace Fendavex.RundownExperiment.Patches.GameStates
 {
+    using GameInfo = Fendavex.RundownExperiment.Utilities.GameInfo;
+    using GameState = Fendavex.RundownExperiment.Utilities.GameState;
+
     /// <summary>
     /// Each game state patch below only records the state after its Enter has run, so
     /// GameInfo.CurrentState lags behind until the state has fully entered.

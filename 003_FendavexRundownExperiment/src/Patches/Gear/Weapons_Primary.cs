@@ -8,7 +8,6 @@ using Fendavex.RundownExperiment.Weapons;
 using System;
 using System.Reflection.Emit;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 
 namespace Fendavex.RundownExperiment.Patches.Gear

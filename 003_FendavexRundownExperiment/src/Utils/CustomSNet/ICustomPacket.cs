@@ -1,3 +1,5 @@
+using Fendavex.RundownExperiment.Utils.CustomSNet.Shared;
+
 namespace Fendavex.RundownExperiment.Utils.CustomSNet;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using CustomLevelProgression;
 using Fendavex.RundownExperiment.Utilities;
+using Fendavex.RundownExperiment.Utils;
 using LevelGeneration;
 using System;
 using System.Collections;

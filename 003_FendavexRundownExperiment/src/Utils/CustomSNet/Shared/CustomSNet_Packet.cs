@@ -3,7 +3,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
-using Fendavex.RundownExperiment.Shared;
 using UnhollowerBaseLib;
 using Newtonsoft.Json;
 using SNetwork;

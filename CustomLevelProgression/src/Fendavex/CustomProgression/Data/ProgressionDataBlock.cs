@@ -1,10 +1,11 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Fendavex.CustomProgression.Data
 {
     /// <summary>
-    /// Instance only returns the static field; nothing in this class assigns it.
+    /// Instance is the block Load read last.
     /// </summary>
     public class ProgressionDataBlock
     {
@@ -15,6 +16,15 @@ namespace Fendavex.CustomProgression.Data
             {
                 return instance;
             }
+        }
+
+        /// <summary>
+        /// Reads the block from a JSON file and maps its light data.
+        /// </summary>
+        public static void Load(string path)
+        {
+            instance = JsonConvert.DeserializeObject<ProgressionDataBlock>(File.ReadAllText(path));
+            instance.UpdateMaps();
         }
 
         public List<CustomLightData> LightData { get; set; }

@@ -1,4 +1,3 @@
-using Fendavex.RundownExperiment.Utils;
 using LevelGeneration;
 using System;
 using System.Collections;
@@ -88,7 +87,7 @@ namespace Fendavex.CustomProgression
 
             // The old color and intensity are read before the coroutine starts, so the fade begins
             // from the state at Setup time, not the state after the delay.
-            CoroutineHandler.Add(UpdateNewData(light.m_color, light.GetIntensity()));
+            StartCoroutine(UpdateNewData(light.m_color, light.GetIntensity()));
         }
 
         
