@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Threading;
 using BepInEx.IL2CPP;
 using Xunit;
 
@@ -12,8 +14,23 @@ namespace Fendavex.Tests
     {
         public GameFixture()
         {
+            ReleaseServer.Serve(Path.Combine(AppContext.BaseDirectory, "release"));
+            ReleaseServer.Redirect("https://raw.githubusercontent.com/");
             IL2CPPChainloader.LoadPlugins(AppContext.BaseDirectory);
             GameBoot.Boot();
+        }
+
+        /// <summary>
+        /// Ticks frames, a millisecond apart, until the condition holds.
+        /// </summary>
+        public static bool FramesUntil(Func<bool> condition, int maxFrames = 3000)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+            {
+                GameBoot.Frames(1);
+                Thread.Sleep(1);
+            }
+            return condition();
         }
     }
 

@@ -32,9 +32,9 @@ public class GS_Base
     public virtual void Update() { }
 
     /// <summary>
-    /// The local player's networking is ready once the lobby exists.
+    /// The local player's networking is ready from the main menu on.
     /// </summary>
-    public bool PlayerHasNetworkReadyToEnterLobby(ref SNetwork.E_NetworkErrorCodes errorCode) => SNetwork.SNet.Lobby != null;
+    public bool PlayerHasNetworkReadyToEnterLobby(ref SNetwork.E_NetworkErrorCodes errorCode) => GameStateManager.CurrentStateName >= eGameStateName.NoLobby;
 }
 
 public class GS_Startup : GS_Base

@@ -176,7 +176,18 @@ namespace CellMenu
 
         public CM_IntroStep m_step;
 
-        public void SetPageActive(bool active) { }
+        /// <summary>
+        /// Shows the page: the startup screen is set up with the game's text.
+        /// </summary>
+        public void SetPageActive(bool active)
+        {
+            if (active)
+            {
+                m_startupScreen.Setup();
+                m_startupScreen.SetText("Connecting to the servers...");
+                m_startupScreen.SetVisible(true);
+            }
+        }
     }
 
     public class CM_PageRundown_New : CM_PageBase

@@ -41,7 +41,7 @@ namespace UnityEngine
             Time.frameCount++;
             foreach (var behaviour in behaviours.ToArray())
             {
-                if (!behaviour.enabled)
+                if (!behaviour.enabled || !behaviour.gameObject.activeInHierarchy)
                 {
                     continue;
                 }
@@ -55,7 +55,18 @@ namespace UnityEngine
             foreach (var stack in coroutines.ToArray())
             {
                 var routine = stack.Peek();
-                if (!routine.MoveNext())
+                bool running;
+                try
+                {
+                    running = routine.MoveNext();
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogError(e);
+                    coroutines.Remove(stack);
+                    continue;
+                }
+                if (!running)
                 {
                     stack.Pop();
                 }
@@ -90,7 +101,15 @@ namespace UnityEngine
                 var method = type.GetMethod(message, Flags | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
                 if (method != null)
                 {
-                    method.Invoke(behaviour, null);
+                    // As in Unity, an exception in a message is logged and the frame goes on.
+                    try
+                    {
+                        method.Invoke(behaviour, null);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogError(e.InnerException);
+                    }
                     return;
                 }
             }
