@@ -96,7 +96,7 @@ namespace Player
         public bool IsLocallyOwned => Owner != null && Owner.IsLocal;
 
         /// <summary>
-        /// The game sets an agent up for its player once spawned.
+        /// The game sets an agent up for its player once spawned, and reports it.
         /// </summary>
         public void Setup(SNet_Player owner)
         {
@@ -111,6 +111,7 @@ namespace Player
             Sync ??= gameObject.AddComponent<PlayerSync>();
             Sync.m_agent = this;
             m_replicator ??= new SNet_Replicator(SNet_ReplicatorType.SelfManaged) { OwningPlayer = owner, ReplicatorSupplier = Sync };
+            SNet_GlobalManager.OnPlayerEvent(owner, SNet_PlayerEvent.PlayerAgentSetupDone, SNet_PlayerEventReason.None);
         }
 
         public void OnDespawn() => m_replicator?.Despawn();

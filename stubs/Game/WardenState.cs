@@ -8,9 +8,11 @@ public class ElevatorCargoCage : UnityEngine.MonoBehaviour
 
 public class ElevatorCage : UnityEngine.MonoBehaviour
 {
-    public void ExtendCargoArm() { }
+    public bool m_cargoArmExtended;
 
-    public void RetractCargoArm() { }
+    public void ExtendCargoArm() => m_cargoArmExtended = true;
+
+    public void RetractCargoArm() => m_cargoArmExtended = false;
 }
 
 /// <summary>

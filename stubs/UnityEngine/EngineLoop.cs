@@ -34,6 +34,12 @@ namespace UnityEngine
             }
         }
 
+        internal static void Unregister(Component component)
+        {
+            components.Remove(component);
+            behaviours.Remove(component as MonoBehaviour);
+        }
+
         public static void Tick(float deltaTime = 1f / 60f)
         {
             Time.deltaTime = deltaTime * Time.timeScale;

@@ -21,6 +21,17 @@ namespace UnityEngine
         // There are no scenes in the stand-in, so every object already outlives a scene load.
         public static void DontDestroyOnLoad(Object target) { }
 
+        /// <summary>
+        /// The object (a game object with its children, or a component) leaves the frame loop and the finds.
+        /// </summary>
+        public static void Destroy(Object target)
+        {
+            foreach (var component in target is GameObject go ? go.GetComponentsInChildren<Component>() : new[] { (Component)target })
+            {
+                EngineLoop.Unregister(component);
+            }
+        }
+
         public static T[] FindObjectsOfType<T>() where T : Object => EngineLoop.Objects.OfType<T>().ToArray();
 
         public static T FindObjectOfType<T>() where T : Object => EngineLoop.Objects.OfType<T>().FirstOrDefault();

@@ -158,7 +158,7 @@ namespace Fendavex.RundownExperiment.Levels
                     {
                         if (generator == cluster.m_generators[i])
                         {
-                            OnGeneratorPowered();
+                            OnGeneratorPowered(isDropinState);
 
                         }
                     }
@@ -498,10 +498,6 @@ namespace Fendavex.RundownExperiment.Levels
 
         private static IEnumerator B3ObjectiveSequence()
         {
-            // The B3 light controllers are set up inside the coroutine, so they exist before the
-            // lights-off sound is posted.
-            RundownExperiment.LightControllers.LightControllerBase.InitializeList<RundownExperiment.LightControllers.B3LightController>();
-
             // Lights are cut globally only if the A2 generator was not completed in the earlier
             // mission.
             if (RundownExperiment.Progression.LevelProgression.Instance.CompletedA2Generator != true)
@@ -555,7 +551,7 @@ namespace Fendavex.RundownExperiment.Levels
 
         private static IEnumerator DoorOpeningRoutineLoop()
         {
-            while (GameStateManager.CurrentStateName != eGameStateName.InLevel && GameStateManager.CurrentStateName != eGameStateName.AfterLevel)
+            while (GameStateManager.CurrentStateName == eGameStateName.InLevel || GameStateManager.CurrentStateName == eGameStateName.AfterLevel)
             {
                 // The float range gives a random wait of 6 to 12 seconds between door toggles.
                 yield return new WaitForSeconds(UnityEngine.Random.Range(6f, 12f));
@@ -583,6 +579,9 @@ namespace Fendavex.RundownExperiment.Levels
             // The static door list is cleared on each load so doors from a previous level are not
             // reused.
             doors.Clear();
+            // The B3 light controllers are set up before the level's setup runs on them, and before
+            // the lights-off sound is posted.
+            RundownExperiment.LightControllers.LightControllerBase.InitializeList<RundownExperiment.LightControllers.B3LightController>();
             RundownExperiment.Utils.CoroutineHandler.Add(B3ObjectiveSequence());
         }
     }

@@ -420,7 +420,7 @@ namespace Fendavex.RundownExperiment.Progression
             Intel?.SetVisible(true, 10f);
 
             yield return new WaitForSeconds(10f);
-            if (RetrievedB2Cells)
+            if (!RetrievedB2Cells)
             {
                 Intel?.SetWardenObjectiveText("> msgCat::Obj.Error\r\n>\r\n<size=200%><color=red>Local scans show no cells in sector. Retrieve cells from <color=orange>EXP::B$2</color></color></size>");
             }
