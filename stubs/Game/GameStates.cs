@@ -67,7 +67,7 @@ public class GS_NoLobby : GS_Base
 
 public class GS_Lobby : GS_Base
 {
-    public override void Enter() { }
+    public override void Enter() => RundownManager.ExpeditionIsStarted = false;
 
     public override void Exit() { }
 }
@@ -102,7 +102,7 @@ public class GS_ReadyToStartLevel : GS_Base
 
 public class GS_InLevel : GS_Base
 {
-    public override void Enter() { }
+    public override void Enter() => RundownManager.ExpeditionIsStarted = true;
 
     public override void Exit() { }
 }

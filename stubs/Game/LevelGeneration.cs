@@ -389,7 +389,7 @@ namespace LevelGeneration
         {
             var marker = new LG_FunctionMarkerBuilder
             {
-                m_node = new AIG_CourseNode { m_zone = zone },
+                m_node = zone.m_areas[0].m_courseNode,
                 m_function = function,
                 m_isWardenObjective = true,
                 m_localTerminalLogFiles = zone.m_localTerminalLogFiles

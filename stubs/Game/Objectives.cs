@@ -122,6 +122,9 @@ public struct pWardenObjectiveState
     public eWardenObjectiveStatus main_status;
     public eWardenObjectiveStatus second_status;
     public eWardenObjectiveStatus third_status;
+    public eWardenSubObjectiveStatus main_subObj;
+    public eWardenSubObjectiveStatus second_subObj;
+    public eWardenSubObjectiveStatus third_subObj;
     public bool forceUpdate;
     public LG_LayerType forceUpdateFromLayer;
 }
@@ -200,7 +203,19 @@ public class WardenObjectiveManager : MonoBehaviour
 
     public static void CheckAndExecuteEventsOnTrigger(List<WardenObjectiveEventData> events, eWardenObjectiveEventTrigger trigger, bool ignoreTrigger) { }
 
-    public static bool CompareToCurrentState(LG_LayerType layer, eWardenObjectiveStatus status, eWardenSubObjectiveStatus sub1, eWardenSubObjectiveStatus sub2) => false;
+    /// <summary>
+    /// True when the layer is in the status with either of the two sub-objectives.
+    /// </summary>
+    public static bool CompareToCurrentState(LG_LayerType layer, eWardenObjectiveStatus status, eWardenSubObjectiveStatus sub1, eWardenSubObjectiveStatus sub2)
+    {
+        var (current, sub) = layer switch
+        {
+            LG_LayerType.SecondaryLayer => (CurrentState.second_status, CurrentState.second_subObj),
+            LG_LayerType.ThirdLayer => (CurrentState.third_status, CurrentState.third_subObj),
+            _ => (CurrentState.main_status, CurrentState.main_subObj)
+        };
+        return current == status && (sub == sub1 || sub == sub2);
+    }
 
     public readonly Il2CppSystem.Collections.Generic.Dictionary<LG_LayerType, WardenObjectiveDataBlock> m_activeWardenObjectives = new();
 
@@ -209,6 +224,18 @@ public class WardenObjectiveManager : MonoBehaviour
     public readonly Il2CppSystem.Collections.Generic.Dictionary<LG_LayerType, Dictionary<eWardenTextFragment, string>> m_textFragmentInputs = new();
 
     public readonly List<iWardenObjectiveItem> m_solvedItems = new();
+
+    /// <summary>
+    /// Each layer of the level has its item list and text fragments from the start.
+    /// </summary>
+    public WardenObjectiveManager()
+    {
+        foreach (var layer in new[] { LG_LayerType.MainLayer, LG_LayerType.SecondaryLayer, LG_LayerType.ThirdLayer })
+        {
+            m_objectiveItemCollection[layer] = new();
+            m_textFragmentInputs[layer] = new();
+        }
+    }
 
     public static WardenObjectiveDataBlock ActiveWardenObjective(LG_LayerType layer) => Current.m_activeWardenObjectives.TryGetValue(layer, out var data) ? data : null;
 

@@ -185,7 +185,7 @@ namespace LevelGeneration
 
         public void SyncChangeState(TERM_State newState) => ChangeState(newState);
 
-        public void Update() { }
+        public void Update() => m_command.UpdateQueue();
 
         public bool CanInteract() => true;
 
@@ -232,9 +232,11 @@ namespace LevelGeneration
         public readonly List<string> m_outputLines = new();
 
         /// <summary>
-        /// Runs once the lines queued for the screen are shown; the stand-in shows them at once, so on the next output.
+        /// Runs once the lines queued for the screen are shown: a timed line shows for its time.
         /// </summary>
         public Il2CppSystem.Action OnEndOfQueue;
+
+        private float m_queueEndTime;
 
         public LG_ComputerTerminalCommandInterpreter(LG_ComputerTerminal terminal) => m_terminal = terminal;
 
@@ -248,9 +250,6 @@ namespace LevelGeneration
 
         public void AddOutput(string line, bool spacing = true)
         {
-            var onEndOfQueue = OnEndOfQueue;
-            OnEndOfQueue = null;
-            onEndOfQueue?.Invoke();
             m_outputLines.Add(line);
             m_linesSinceCommand++;
             if (spacing)
@@ -261,8 +260,24 @@ namespace LevelGeneration
 
         public void AddOutput(Il2CppSystem.Collections.Generic.List<string> lines) => lines.ForEach(line => AddOutput(line, false));
 
-        // Timed and spinning lines are shown at once.
-        public void AddOutput(TerminalLineType type, string line, float time) => AddOutput(line, false);
+        public void AddOutput(TerminalLineType type, string line, float time)
+        {
+            m_queueEndTime = Mathf.Max(m_queueEndTime, Time.time) + time;
+            AddOutput(line, false);
+        }
+
+        /// <summary>
+        /// Called each frame by the terminal: the end of the queue is reached once its timed lines have shown.
+        /// </summary>
+        public void UpdateQueue()
+        {
+            var onEndOfQueue = OnEndOfQueue;
+            if (onEndOfQueue != null && Time.time >= m_queueEndTime)
+            {
+                OnEndOfQueue = null;
+                onEndOfQueue.Invoke();
+            }
+        }
 
         /// <summary>
         /// A line the player typed: the first word is the command, the next two its parameters.

@@ -52,8 +52,7 @@ namespace Fendavex.RundownExperiment.Networking
             return new NET_B2TerminalPuzzleStatePacket(master);
         }
         /// <summary>
-        /// Payloads shorter than the struct size are dropped before any unmanaged copy. The decoded
-        /// state is only logged here, not applied.
+        /// Payloads shorter than the struct size are dropped before any unmanaged copy.
         /// </summary>
         public override void HandleBytes(byte[] bytes, int offset)
         {
@@ -68,6 +67,7 @@ namespace Fendavex.RundownExperiment.Networking
 
                 puzzleState = (pB2TerminalPuzzleState)Marshal.PtrToStructure(ptr, puzzleState.GetType());
                 Debug.LogWarning("Received b2 terminal puzzle state");
+                OnReceive(puzzleState);
             }
             finally
             {

@@ -1,0 +1,224 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Fendavex.CustomTerminalPuzzles;
+using GameData;
+using LevelGeneration;
+using UnityEngine;
+using Xunit;
+
+namespace Fendavex.Tests
+{
+    /// <summary>
+    /// The rundown's terminal puzzles in a level built for their objective: 005 places the objective terminal in
+    /// Zone_1 of the main layer, and the zones 5 to 7 behind Zone_4's security doors hold a terminal each.
+    /// </summary>
+    [Collection(GameCollection.Name)]
+    public class RundownPuzzlesTests : IDisposable
+    {
+        private LG_Layer layer;
+
+        private LG_ComputerTerminal objective;
+
+        private readonly System.Collections.Generic.Dictionary<eLocalZoneIndex, LG_SecurityDoor> doors = new();
+
+        public void Dispose()
+        {
+            GameStateManager.ChangeState(eGameStateName.Lobby);
+            WardenObjectiveManager.OnLevelCleanup();
+            Builder.CurrentFloor = null;
+        }
+
+        private void Build(uint objectiveID)
+        {
+            // The previous level's objects are gone.
+            foreach (var old in UnityEngine.Object.FindObjectsOfType<LG_ComputerTerminal>())
+            {
+                UnityEngine.Object.Destroy(old.gameObject);
+            }
+            WardenObjectiveManager.Current = new WardenObjectiveManager();
+            WardenObjectiveManager.Current.m_activeWardenObjectives[LG_LayerType.MainLayer] = new WardenObjectiveDataBlock { persistentID = objectiveID, Type = (eWardenObjectiveType)100 };
+            var expedition = new ExpeditionInTierData();
+            expedition.MainLayerData.ObjectiveData.ZonePlacementDatas.Add(new() { new ZonePlacementData { LocalIndex = eLocalZoneIndex.Zone_1 } });
+            RundownManager.SetActiveExpedition(new pActiveExpedition { tier = eRundownTier.TierB, expeditionIndex = 1 }, expedition);
+            GameStateManager.ChangeState(eGameStateName.Generating);
+
+            Builder.CurrentFloor = new GameObject("Floor").AddComponent<LG_Floor>();
+            layer = new LG_Layer { m_type = LG_LayerType.MainLayer };
+            Builder.CurrentFloor.m_layers.Add(layer);
+            for (int i = 0; i < 8; i++)
+            {
+                var zone = layer.AddZone((eLocalZoneIndex)i, 400 + i);
+                zone.m_settings.m_zoneData = new ExpeditionZoneData { LocalIndex = (eLocalZoneIndex)i, BuildFromLocalIndex = i > 4 ? eLocalZoneIndex.Zone_4 : (eLocalZoneIndex)Math.Max(i - 1, 0) };
+                zone.transform.SetParent(Builder.CurrentFloor.transform, true);
+                if (i > 4)
+                {
+                    var door = doors[(eLocalZoneIndex)i] = new GameObject("SecurityDoor").AddComponent<LG_SecurityDoor>();
+                    door.LinkedToZoneData = zone.m_settings.m_zoneData;
+                    var gate = door.gameObject.AddComponent<LG_Gate>();
+                    gate.SpawnedDoor = door;
+                    door.Setup(gate);
+                    door.transform.SetParent(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_4].m_areas[0].transform, true);
+                    layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_4].m_areas[0].m_gates.Add(gate);
+                    LG_Factory.InjectJob(new LG_FunctionMarkerBuilder { m_node = zone.m_areas[0].m_courseNode, m_function = ExpeditionFunction.Terminal }, LG_Factory.BatchName.FunctionMarkers);
+                }
+            }
+            LG_Factory.InjectJob(new LG_Distribute_WardenObjective(layer), LG_Factory.BatchName.Distribution);
+            LG_Factory.BuildJobs();
+            objective = layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_1].TerminalsSpawnedInZone[0];
+
+            GameStateManager.ChangeState(eGameStateName.ReadyToStopElevatorRide);
+            GameStateManager.ChangeState(eGameStateName.InLevel);
+            GameBoot.Frames(1);
+        }
+
+        private string Type(string line)
+        {
+            objective.m_command.EvaluateInput(line);
+            return string.Join("\n", objective.m_command.m_outputLines);
+        }
+
+        /// <summary>
+        /// The terminal the objective's last output names, and the code of the log placed on it.
+        /// </summary>
+        private (LG_ComputerTerminal terminal, string code) CodeTerminal()
+        {
+            var key = Regex.Matches(string.Join("\n", objective.m_command.m_outputLines), "LOCATE <color=orange>(\\w+)</color>").Last().Groups[1].Value;
+            var terminal = layer.m_zones.SelectMany(z => z.TerminalsSpawnedInZone.ToArray()).Single(t => t.ItemKey == key);
+            var log = terminal.GetLocalLogs()["VERIFICATION_EMAIL.LOG"].FileContent;
+            return (terminal, Regex.Match(log, "code is: <color=orange>([\\w-]+)</color>").Groups[1].Value);
+        }
+
+        private eDoorStatus DoorInto(LG_ComputerTerminal terminal) => doors[terminal.SpawnNode.m_zone.LocalIndex].m_sync.GetCurrentSyncState().status;
+
+        [Fact]
+        public void RootAccess75RunsItsRoundsAndWrongCodesRaiseTheWave()
+        {
+            Build(75);
+            var puzzle = Assert.IsType<RundownExperiment.TerminalPuzzles.B2TerminalPuzzle>(ExtendedTerminal.GetTerminal(objective.Pointer).Puzzle);
+
+            Assert.Contains("Verification required", Type("ROOT"));
+            GameBoot.Frames(2);
+            var waves = Mastermind.Mastermind.Current.m_events.Values.ToList();
+            Assert.Equal((48u, 1u), (waves[^1].m_settingsID, waves[^1].m_populationID));
+            Assert.Contains("VERIFICATION REQUIRED", GuiManager.InteractionLayer.m_message);
+
+            for (int round = 0; round < 3; round++)
+            {
+                var (terminal, code) = CodeTerminal();
+                Assert.NotEqual(eDoorStatus.Closed, DoorInto(terminal));
+                if (round == 0)
+                {
+                    // Three wrong codes: the wave is stopped for a harder one.
+                    for (int i = 0; i < 3; i++)
+                    {
+                        Assert.Contains("Invalid Verification Code", Type("ADMIN_VERIFY wrong-code"));
+                    }
+                    GameBoot.Frames(2);
+                    var harder = Mastermind.Mastermind.Current.m_events.Values.Last();
+                    Assert.Equal((49u, 4u), (harder.m_settingsID, harder.m_populationID));
+                }
+                Type("ADMIN_VERIFY " + code.ToLower());
+            }
+            Assert.Contains("LOCKDOWN HAS BEEN DISABLED", Type("DISABLE_LOCKDOWN"));
+            Assert.Contains("ZONE_408", GuiManager.PlayerLayer.m_wardenIntel.m_text);
+            Assert.True(objective.ObjectiveItemSolved);
+            Assert.Contains(objective, WardenObjectiveManager.Current.m_solvedItems);
+        }
+
+        private static void Seconds(float seconds)
+        {
+            for (float t = 0; t < seconds; t += 0.5f)
+            {
+                EngineLoop.Tick(0.5f);
+            }
+        }
+
+        [Fact]
+        public void RootAccess5111RunsThreeRoundsAndCountsAsTheLayersItem()
+        {
+            Build(5111);
+            var puzzle = Assert.IsType<RundownExperiment.Objectives.B2.B2TerminalPuzzle>(ExtendedTerminal.GetTerminal(objective.Pointer).Puzzle);
+
+            // Reaching the terminal reports the objective item found.
+            WardenObjectiveManager.CurrentState = new pWardenObjectiveState { main_subObj = eWardenSubObjectiveStatus.GoTo };
+            objective.OnProximityEnter();
+            var found = WardenObjectiveManager.Current.m_interactions.Last();
+            Assert.Equal((eWardenObjectiveInteractionType.FinishWardenObjectiveGoTo, (byte)1), (found.type, found.itemIndexPlusOne));
+
+            Assert.Contains("Terminal does not have root access", Type("ADMIN_VERIFY abc"));
+            Type("ROOT");
+            Seconds(10);
+            for (int round = 0; round < 3; round++)
+            {
+                var (terminal, code) = CodeTerminal();
+                Assert.NotEqual(eDoorStatus.Closed, DoorInto(terminal));
+                if (round == 0)
+                {
+                    Assert.Contains("Invalid Verification Code", Type("ADMIN_VERIFY wrong-code"));
+                }
+                Assert.False(WardenObjectiveManager.CheckWardenObjectiveCompleted(LG_LayerType.MainLayer));
+                Type("ADMIN_VERIFY " + code.ToLower());
+            }
+            Assert.Contains("ROOT ACCESS AQUIRED", Type("DISABLE_LOCKDOWN"));
+            Assert.True(puzzle.ObjectiveItemSolved);
+            Assert.True(WardenObjectiveManager.CheckWardenObjectiveCompleted(LG_LayerType.MainLayer));
+            WardenObjectiveManager.UpdateObjectiveItemCollectionTextFragment(LG_LayerType.MainLayer);
+            var text = WardenObjectiveManager.Current.m_textFragmentInputs[LG_LayerType.MainLayer];
+            Assert.Equal(("1", $"<s>{objective.ItemKey}</s>"), (text[eWardenTextFragment.SecondaryCount], text[eWardenTextFragment.SecondaryList]));
+        }
+
+        [Fact]
+        public void RootAccess5111FailsTheExpeditionOnceItsThirdAttemptTimesOut()
+        {
+            Build(5111);
+            Type("ROOT");
+            Seconds(10);
+            var first = CodeTerminal();
+            // Attempt 1 has 150 s, then 65 s of overtime; attempt 2 starts over with another code.
+            Seconds(230);
+            Assert.Contains("Restarting verification (2 attempts remaining)", Type(""));
+            Seconds(10);
+            Assert.NotEqual(first.code, CodeTerminal().code);
+            Assert.False(WardenObjectiveManager.CheckExpeditionFailed());
+
+            Seconds(600);
+            Assert.True(WardenObjectiveManager.CheckExpeditionFailed());
+            Assert.False(WardenObjectiveManager.CheckExpeditionFailed());
+        }
+
+        [Fact]
+        public void RootAccess5111TakesTheMastersStateFromTheNetwork()
+        {
+            Build(5111);
+            var puzzle = (RundownExperiment.Objectives.B2.B2TerminalPuzzle)ExtendedTerminal.GetTerminal(objective.Pointer).Puzzle;
+            var packet = RundownExperiment.Networking.NET_B2TerminalPuzzleStatePacket.GetOrCreate();
+            var state = new RundownExperiment.Objectives.B2.pB2TerminalPuzzleState { terminalID = objective.SyncID, status = RundownExperiment.Objectives.B2TerminalPuzzleStatus.FinishedAllRounds, attempt = 1, round = -1 };
+            SNetwork.SNet.Replication.ReceiveBytes(CustomLevelProgression.Networking.NET.GetBytesFromPacket(state, SNetwork.SNet.Master.PlayerAgent.GetReplicator().Key, packet.ID));
+            Assert.Equal(RundownExperiment.Objectives.B2TerminalPuzzleStatus.FinishedAllRounds, puzzle.CurrentState.status);
+        }
+
+        [Fact]
+        public void LogUpload78SolvesWithTheOversizedLogAfterTheUpload()
+        {
+            Build(78);
+            var logs = objective.GetLocalLogs();
+            Assert.Equal(5, logs.Count);
+            var right = logs.Keys.Single(k => logs[k].FileContent.Contains("TOO LARGE FOR PREVIEW"));
+            var wrong = logs.Keys.First(k => k != right);
+            var text = WardenObjectiveManager.Current.m_textFragmentInputs[LG_LayerType.MainLayer];
+            Assert.Equal(("1", $"<color=orange>{objective.ItemKey}</color>"), (text[eWardenTextFragment.TerminalsRequiredToSolve], text[eWardenTextFragment.ExtractItemsCollected]));
+
+            Assert.Contains("AN ERROR OCCURRED WHILST UPLOADING", Type("UPLOAD " + wrong));
+            Seconds(15);
+            Assert.Contains("Successfully uploaded", Type("UPLOAD " + right.ToLower()));
+            Seconds(5);
+            Assert.False(objective.ObjectiveItemSolved);
+            Seconds(6);
+            Assert.True(objective.ObjectiveItemSolved);
+            Assert.Equal("1", text[eWardenTextFragment.ExtractTerminalsSolvedCount]);
+            Assert.Contains($"<s>{objective.ItemKey}</s>", text[eWardenTextFragment.ExtractItemsCollected]);
+            Assert.Equal(eWardenObjectiveInteractionType.PlaceItem, WardenObjectiveManager.Current.m_interactions.Last().type);
+        }
+    }
+}
