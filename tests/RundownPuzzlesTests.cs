@@ -27,9 +27,13 @@ namespace Fendavex.Tests
             GameStateManager.ChangeState(eGameStateName.Lobby);
             WardenObjectiveManager.OnLevelCleanup();
             Builder.CurrentFloor = null;
+            LG_Factory.OnFactoryBuildDone = null;
         }
 
-        private void Build(uint objectiveID)
+        /// <summary>
+        /// The expedition starts generating, with the objective placed in one zone of the main layer.
+        /// </summary>
+        private static void Generate(uint objectiveID, eWardenObjectiveType type, eLocalZoneIndex placement, eRundownTier tier, int index)
         {
             // The previous level's objects are gone.
             foreach (var old in UnityEngine.Object.FindObjectsOfType<LG_ComputerTerminal>())
@@ -37,11 +41,28 @@ namespace Fendavex.Tests
                 UnityEngine.Object.Destroy(old.gameObject);
             }
             WardenObjectiveManager.Current = new WardenObjectiveManager();
-            WardenObjectiveManager.Current.m_activeWardenObjectives[LG_LayerType.MainLayer] = new WardenObjectiveDataBlock { persistentID = objectiveID, Type = (eWardenObjectiveType)100 };
+            WardenObjectiveManager.Current.m_activeWardenObjectives[LG_LayerType.MainLayer] = new WardenObjectiveDataBlock { persistentID = objectiveID, Type = type };
             var expedition = new ExpeditionInTierData();
-            expedition.MainLayerData.ObjectiveData.ZonePlacementDatas.Add(new() { new ZonePlacementData { LocalIndex = eLocalZoneIndex.Zone_1 } });
-            RundownManager.SetActiveExpedition(new pActiveExpedition { tier = eRundownTier.TierB, expeditionIndex = 1 }, expedition);
+            expedition.MainLayerData.ObjectiveData.ZonePlacementDatas.Add(new() { new ZonePlacementData { LocalIndex = placement } });
+            RundownManager.SetActiveExpedition(new pActiveExpedition { tier = tier, expeditionIndex = index }, expedition);
             GameStateManager.ChangeState(eGameStateName.Generating);
+        }
+
+        private LG_SecurityDoor SecurityDoor(LG_Zone builtIn, ExpeditionZoneData leadsTo)
+        {
+            var door = new GameObject("SecurityDoor").AddComponent<LG_SecurityDoor>();
+            door.LinkedToZoneData = leadsTo;
+            var gate = door.gameObject.AddComponent<LG_Gate>();
+            gate.SpawnedDoor = door;
+            door.Setup(gate);
+            door.transform.SetParent(builtIn.m_areas[0].transform, true);
+            builtIn.m_areas[0].m_gates.Add(gate);
+            return doors[leadsTo.LocalIndex] = door;
+        }
+
+        private void Build(uint objectiveID)
+        {
+            Generate(objectiveID, (eWardenObjectiveType)100, eLocalZoneIndex.Zone_1, eRundownTier.TierB, 1);
 
             Builder.CurrentFloor = new GameObject("Floor").AddComponent<LG_Floor>();
             layer = new LG_Layer { m_type = LG_LayerType.MainLayer };
@@ -53,13 +74,7 @@ namespace Fendavex.Tests
                 zone.transform.SetParent(Builder.CurrentFloor.transform, true);
                 if (i > 4)
                 {
-                    var door = doors[(eLocalZoneIndex)i] = new GameObject("SecurityDoor").AddComponent<LG_SecurityDoor>();
-                    door.LinkedToZoneData = zone.m_settings.m_zoneData;
-                    var gate = door.gameObject.AddComponent<LG_Gate>();
-                    gate.SpawnedDoor = door;
-                    door.Setup(gate);
-                    door.transform.SetParent(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_4].m_areas[0].transform, true);
-                    layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_4].m_areas[0].m_gates.Add(gate);
+                    SecurityDoor(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_4], zone.m_settings.m_zoneData);
                     LG_Factory.InjectJob(new LG_FunctionMarkerBuilder { m_node = zone.m_areas[0].m_courseNode, m_function = ExpeditionFunction.Terminal }, LG_Factory.BatchName.FunctionMarkers);
                 }
             }
@@ -72,10 +87,11 @@ namespace Fendavex.Tests
             GameBoot.Frames(1);
         }
 
-        private string Type(string line)
+        private string Type(string line, LG_ComputerTerminal terminal = null)
         {
-            objective.m_command.EvaluateInput(line);
-            return string.Join("\n", objective.m_command.m_outputLines);
+            terminal ??= objective;
+            terminal.m_command.EvaluateInput(line);
+            return string.Join("\n", terminal.m_command.m_outputLines);
         }
 
         /// <summary>
@@ -219,6 +235,111 @@ namespace Fendavex.Tests
             Assert.Equal("1", text[eWardenTextFragment.ExtractTerminalsSolvedCount]);
             Assert.Contains($"<s>{objective.ItemKey}</s>", text[eWardenTextFragment.ExtractItemsCollected]);
             Assert.Equal(eWardenObjectiveInteractionType.PlaceItem, WardenObjectiveManager.Current.m_interactions.Last().type);
+        }
+
+        /// <summary>
+        /// Tier C's first level: the reactor in Zone_2, and Zone_3, behind a security door from Zone_0, with a
+        /// terminal; the game spawns the reactor on the floor, then builds the navigation info.
+        /// </summary>
+        private RundownExperiment.Objectives.C1.C1ReactorPuzzle BuildReactor()
+        {
+            Generate(0, (eWardenObjectiveType)101, eLocalZoneIndex.Zone_2, eRundownTier.TierC, 0);
+            Builder.CurrentFloor = new GameObject("Floor").AddComponent<LG_Floor>();
+            layer = new LG_Layer { m_type = LG_LayerType.MainLayer };
+            Builder.CurrentFloor.m_layers.Add(layer);
+            for (int i = 0; i < 4; i++)
+            {
+                layer.AddZone((eLocalZoneIndex)i, 200 + i).transform.SetParent(Builder.CurrentFloor.transform, true);
+            }
+            var zone3 = layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_3];
+            SecurityDoor(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_0], new ExpeditionZoneData { LocalIndex = eLocalZoneIndex.Zone_3 });
+            LG_Factory.InjectJob(new LG_FunctionMarkerBuilder { m_node = zone3.m_areas[0].m_courseNode, m_function = ExpeditionFunction.Terminal }, LG_Factory.BatchName.FunctionMarkers);
+
+            var reactor = new GameObject("Reactor").AddComponent<LG_WardenObjective_Reactor>();
+            reactor.transform.SetParent(Builder.CurrentFloor.transform, true);
+            reactor.SpawnNode = layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_2].m_areas[0].m_courseNode;
+            reactor.m_terminalPrefab = new GameObject("ReactorTerminal");
+            reactor.m_terminalAlign = reactor.transform;
+            reactor.m_terminalItemComp = reactor.gameObject.AddComponent<iTerminalItem>();
+            reactor.SpawnedOnFloor();
+            LG_Factory.InjectJob(new LG_GenerateNavigationInfoJob(), LG_Factory.BatchName.Nav);
+            LG_Factory.BuildJobs();
+
+            GameStateManager.ChangeState(eGameStateName.ReadyToStopElevatorRide);
+            GameStateManager.ChangeState(eGameStateName.InLevel);
+            objective = reactor.m_terminal;
+            return reactor.GetComponent<RundownExperiment.Objectives.C1.C1ReactorPuzzle>();
+        }
+
+        /// <summary>
+        /// Reads the round's code and address where the reactor shows them, and uploads them on its upload terminal.
+        /// </summary>
+        private string Upload(RundownExperiment.Objectives.C1.C1ReactorPuzzle reactor, bool rightCode)
+        {
+            var round = reactor.CurrentRound;
+            var message = GuiManager.InteractionLayer.m_message;
+            var shown = Regex.Matches(message, "<color=orange>([^<]+)</color>").Select(m => m.Groups[1].Value).ToList();
+            string code, ip;
+            if (round.Code.IsCodeInTerminal)
+            {
+                var log = ((LG_ComputerTerminal)layer.m_zones.SelectMany(z => z.TerminalsSpawnedInZone.ToArray()).Single(t => t.ItemKey == shown[0])).GetLocalLogs()["REACTOR_RESULTS.LOG"].FileContent;
+                code = Regex.Match(log, "Result Code: <color=orange>(\\w+)</color>").Groups[1].Value;
+                ip = Regex.Match(log, "Upload to: <color=orange>([\\d.]+)</color>").Groups[1].Value;
+            }
+            else
+            {
+                (code, ip) = (shown[0], shown[1]);
+            }
+            var uploadTerminal = UnityEngine.Object.FindObjectsOfType<LG_ComputerTerminal>().Single(t => t.ItemKey == shown[^1]);
+            Type($"REACTOR_UPLOAD {ip} {(rightCode ? code : "wrong")}", uploadTerminal);
+            Seconds(8);
+            return string.Join("\n", uploadTerminal.m_command.m_outputLines);
+        }
+
+        [Fact]
+        public void C1ReactorRunsTheSettingsRoundsToSolved()
+        {
+            var reactor = BuildReactor();
+            Assert.Equal(2, reactor.TotalRounds);
+            Assert.Equal(eLocalZoneIndex.Zone_3, reactor.Settings.ReactorSettings.ValidZones[0].ZoneIndex);
+            Assert.Equal((5f, 60f, 2f), (reactor.Settings.ReactorSettings.Rounds[0].PrepSettings.Time, reactor.Settings.ReactorSettings.Rounds[0].VerificationSettings.Time, reactor.Settings.ReactorSettings.Rounds[0].VerificationSettings.ConnectTime));
+            Assert.Equal(eDoorStatus.Closed, doors[eLocalZoneIndex.Zone_3].m_sync.GetCurrentSyncState().status);
+            var light = new GameObject("Light").AddComponent<LG_Light>();
+            light.gameObject.AddComponent<LG_LightAnimator>();
+
+            Assert.Contains("Initiating reactor startup", Type("REACTOR_STARTUP"));
+            Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Prep, reactor.Status);
+            // Round start unlocks the door into the code's zone.
+            Assert.NotEqual(eDoorStatus.Closed, doors[eLocalZoneIndex.Zone_3].m_sync.GetCurrentSyncState().status);
+            Seconds(16);
+            Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Waves, reactor.Status);
+            Assert.Equal((48u, 1u), (Mastermind.Mastermind.Current.m_events.Values.Last().m_settingsID, Mastermind.Mastermind.Current.m_events.Values.Last().m_populationID));
+            Seconds(21);
+            Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Verification, reactor.Status);
+            // The verification's light sequence fades the lights in 2 s.
+            Seconds(2);
+            Assert.Equal(0.3f, light.m_intensity, 3);
+
+            Assert.Contains("UNKNOWN DEBUG CODE", Upload(reactor, rightCode: false));
+            Assert.Contains("VALIDATED DEBUG CODE", Upload(reactor, rightCode: true));
+            Assert.Equal(1, reactor.RoundIndex);
+
+            Seconds(36);
+            Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Verification, reactor.Status);
+            Assert.Contains("VALIDATED DEBUG CODE", Upload(reactor, rightCode: true));
+            Assert.True(reactor.Solved);
+            Assert.Equal(eWardenObjectiveInteractionType.ActivateProximitySensor, WardenObjectiveManager.Current.m_interactions.Last().type);
+        }
+
+        [Fact]
+        public void C1ReactorFailsWhenTheVerificationTimesOut()
+        {
+            var reactor = BuildReactor();
+            Type("REACTOR_STARTUP");
+            Seconds(37 + 61);
+            Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Failed, reactor.Status);
+            Assert.Contains(AK.EVENTS.REACTOR_POWER_DOWN, reactor.ConnectedReactor.m_sound.m_postedEvents);
+            Assert.False(reactor.Solved);
         }
     }
 }
