@@ -39,18 +39,75 @@ namespace Fendavex.Tests
             Assert.Equal(typeof(RundownExperiment.TerminalPuzzles.B2TerminalPuzzle), PuzzleFor(75));
             Assert.Equal(typeof(RundownExperiment.TerminalPuzzles.B3LogsPuzzle), PuzzleFor(78));
             Assert.Equal(typeof(RundownExperiment.Objectives.B2.B2TerminalPuzzle), PuzzleFor(5111));
+        }
 
+        /// <summary>
+        /// A player, hurt to 10 of 25 health, uses the syringe item; the plug-in's effect replaces the game's injection.
+        /// </summary>
+        private static PlayerAgent Inject(uint itemID)
+        {
             var owner = new GameObject("player").AddComponent<PlayerAgent>();
             owner.Setup(new SNetwork.SNet_Player());
-            foreach (uint id in new uint[] { 152, 155, 156 })
+            owner.Damage.Health = 10f;
+            var coroutine = UseSyringe(itemID, owner);
+            while (coroutine.MoveNext()) { }
+            Assert.Equal(1, coroutine.__1__state);
+            return owner;
+        }
+
+        [Fact]
+        public void Syringe152DealsItsFullHealthDamage() => Assert.False(Inject(152).Alive);
+
+        [Fact]
+        public void Syringe155GivesATwentySecondMeleeBuffAndInfection()
+        {
+            var owner = Inject(155);
+            Assert.Equal(Time.time + 20f, owner.MeleeBuffTimer, 3);
+            Assert.InRange(owner.Damage.Infection, 0.1f, 0.15f);
+        }
+
+        [Fact]
+        public void Syringe156HealsAndInfects()
+        {
+            var owner = Inject(156);
+            Assert.InRange(owner.Damage.Health, 10f + 0.15f * 25f, 10f + 0.25f * 25f);
+            Assert.InRange(owner.Damage.Infection, 0.1f, 0.15f);
+        }
+
+        [Fact]
+        public void RadiationEvent5310BuildsUpRadsOnTheLocalPlayerToDeath()
+        {
+            var player = PlayerManager.GetLocalPlayerAgent();
+            WardenObjectiveManager.CheckAndExecuteEventsOnTrigger(new() { new WardenObjectiveEventData { Type = (eWardenObjectiveEventType)5310 } }, eWardenObjectiveEventTrigger.None, false);
+            var meter = player.GetComponent<RundownExperiment.Objectives.D2.D2PlayerRadiationComponent>();
+            try
             {
-                var coroutine = UseSyringe(id, owner);
-                while (coroutine.MoveNext()) { }
-                // The plug-in's effect replaced the game's injection step.
-                Assert.Equal(1, coroutine.__1__state);
+                void Minutes(float minutes)
+                {
+                    for (int i = 0; i < minutes * 12; i++)
+                    {
+                        EngineLoop.Tick(5f);
+                    }
+                }
+                // 300 rad in 45 minutes, shown at 75 % for the first 30.
+                Minutes(15);
+                Assert.StartsWith("<color=#ffbfbf>75", GuiManager.InteractionLayer.m_message);
+                Assert.Equal(0f, player.Damage.Infection);
+                Minutes(10);
+                Assert.True(player.Damage.Infection > 0f);
+                Minutes(6);
+                Assert.Contains("More accurate radiation reading", GuiManager.PlayerLayer.m_wardenIntel.m_text);
+                Minutes(15);
+                Assert.False(player.Alive);
+                Assert.False(meter.enabled);
             }
-            Assert.True(owner.MeleeBuffTimer > Time.time);
-            Assert.True(owner.Damage.Infection > 0.2f);
+            finally
+            {
+                UnityEngine.Object.Destroy(meter);
+                CustomLevelProgression.ExtendedPlayerAgent.TryGet(player, out var extended);
+                RundownExperiment.Utilities.ExtendedPlayerExtensions.SetRads(extended, (RundownExperiment.Utilities.Units.Rad)0f);
+                (player.Damage.Health, player.Damage.Infection, player.Alive) = (player.Damage.HealthMax, 0f, true);
+            }
         }
 
         [Fact]

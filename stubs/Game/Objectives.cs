@@ -46,7 +46,17 @@ namespace GameData
         None
     }
 
-    public class WardenObjectiveEventData { }
+    public enum eWardenObjectiveEventType
+    {
+        None
+    }
+
+    public class WardenObjectiveEventData
+    {
+        public eWardenObjectiveEventType Type;
+
+        public eWardenObjectiveEventTrigger Trigger;
+    }
 
     public class GenericEnemyWaveData
     {

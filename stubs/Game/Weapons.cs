@@ -158,7 +158,17 @@ namespace Gear
         public Il2CppSystem.Collections.Generic.List<Animator> m_itemPartAnimators = new();
         public float m_segmentSize;
 
-        public virtual void Fire(bool resetRecoilSimilarity) => m_clip--;
+        /// <summary>
+        /// A shot takes a round and makes the owner's weapon noise.
+        /// </summary>
+        public virtual void Fire(bool resetRecoilSimilarity)
+        {
+            m_clip--;
+            if (Owner != null)
+            {
+                Owner.Noise = Agent.NoiseType.Weapon;
+            }
+        }
 
         public void OnWield() { }
 

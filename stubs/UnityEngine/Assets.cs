@@ -111,7 +111,8 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) => Colliders().Where(c => Vector3.Distance(c.transform.position, position) <= radius + c.radius).ToArray();
 
         /// <summary>
-        /// Finds the nearest collider the ray enters within maxDistance.
+        /// Finds the nearest collider the ray enters within maxDistance; as in Unity, a collider the ray starts inside
+        /// is not hit.
         /// </summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -124,7 +125,7 @@ namespace UnityEngine
                 float along = Vector3.Dot(toCenter, dir);
                 float missSq = Vector3.Dot(toCenter, toCenter) - along * along;
                 float rSq = collider.radius * collider.radius;
-                if (along < 0f || missSq > rSq)
+                if (along < 0f || missSq > rSq || Vector3.Dot(toCenter, toCenter) < rSq)
                 {
                     continue;
                 }

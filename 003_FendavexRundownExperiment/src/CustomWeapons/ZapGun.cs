@@ -44,7 +44,10 @@ namespace Fendavex.RundownExperiment.CustomWeapons {
 				EnemyAgent? thisAgent = col.GetComponentInChildren<EnemyAgent>() ?? col.GetComponentInParent<EnemyAgent>();
 				List<EnemyAgent> agents = new List<EnemyAgent>();
 				List<ushort> ids = new List<ushort>();
-				if (thisAgent != null) agents.Add(thisAgent);
+				if (thisAgent != null) {
+					agents.Add(thisAgent);
+					ids.Add(thisAgent.GlobalID);
+				}
 				// The chain search begins at the collider's transform, not at the exact hit point.
 				Vector3 position = col.transform.position;
 
@@ -58,7 +61,7 @@ namespace Fendavex.RundownExperiment.CustomWeapons {
 					for (int i = 0; i < cols.Length; i++) {
 						Collider eCol = cols[i];
 						EnemyAgent? agent = eCol.GetComponentInChildren<EnemyAgent>() ?? eCol.GetComponentInParent<EnemyAgent>();
-						// The first enemy is not put in ids, so a later pass can add it again.
+						// An enemy already in the chain, the first one included, is not added again.
 						if (agent != null && agent.Alive && !ids.Contains(agent.GlobalID)) {
 							RaycastHit raycastHit;
 							if (Physics.Raycast(position, (agent.EyePosition - position).normalized, out raycastHit, 100f, LayerManager.MASK_BULLETWEAPON_RAY)) {

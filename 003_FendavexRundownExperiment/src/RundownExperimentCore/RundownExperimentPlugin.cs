@@ -58,6 +58,7 @@ namespace RundownExperimentCore
             Il2CppTypeRegistry.Register<UI_IntroVideo>();
             Il2CppTypeRegistry.Register<UI_IntroChangelog>();
             Il2CppTypeRegistry.Register<Fendavex.RundownExperiment.CoolStuff.IntroManager>();
+            Il2CppTypeRegistry.Register<Fendavex.RundownExperiment.Objectives.D2.D2PlayerRadiationComponent>();
 
             // Patch classes are built reflectively below, and they all share this one Harmony
             // instance keyed by the plugin GUID.
@@ -110,6 +111,7 @@ namespace RundownExperimentCore
             }
             // The puzzle ID must not collide with IDs used by other registrations.
             CustomTerminalPuzzleHandler.RegisterCustomPuzzle<B2TerminalPuzzle>(5111);
+            CustomLevelProgression.CustomEvents.CustomEvent.Register(new Fendavex.RundownExperiment.Objectives.D2.D2AddRadiationComponentEvent());
 
             // Patches are applied only after every patch instance and custom registration above
             // exists.

@@ -67,7 +67,10 @@ namespace Fendavex.RundownExperiment.Weapons
                     List<ushort> hitEnemyIDs = new List<ushort>();
 
                     if (firstHit != null)
+                    {
                         hitEnemies.Add(firstHit);
+                        hitEnemyIDs.Add(firstHit.GlobalID);
+                    }
 
                     Vector3 sphereOrigo = collider.transform.position;
 
@@ -87,8 +90,8 @@ namespace Fendavex.RundownExperiment.Weapons
                             Collider potentialEnemy = result[i];
                             Enemies.EnemyAgent enemyAgent = potentialEnemy.GetComponentInChildren<Enemies.EnemyAgent>() ?? potentialEnemy.GetComponentInParent<Enemies.EnemyAgent>();
 
-                            // The first-hit enemy isn't added to hitEnemyIDs, so a later hop can
-                            // pick it again and it can be damaged twice.
+                            // An enemy already in the chain, the first hit included, is not picked
+                            // again.
                             if (enemyAgent != null && enemyAgent.Alive && !hitEnemyIDs.Contains(enemyAgent.GlobalID))
                             {
                                 // The raycast must hit the same enemy first. This stops the chain

@@ -17,12 +17,12 @@ namespace Fendavex.RundownExperiment.Objectives.D2
         }
 
         /// <summary>
-        /// Adds a component to the local player only; each call adds another component. Setup must
-        /// still be called before it does anything.
+        /// Adds a component to the local player only and sets it up; each call adds another
+        /// component.
         /// </summary>
         public void Activate()
         {
-            ExtendedPlayerAgent.LocalPlayer.gameObject.AddComponent<D2PlayerRadiationComponent>();
+            ExtendedPlayerAgent.LocalPlayer.gameObject.AddComponent<D2PlayerRadiationComponent>().Setup();
         }
     }
 }
