@@ -32,6 +32,22 @@ namespace Fendavex.Tests
             }
             return condition();
         }
+
+        /// <summary>
+        /// A security door of the level, built in a zone (in its first area's gate) and leading into another zone.
+        /// </summary>
+        public static LevelGeneration.LG_SecurityDoor SecurityDoor(LevelGeneration.LG_Zone builtIn, GameData.eLocalZoneIndex leadsTo)
+        {
+            var door = new UnityEngine.GameObject("SecurityDoor").AddComponent<LevelGeneration.LG_SecurityDoor>();
+            door.LinkedToZoneData.LocalIndex = leadsTo;
+            door.LinksToLayerType = builtIn.m_layer.m_type;
+            var gate = door.gameObject.AddComponent<LevelGeneration.LG_Gate>();
+            gate.SpawnedDoor = door;
+            door.Setup(gate);
+            door.transform.SetParent(builtIn.m_areas[0].transform, true);
+            builtIn.m_areas[0].m_gates.Add(gate);
+            return door;
+        }
     }
 
     [CollectionDefinition(Name)]

@@ -80,15 +80,7 @@ namespace Fendavex.Tests
                 zone = layer.AddZone(builtIn, (int)builtIn);
                 zone.transform.SetParent(floor.transform, true);
             }
-            var door = new GameObject("SecurityDoor").AddComponent<LG_SecurityDoor>();
-            door.LinkedToZoneData.LocalIndex = leadsTo;
-            door.LinksToLayerType = layerType;
-            var gate = door.gameObject.AddComponent<LG_Gate>();
-            gate.SpawnedDoor = door;
-            door.Setup(gate);
-            door.transform.SetParent(zone.m_areas[0].transform, true);
-            zone.m_areas[0].m_gates.Add(gate);
-            return door;
+            return GameFixture.SecurityDoor(zone, leadsTo);
         }
 
         private static eDoorStatus Status(iLG_Door_Core door) => door.m_sync.GetCurrentSyncState().status;

@@ -48,17 +48,7 @@ namespace Fendavex.Tests
             GameStateManager.ChangeState(eGameStateName.Generating);
         }
 
-        private LG_SecurityDoor SecurityDoor(LG_Zone builtIn, ExpeditionZoneData leadsTo)
-        {
-            var door = new GameObject("SecurityDoor").AddComponent<LG_SecurityDoor>();
-            door.LinkedToZoneData = leadsTo;
-            var gate = door.gameObject.AddComponent<LG_Gate>();
-            gate.SpawnedDoor = door;
-            door.Setup(gate);
-            door.transform.SetParent(builtIn.m_areas[0].transform, true);
-            builtIn.m_areas[0].m_gates.Add(gate);
-            return doors[leadsTo.LocalIndex] = door;
-        }
+        private void SecurityDoor(LG_Zone builtIn, eLocalZoneIndex leadsTo) => doors[leadsTo] = GameFixture.SecurityDoor(builtIn, leadsTo);
 
         private void Build(uint objectiveID)
         {
@@ -74,7 +64,7 @@ namespace Fendavex.Tests
                 zone.transform.SetParent(Builder.CurrentFloor.transform, true);
                 if (i > 4)
                 {
-                    SecurityDoor(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_4], zone.m_settings.m_zoneData);
+                    SecurityDoor(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_4], (eLocalZoneIndex)i);
                     LG_Factory.InjectJob(new LG_FunctionMarkerBuilder { m_node = zone.m_areas[0].m_courseNode, m_function = ExpeditionFunction.Terminal }, LG_Factory.BatchName.FunctionMarkers);
                 }
             }
@@ -252,7 +242,7 @@ namespace Fendavex.Tests
                 layer.AddZone((eLocalZoneIndex)i, 200 + i).transform.SetParent(Builder.CurrentFloor.transform, true);
             }
             var zone3 = layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_3];
-            SecurityDoor(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_0], new ExpeditionZoneData { LocalIndex = eLocalZoneIndex.Zone_3 });
+            SecurityDoor(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_0], eLocalZoneIndex.Zone_3);
             LG_Factory.InjectJob(new LG_FunctionMarkerBuilder { m_node = zone3.m_areas[0].m_courseNode, m_function = ExpeditionFunction.Terminal }, LG_Factory.BatchName.FunctionMarkers);
 
             var reactor = new GameObject("Reactor").AddComponent<LG_WardenObjective_Reactor>();
