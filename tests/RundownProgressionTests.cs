@@ -139,6 +139,18 @@ namespace Fendavex.Tests
             try
             {
                 agent.Setup(client);
+                SNet.LocalPlayer = host;
+                var received = Assert.IsAssignableFrom<Outcome.RawProgressionData>(LevelData.GetValue(Progression));
+                Assert.NotSame(Progression.Data, received);
+                Assert.Equal((Outcome.A1State.GotDrugs, Outcome.A2State.PoweredGeneratorCluster, Outcome.B2State.GotCells), (received.a1, received.a2, received.b2));
+
+                // The host's Right Alt reloads its file and sends it to the client again.
+                File.WriteAllText(Path.Combine(MTFO.Managers.ConfigManager.CustomPath, "RundownExperiment_Progression.data"), "{\"a1\":2,\"a2\":1,\"b1\":1,\"b2\":2,\"b3\":1}");
+                Input.PressKey(KeyCode.RightAlt);
+                GameBoot.Frames(2);
+                Input.ReleaseKey(KeyCode.RightAlt);
+                received = (Outcome.RawProgressionData)LevelData.GetValue(Progression);
+                Assert.Equal((Outcome.B1State.OverclockedFogSystems, Outcome.B2State.DisabledLockdown, Outcome.B3State.GatheredLogs), (received.b1, received.b2, received.b3));
             }
             finally
             {
@@ -146,9 +158,6 @@ namespace Fendavex.Tests
                 SNet.Lobby.Players.Remove(client);
                 agent.OnDespawn();
             }
-            var received = Assert.IsAssignableFrom<Outcome.RawProgressionData>(LevelData.GetValue(Progression));
-            Assert.NotSame(Progression.Data, received);
-            Assert.Equal((Outcome.A1State.GotDrugs, Outcome.A2State.PoweredGeneratorCluster, Outcome.B2State.GotCells), (received.a1, received.a2, received.b2));
         }
 
         [Fact]

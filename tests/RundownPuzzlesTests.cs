@@ -153,6 +153,10 @@ namespace Fendavex.Tests
             Assert.Equal((eWardenObjectiveInteractionType.FinishWardenObjectiveGoTo, (byte)1), (found.type, found.itemIndexPlusOne));
 
             Assert.Contains("Terminal does not have root access", Type("ADMIN_VERIFY abc"));
+            // Refused before root, DISABLE_LOCKDOWN asks for the help sub-objective once.
+            Type("DISABLE_LOCKDOWN");
+            Assert.Contains("Terminal does not have root access", Type("DISABLE_LOCKDOWN"));
+            Assert.Single(WardenObjectiveManager.Current.m_interactions, i => i.newSubObj == eWardenSubObjectiveStatus.SolveItemHelp);
             Type("ROOT");
             Seconds(10);
             for (int round = 0; round < 3; round++)
@@ -172,6 +176,8 @@ namespace Fendavex.Tests
             WardenObjectiveManager.UpdateObjectiveItemCollectionTextFragment(LG_LayerType.MainLayer);
             var text = WardenObjectiveManager.Current.m_textFragmentInputs[LG_LayerType.MainLayer];
             Assert.Equal(("1", $"<s>{objective.ItemKey}</s>"), (text[eWardenTextFragment.SecondaryCount], text[eWardenTextFragment.SecondaryList]));
+            // The layer's only objective item names its extra objective.
+            Assert.Equal(puzzle.PublicName, text[eWardenTextFragment.ExtraObjective]);
         }
 
         [Fact]

@@ -193,11 +193,11 @@ namespace Fendavex.RundownExperiment.Objectives
                 WardenObjectiveManager.Current.m_objectiveItemCollection[layer].Add(null);
 
                 WardenObjectiveManager.UpdateObjectiveItemCollectionTextFragment(layer);
-                // Both lists have gained an entry here, so the sum is at least 2 and this branch
-                // does not run on this path.
-                if (wardenItemCol.Count + m_objectiveItemCollection[layer].Count == 1)
+                // Both lists have gained an entry here, so a sum of 2 means this is the layer's
+                // first objective item.
+                if (wardenItemCol.Count + m_objectiveItemCollection[layer].Count == 2)
                 {
-                    WardenObjectiveManager.SetObjectiveTextFragment(layer, eWardenTextFragment.ExtraObjective, wardenItemCol.Count == 0 ? m_objectiveItemCollection[layer][0].PublicName : wardenItemCol[0].PublicName);
+                    WardenObjectiveManager.SetObjectiveTextFragment(layer, eWardenTextFragment.ExtraObjective, wardenItemCol[0] == null ? m_objectiveItemCollection[layer][0].PublicName : wardenItemCol[0].PublicName);
                 }
             }
         }

@@ -364,7 +364,8 @@ namespace Fendavex.RundownExperiment.Progression
 
         /// <summary>
         /// Right Alt reloads the file from disk. On the host it resends the data to every player in
-        /// the list, including the host itself, using the host's agent as the source.
+        /// the list, including the host itself, through that player's pack, using the host's agent as
+        /// the source.
         /// </summary>
         void Update()
         {
@@ -384,7 +385,7 @@ namespace Fendavex.RundownExperiment.Progression
                                 for (int i = 0; i < playersWithPackets.Count; i++)
                                 {
                                     PlayerAgentPacks pack = playersWithPackets[i];
-                                    packets.SendProgressionData(data.ToData(packets.Owner), pack.Owner.Owner);
+                                    pack.SendProgressionData(data.ToData(packets.Owner), pack.Owner.Owner);
                                 }
                                 break;
                             }

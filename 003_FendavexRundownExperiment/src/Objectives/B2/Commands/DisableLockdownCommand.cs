@@ -22,10 +22,10 @@ namespace Fendavex.RundownExperiment.Objectives.B2.Commands
                 default:
                     terminal.AddOutput("<color=red><b>Error: Terminal does not have root access</b></color>", true);
                     // Only the master sends the sub-objective change, so it is requested once
-                    // rather than by every client. m_gaveHelp is never set here, so this repeats
-                    // on every failed attempt until the item is solved.
+                    // rather than by every client, and once per puzzle.
                     if (!m_gaveHelp && !puzzle.ObjectiveItemSolved && SNet.IsMaster)
                     {
+                        m_gaveHelp = true;
                         WardenObjectiveManager.Current.AttemptInteract(new pWardenObjectiveInteraction
                         {
                             inLayer = puzzle.PuzzleLayer,
