@@ -22,12 +22,20 @@ namespace Fendavex.Tests
 
         private readonly System.Collections.Generic.Dictionary<eLocalZoneIndex, LG_SecurityDoor> doors = new();
 
-        public void Dispose()
+        public void Dispose() => Leave();
+
+        /// <summary>
+        /// Back to the lobby: the level is cleaned up and its objects destroyed.
+        /// </summary>
+        private static void Leave()
         {
             GameStateManager.ChangeState(eGameStateName.Lobby);
             WardenObjectiveManager.OnLevelCleanup();
+            if (Builder.CurrentFloor != null)
+            {
+                UnityEngine.Object.Destroy(Builder.CurrentFloor.gameObject);
+            }
             Builder.CurrentFloor = null;
-            LG_Factory.OnFactoryBuildDone = null;
         }
 
         /// <summary>
@@ -330,7 +338,13 @@ namespace Fendavex.Tests
         [Fact]
         public void C1ReactorFailsWhenTheVerificationTimesOut()
         {
+            // The level played a second time in the session has only its own reactor's item.
+            BuildReactor();
+            Leave();
             var reactor = BuildReactor();
+            Assert.Single(WardenObjectiveManager.Current.m_objectiveItemCollection[LG_LayerType.MainLayer]);
+            WardenObjectiveManager.UpdateObjectiveItemCollectionTextFragment(LG_LayerType.MainLayer);
+            Assert.Equal("C1 Reactor Puzzle", WardenObjectiveManager.Current.m_textFragmentInputs[LG_LayerType.MainLayer][eWardenTextFragment.SecondaryList]);
             Type("REACTOR_STARTUP");
             Seconds(37 + 61);
             Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Failed, reactor.Status);

@@ -29,6 +29,13 @@ namespace Il2CppSystem
             combined.managed = System.Delegate.Combine(managed, follow?.managed);
             return combined;
         }
+
+        public Delegate RemoveImpl(Delegate value)
+        {
+            var rest = (Delegate)MemberwiseClone();
+            rest.managed = System.Delegate.Remove(managed, value?.managed);
+            return rest;
+        }
     }
 
     public class Action : MulticastDelegate
@@ -38,6 +45,8 @@ namespace Il2CppSystem
         public static implicit operator Action(System.Action action) => new(action);
 
         public static Action operator +(Action a, Action b) => a == null ? b : (Action)a.CombineImpl(b);
+
+        public static Action operator -(Action a, Action b) => (Action)a?.RemoveImpl(b);
 
         public void Invoke() => ((System.Action)managed)?.Invoke();
     }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's player loop: each Tick is one frame that calls Awake (on AddComponent),
-// Start, Update and FixedUpdate of the live MonoBehaviours, as Unity finds them by name, then steps the running
+// Stand-in for the Unity engine's player loop: each Tick is one frame that calls Awake (on AddComponent, and
+// OnDestroy on Object.Destroy), Start, Update and FixedUpdate of the live MonoBehaviours, as Unity finds them by name, then steps the running
 // coroutines (a WaitForSeconds waits that long in game time; a yielded enumerator runs to its end first).
 using System.Collections;
 using System.Collections.Generic;
@@ -34,10 +34,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// A destroyed behaviour gets its OnDestroy message once.
+        /// </summary>
         internal static void Unregister(Component component)
         {
-            components.Remove(component);
-            behaviours.Remove(component as MonoBehaviour);
+            if (components.Remove(component) && behaviours.Remove(component as MonoBehaviour))
+            {
+                Call((MonoBehaviour)component, "OnDestroy");
+            }
         }
 
         public static void Tick(float deltaTime = 1f / 60f)

@@ -22,7 +22,8 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) { }
 
         /// <summary>
-        /// The object (a game object with its children, or a component) leaves the frame loop and the finds.
+        /// The object (a game object with its children, or a component) leaves the frame loop and the finds, and its
+        /// behaviours get OnDestroy.
         /// </summary>
         public static void Destroy(Object target)
         {

@@ -300,13 +300,16 @@ namespace Fendavex.RundownExperiment.Objectives.C1
         private C1ReactorRandom m_random;
         private List<ZoneInfo> zoneInfos;
 
+        private Il2CppSystem.Action m_onBuildDone;
+
         /// <summary>
-        /// Removes this puzzle from the static list and from the replicator registry, so destroyed
-        /// puzzles stay out of both.
+        /// Removes this puzzle from the static list, the factory's build-done event and the
+        /// replicator registry, so destroyed puzzles stay out of all three.
         /// </summary>
         private void OnDestroy()
         {
             puzzles.Remove(this);
+            LG_Factory.OnFactoryBuildDone -= m_onBuildDone;
             if (m_stateReplicator != null)
             {
                 NET_Replicator.RemoveReplicator(m_stateReplicator);
@@ -321,7 +324,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
         {
             ConnectedReactor = reactor;
             puzzles.Add(this);
-            LG_Factory.OnFactoryBuildDone += (Il2CppSystem.Action)new Action(OnBuildDone);
+            LG_Factory.OnFactoryBuildDone += m_onBuildDone = (Il2CppSystem.Action)new Action(OnBuildDone);
         }
 
         public void OnBuildDone()
