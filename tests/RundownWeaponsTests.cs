@@ -120,12 +120,6 @@ namespace Fendavex.Tests
         public void HELSniperShotIsQuietUnlessCloseOrStill()
         {
             var sniper = Gun<BulletWeapon>(70);
-            sniper.Fire(true);
-            Assert.Equal((Agent.NoiseType)10, shooter.Noise);
-            Gun<BulletWeapon>(1).Fire(true);
-            Assert.Equal(Agent.NoiseType.Weapon, shooter.Noise);
-            sniper.Fire(true);
-
             var detection = Place<EnemyDetection>(new Vector3(0, 0, 40));
             detection.m_noiseDetectionValue = 2f;
             var targets = new Dictionary<float, AgentTarget>();
@@ -136,6 +130,13 @@ namespace Fendavex.Tests
                 detection.DetectOnNoiseDistance_Conditional_AnimatedWindow(target, delta, out float output);
                 return output;
             }
+            sniper.Fire(true);
+            Assert.Equal((Agent.NoiseType)10, shooter.Noise);
+            // A plain gun's shot keeps the weapon noise, which the game's own detection takes.
+            Gun<BulletWeapon>(1).Fire(true);
+            Assert.Equal(Agent.NoiseType.Weapon, shooter.Noise);
+            Assert.Equal(2f, Detect(30f, Vector3.zero));
+            sniper.Fire(true);
             Assert.Equal(1000f, Detect(5f, Vector3.zero));
             Assert.Equal(0.95f, Detect(15f, Vector3.zero));
             Assert.Equal(1.1f, Detect(15f, Vector3.one));

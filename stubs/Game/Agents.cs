@@ -18,7 +18,7 @@ namespace Agents
             None,
             Walk,
             Run,
-            Weapon = 10
+            Weapon
         }
 
         private static ushort lastGlobalID;
