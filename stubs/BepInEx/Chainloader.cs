@@ -32,15 +32,7 @@ namespace BepInEx.IL2CPP
             var found = new Dictionary<string, Type>();
             foreach (var file in Directory.GetFiles(directory, "*.dll").OrderBy(f => f, StringComparer.Ordinal))
             {
-                Assembly assembly;
-                try
-                {
-                    assembly = Assembly.LoadFrom(file);
-                }
-                catch (BadImageFormatException)
-                {
-                    continue;
-                }
+                var assembly = Assembly.LoadFrom(file);
                 if (!assembly.GetReferencedAssemblies().Any(a => a.Name == "BepInEx"))
                 {
                     continue;
@@ -60,45 +52,35 @@ namespace BepInEx.IL2CPP
             }
             log.LogMessage($"{found.Count} plugins to load");
 
-            var visiting = new HashSet<string>();
             foreach (var guid in found.Keys.OrderBy(g => g, StringComparer.Ordinal))
             {
-                Load(guid, found, visiting);
+                Load(guid, found);
             }
         }
 
-        private static bool Load(string guid, Dictionary<string, Type> found, HashSet<string> visiting)
+        private static bool Load(string guid, Dictionary<string, Type> found)
         {
             if (Plugins.ContainsKey(guid))
             {
                 return true;
             }
-            if (!found.TryGetValue(guid, out var type) || !visiting.Add(guid))
+            if (!found.TryGetValue(guid, out var type))
             {
                 return false;
             }
             var info = type.GetCustomAttribute<BepInPlugin>();
             foreach (var dependency in type.GetCustomAttributes<BepInDependency>())
             {
-                if (!Load(dependency.DependencyGUID, found, visiting) && dependency.Flags.HasFlag(BepInDependency.DependencyFlags.HardDependency))
+                if (!Load(dependency.DependencyGUID, found) && dependency.Flags.HasFlag(BepInDependency.DependencyFlags.HardDependency))
                 {
                     log.LogError($"Could not load [{info.Name} {info.Version}] because it has a missing or unloadable hard dependency: {dependency.DependencyGUID}");
                     return false;
                 }
             }
             log.LogInfo($"Loading [{info.Name} {info.Version}]");
-            try
-            {
-                var plugin = (BasePlugin)Activator.CreateInstance(type);
-                Plugins[guid] = plugin;
-                plugin.Load();
-            }
-            catch (Exception e)
-            {
-                Plugins.Remove(guid);
-                log.LogError($"Error loading [{info.Name} {info.Version}]: {e}");
-                return false;
-            }
+            var plugin = (BasePlugin)Activator.CreateInstance(type);
+            Plugins[guid] = plugin;
+            plugin.Load();
             return true;
         }
     }

@@ -4,8 +4,3 @@ public enum InputAction
 {
     Interact
 }
-
-public enum eFocusState
-{
-    FPS
-}

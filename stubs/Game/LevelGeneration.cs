@@ -130,16 +130,6 @@ namespace LevelGeneration
             layer = m_layers.Find(l => l.m_type == type);
             return layer != null;
         }
-
-        public bool TryGetZoneByLocalIndex(LG_LayerType type, eLocalZoneIndex index, ref LG_Zone zone)
-        {
-            if (TryGetLayer(type, out var layer) && layer.m_zonesByLocalIndex.TryGetValue(index, out var found))
-            {
-                zone = found;
-                return true;
-            }
-            return false;
-        }
     }
 
     public class LG_Layer

@@ -58,7 +58,6 @@ public class PUI_InteractionLayer
     public bool MessageTimerVisible;
     public bool TimerVisible;
     public bool InteractPromptVisible;
-    public bool m_visible = true;
     public string m_message;
     public ePUIMessageStyle m_messageStyle;
     public float m_messageTimer;
@@ -79,8 +78,6 @@ public class PUI_InteractionLayer
     public void SetTimerAlphaMul(float mul) => m_timerAlphaMul = mul;
 
     public void TimerFlash(float flash) { }
-
-    public void SetVisible(bool visible) => m_visible = visible;
 
     public void SetInteractPrompt(string message, string buttonText, ePUIMessageStyle style) => m_interactPrompt = message + " " + buttonText;
 }

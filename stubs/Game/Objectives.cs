@@ -60,9 +60,6 @@ namespace GameData
 
     public class GenericEnemyWaveData
     {
-        public uint WaveSettings;
-
-        public uint WavePopulation;
     }
 
     public class WardenObjectiveDataBlock : GameDataBlockBase<WardenObjectiveDataBlock>

@@ -77,11 +77,5 @@ namespace SNetwork
     {
         None
     }
-
-    public enum eSNetReplicatorLifeTime
-    {
-        NeverDestroyed,
-        DestroyedOnLevelReset
-    }
 }
 

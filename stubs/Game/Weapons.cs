@@ -16,10 +16,6 @@ namespace GameData
         Auto
     }
 
-    public class SurvivalWaveSettingsDataBlock : GameDataBlockBase<SurvivalWaveSettingsDataBlock> { }
-
-    public class SurvivalWavePopulationDataBlock : GameDataBlockBase<SurvivalWavePopulationDataBlock> { }
-
     public class ArchetypeDataBlock : GameDataBlockBase<ArchetypeDataBlock>
     {
         public eWeaponFireMode FireMode;
@@ -44,8 +40,6 @@ public class ItemEquippable : Item
     public PlayerAgent Owner;
 
     public FirstPersonItemHolder FPItemHolder;
-
-    public uint PersistentID => ItemDataBlock?.persistentID ?? 0;
 }
 
 public class Weapon : ItemEquippable

@@ -54,7 +54,7 @@ namespace ChainedPuzzles
     }
 
     /// <summary>
-    /// A scan of the game. Players standing in it are not in the stand-in: Solve finishes it as they would.
+    /// A scan of the game. Players standing in it are not in the stand-in.
     /// </summary>
     public class ChainedPuzzleInstance : MonoBehaviour
     {
@@ -64,20 +64,11 @@ namespace ChainedPuzzles
 
         public bool IsActive;
 
-        public bool IsSolved;
-
         public LG_Area m_sourceArea;
 
         public void AttemptInteract(eChainedPuzzleInteraction interaction) => IsActive = true;
 
         public void MasterActivate() => IsActive = true;
-
-        public void Solve()
-        {
-            IsActive = false;
-            IsSolved = true;
-            OnPuzzleSolved?.Invoke();
-        }
     }
 
     public static class ChainedPuzzleManager

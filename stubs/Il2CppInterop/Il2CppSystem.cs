@@ -56,8 +56,6 @@ namespace Il2CppSystem
         public Func(System.Func<T, TResult> func) => managed = func;
 
         public static implicit operator Func<T, TResult>(System.Func<T, TResult> func) => new(func);
-
-        public TResult Invoke(T arg) => ((System.Func<T, TResult>)managed)(arg);
     }
 }
 

@@ -18,8 +18,6 @@ namespace UnityEngine
 
         private static readonly List<Component> components = new();
 
-        internal static IEnumerable<MonoBehaviour> Behaviours => behaviours;
-
         internal static IEnumerable<Component> Objects => components;
 
         internal static void StartCoroutine(IEnumerator routine) => coroutines.Add(new Stack<IEnumerator>(new[] { routine }));

@@ -40,8 +40,6 @@ namespace UnityEngine
 
         public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
 
-        public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
-
         public static bool operator ==(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
 
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);

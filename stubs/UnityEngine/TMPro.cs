@@ -5,6 +5,5 @@ namespace TMPro
 {
     public class TextMeshPro : MonoBehaviour
     {
-        public string text { get; set; } = string.Empty;
     }
 }
