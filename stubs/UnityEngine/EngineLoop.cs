@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's player loop: each Tick is one frame that calls Awake (on AddComponent, and
-// OnDestroy on Object.Destroy), Start, Update and FixedUpdate of the live MonoBehaviours, as Unity finds them by name, then steps the running
-// coroutines (a WaitForSeconds waits that long in game time; a yielded enumerator runs to its end first).
+// OnDestroy on Object.Destroy), Start, Update and FixedUpdate of the live MonoBehaviours, as Unity finds them
+// by name, then steps the running coroutines (a WaitForSeconds waits that long in game time; a yielded enumerator
+// runs to its end first).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -193,11 +193,11 @@ namespace Fendavex.RundownExperiment.Objectives
                 WardenObjectiveManager.Current.m_objectiveItemCollection[layer].Add(null);
 
                 WardenObjectiveManager.UpdateObjectiveItemCollectionTextFragment(layer);
-                // Both lists have gained an entry here, so a sum of 2 means this is the layer's
-                // first objective item.
+                // Both lists have gained an entry here, so a sum of 2 means this item is the layer's
+                // first objective item (the game list holds only its null placeholder).
                 if (wardenItemCol.Count + m_objectiveItemCollection[layer].Count == 2)
                 {
-                    WardenObjectiveManager.SetObjectiveTextFragment(layer, eWardenTextFragment.ExtraObjective, wardenItemCol[0] == null ? m_objectiveItemCollection[layer][0].PublicName : wardenItemCol[0].PublicName);
+                    WardenObjectiveManager.SetObjectiveTextFragment(layer, eWardenTextFragment.ExtraObjective, item.PublicName);
                 }
             }
         }
