@@ -76,6 +76,13 @@ namespace Fendavex.Tests
 
             pooled.PopulateFullResourceArrays();
             Assert.Equal("weak/shared", pooled.GetWeakGate(LG_GateType.Small, ExtendedSubComplex.Refinery).name);
+
+            // A full populate alone also loads the elevator shafts.
+            var withShaft = Block(Expedition.Complex.Expedition_Start);
+            withShaft.ElevatorShafts_1x1.Add(new ResourceData { Prefab = "shaft/elevator", SubComplex = Expedition.SubComplex.All });
+            Assert.True(MultiComplexResourceSetDataBlock.TryGet(withShaft, out pooled));
+            pooled.PopulateFullResourceArrays();
+            Assert.Equal("shaft/elevator", pooled.GetElevatorTile().name);
         }
 
         [Fact]
@@ -84,7 +91,15 @@ namespace Fendavex.Tests
             AssetShardManager.GetLoadedAsset<GameObject>("weak/shared", false).AddComponent<LG_WeakDoor>();
             Load(Block(Expedition.Complex.Expedition_Start));
             var gate = BuildWeakGate();
+            Builder.BuildSeedRandom = new SeededRandom(7);
             Assert.True(LG_Factory.BuildJobs());
+            // The build draws one open roll; its other draws pick the door.
+            var expected = new System.Random(7);
+            for (int i = 0; i < 3; i++)
+            {
+                expected.NextDouble();
+            }
+            Assert.Equal((float)expected.NextDouble(), Builder.BuildSeedRandom.Value("next"));
 
             Assert.True(gate.m_wasProcessed);
             var door = Assert.IsType<LG_WeakDoor>(gate.SpawnedDoor);

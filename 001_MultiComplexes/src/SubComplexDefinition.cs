@@ -241,7 +241,7 @@ public class SubComplexDefinition
         LoadFromAssetShards(ref m_doubleDropPlugsWithGates, DoubleDropPlugsWithGates);
         LoadFromAssetShards(ref m_plugCaps, PlugCaps);
 
-        LoadFromAssetShards(ref m_plugCaps, PlugCaps);
+        LoadFromAssetShards(ref m_elevatorShafts_1x1, ElevatorShafts_1x1);
 
         LoadFromAssetShards(ref m_ladders_05m, Ladders_05m);
         LoadFromAssetShards(ref m_ladders_1m, Ladders_1m);

@@ -98,7 +98,6 @@ namespace MultiComplexes.Patches
                 case LG_GateType.Apex:
                     {
                         //Spawn Door
-                        CalcOpenAtStart(instance,datablock);
                         // A weak door is replaced by its wall remover only when the gate is
                         // already open from start and the second seeded roll falls under the
                         // balance chance.
