@@ -9,7 +9,7 @@ namespace Fendavex.RundownExperiment.Updater
     {
         private static void ExtractZipToFolder(string zipPath, string folderPath)
         {
-            var zip = ZipFile.OpenRead(zipPath);
+            using var zip = ZipFile.OpenRead(zipPath);
             string basePath = Path.GetFullPath(string.IsNullOrEmpty(folderPath) ? "." : folderPath);
             if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 basePath += Path.DirectorySeparatorChar;
@@ -23,6 +23,9 @@ namespace Fendavex.RundownExperiment.Updater
                 }
                 string directoryName = Path.GetDirectoryName(entry.FullName);
                 CreateDirectoryIfNotExist(folderPath, directoryName);
+                // A directory entry has no name and no content; its folder is made above.
+                if (string.IsNullOrEmpty(entry.Name))
+                    continue;
                 entry.ExtractToFile(destinationPath, true);
             }
             zip.Dispose();
@@ -49,34 +52,42 @@ namespace Fendavex.RundownExperiment.Updater
         }
         private static async void DownloadZipAsync(string downloadUrl, string tempFolder, string extractPath, string zipName, Info info)
         {
-            if (Directory.Exists(tempFolder))
-                Directory.Delete(tempFolder, true);
-            Directory.CreateDirectory(tempFolder);
-            string zipFileName = Path.Combine(tempFolder, zipName + ".zip");
-            var downloadRequest = (HttpWebRequest)WebRequest.Create(downloadUrl);
-            downloadRequest.Method = "GET";
-            info.SetProgress(0.33f);
-            info.NewOperation("Download " + zipName + " zip");
-            var responseTask = downloadRequest.GetResponseAsync();
-            await responseTask;
-            var downloadResponse = (HttpWebResponse)responseTask.Result;
-            var downloadStream = downloadResponse.GetResponseStream();
-
-            int bufferSize = 1024;
-            byte[] buffer = new byte[bufferSize];
-            var fileStream = File.Create(zipFileName);
-            int bytesRead;
-            while((bytesRead = downloadStream.Read(buffer, 0, bufferSize)) != 0)
+            // A failure is shown as the task's operation, and the task stays unfinished.
+            try
             {
-                fileStream.Write(buffer, 0, bytesRead);
+                if (Directory.Exists(tempFolder))
+                    Directory.Delete(tempFolder, true);
+                Directory.CreateDirectory(tempFolder);
+                string zipFileName = Path.Combine(tempFolder, zipName + ".zip");
+                var downloadRequest = (HttpWebRequest)WebRequest.Create(downloadUrl);
+                downloadRequest.Method = "GET";
+                info.SetProgress(0.33f);
+                info.NewOperation("Download " + zipName + " zip");
+                var responseTask = downloadRequest.GetResponseAsync();
+                await responseTask;
+                using var downloadResponse = (HttpWebResponse)responseTask.Result;
+                using var downloadStream = downloadResponse.GetResponseStream();
+
+                int bufferSize = 1024;
+                byte[] buffer = new byte[bufferSize];
+                using var fileStream = File.Create(zipFileName);
+                int bytesRead;
+                while((bytesRead = downloadStream.Read(buffer, 0, bufferSize)) != 0)
+                {
+                    fileStream.Write(buffer, 0, bytesRead);
+                }
+                fileStream.Flush();
+                fileStream.Close();
+                info.SetProgress(0.66f);
+                info.NewOperation("Extract " + zipName + " zip");
+                ExtractZipToFolder(zipFileName, extractPath);
+                Directory.Delete(tempFolder, true);
+                info.SetCompleted();
             }
-            fileStream.Flush();
-            fileStream.Close();
-            info.SetProgress(0.66f);
-            info.NewOperation("Extract " + zipName + " zip");
-            ExtractZipToFolder(zipFileName, extractPath);
-            Directory.Delete(tempFolder, true);
-            info.SetCompleted();
+            catch (Exception e)
+            {
+                info.NewOperation("Failed: " + e.Message);
+            }
         }
 
         public static IUpdateTask DownloadPluginsZip(string versionString, string pluginsPath)
