@@ -111,6 +111,8 @@ namespace Fendavex.Tests
             Assert.Equal(Outcome.B2State.GotCells, Progression.Data.b2);
             Succeed(eRundownTier.TierB, 2);
             Assert.Equal(Outcome.B3State.GatheredLogs, Progression.Data.b3);
+            Succeed(eRundownTier.TierB, 2);
+            Assert.Equal(Outcome.B3State.CompletedBossFight, Progression.Data.b3);
             Assert.Contains("\"a1\":2", File.ReadAllText(file));
             Assert.Contains("\"b2\":1", File.ReadAllText(file));
 
@@ -157,6 +159,43 @@ namespace Fendavex.Tests
                 SNet.LocalPlayer = host;
                 SNet.Lobby.Players.Remove(client);
                 agent.OnDespawn();
+            }
+        }
+
+        [Fact]
+        public void ClientSetUpBeforeTheHostAsksOnceTheHostsAgentIsSetUp()
+        {
+            SetProgress(Outcome.A1State.GotDrugs, default, default, default, default);
+            // A lobby whose master is another player, seen from a client.
+            var local = SNet.LocalPlayer;
+            var host = new SNet_Player { NickName = "Host", Lookup = 3, IsMaster = true };
+            var client = new SNet_Player { NickName = "Client", Lookup = 4 };
+            local.IsMaster = false;
+            SNet.Lobby.PlayerJoined(host);
+            SNet.Lobby.PlayerJoined(client);
+            SNet.LocalPlayer = client;
+            var clientAgent = new GameObject("ClientAgent").AddComponent<PlayerAgent>();
+            var hostAgent = new GameObject("HostAgent").AddComponent<PlayerAgent>();
+            try
+            {
+                clientAgent.Setup(client);
+                Assert.Null(LevelData.GetValue(Progression));
+                hostAgent.Setup(host);
+                var received = Assert.IsAssignableFrom<Outcome.RawProgressionData>(LevelData.GetValue(Progression));
+                Assert.Equal(Outcome.A1State.GotDrugs, received.a1);
+
+                // A game packet added after the custom ones takes the first index.
+                var gamePacket = new SNet_Packet();
+                clientAgent.GetReplicator().AddPacket(gamePacket);
+                Assert.Equal(0, gamePacket.Index);
+            }
+            finally
+            {
+                (SNet.LocalPlayer, local.IsMaster) = (local, true);
+                SNet.Lobby.Players.Remove(host);
+                SNet.Lobby.Players.Remove(client);
+                clientAgent.OnDespawn();
+                hostAgent.OnDespawn();
             }
         }
 
@@ -244,6 +283,20 @@ namespace Fendavex.Tests
             Assert.Contains(null, WardenObjectiveManager.Current.m_solvedItems);
             Seconds(9);
             Assert.Equal(2f, light.m_intensity);
+
+            // Played again, the fog blends in anew.
+            GameStateManager.ChangeState(eGameStateName.Lobby);
+            Play(eRundownTier.TierA, 0);
+            Seconds(1);
+            Assert.InRange(LocalPlayerAgentSettings.Current.m_fogBlend, 0.1f, 0.5f);
+        }
+
+        [Fact]
+        public void A2WithoutACellClusterKeepsTheLeastLight()
+        {
+            var light = Light(2f);
+            Play(eRundownTier.TierA, 1);
+            Assert.Equal(0.4f, light.m_intensity, 3);
         }
 
         [Fact]
@@ -291,8 +344,9 @@ namespace Fendavex.Tests
             arm.ExtendCargoArm();
             Assert.False(cage.gameObject.activeSelf);
             Assert.False(arm.m_cargoArmExtended);
-            Seconds(20);
+            Seconds(25);
             Assert.Contains("Local scans show no cells in sector", Intel.m_text);
+            Assert.True(Intel.m_visible);
 
             generators[0].SetPowered(true);
             Assert.Equal(101u, LocalPlayerAgentSettings.Current.m_targetFogSettings.persistentID);

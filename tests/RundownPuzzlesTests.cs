@@ -234,9 +234,14 @@ namespace Fendavex.Tests
             Assert.Contains("Successfully uploaded", Type("UPLOAD " + right.ToLower()));
             Seconds(5);
             Assert.False(objective.ObjectiveItemSolved);
+            // Uploaded again before the first upload ends, the log solves once, after both.
+            Type("UPLOAD " + right);
             Seconds(6);
+            Assert.False(objective.ObjectiveItemSolved);
+            Seconds(10);
             Assert.True(objective.ObjectiveItemSolved);
             Assert.Equal("1", text[eWardenTextFragment.ExtractTerminalsSolvedCount]);
+            Assert.Single(WardenObjectiveManager.Current.m_interactions, i => i.type == eWardenObjectiveInteractionType.PlaceItem);
             Assert.Contains($"<s>{objective.ItemKey}</s>", text[eWardenTextFragment.ExtractItemsCollected]);
             Assert.Equal(eWardenObjectiveInteractionType.PlaceItem, WardenObjectiveManager.Current.m_interactions.Last().type);
         }

@@ -101,20 +101,26 @@ namespace Fendavex.Tests
             Directory.CreateDirectory(release);
             try
             {
-                void Check(string published)
+                bool Check(string published)
                 {
-                    File.WriteAllText(Path.Combine(release, "version.txt"), $"Version: {published}\nBuild Date: 2-12-2026\nBuild Time: 10:00:00.000");
+                    if (published != null)
+                    {
+                        File.WriteAllText(Path.Combine(release, "version.txt"), $"Version: {published}\nBuild Date: 2-12-2026\nBuild Time: 10:00:00.000");
+                    }
                     ReleaseServer.Serve(release);
                     var task = Activator.CreateInstance(Internal("CoolStuff.LoadTasks.VersionCheckTask"), true);
                     task.GetType().GetMethod("Start").Invoke(task, null);
-                    GameFixture.FramesUntil(() => (bool)task.GetType().GetMethod("Finished").Invoke(task, null) || File.Exists(updateInfo) && File.ReadAllText(updateInfo).Contains(published.Split('-')[0]));
+                    return GameFixture.FramesUntil(() => (bool)task.GetType().GetMethod("Finished").Invoke(task, null));
                 }
 
+                // A release server without the version text ends the check, and loading goes on.
+                Assert.True(Check(null));
                 Check("1.0.0-release");
                 Assert.False(File.Exists(updateInfo));
 
                 File.WriteAllText(updateInfo, "MANUAL\nold\nold\nold");
-                Check("2.1.0-beta");
+                // The updater can't start here; the check still ends.
+                Assert.True(Check("2.1.0-beta"));
                 var lines = File.ReadAllText(updateInfo).Split('\n');
                 Assert.Equal(new[] { "MANUAL", "2.1.0-beta", MTFO.Managers.ConfigManager.GameDataPath, Path.GetDirectoryName(Rundown.Location) }, lines);
             }

@@ -369,8 +369,7 @@ namespace Fendavex.RundownExperiment
                     }
                     break;
                 case CurrentExpedition.B3:
-                    // B3 has no branch for a save already at GatheredLogs, so a later win in that
-                    // state changes nothing.
+                    // B3 moves NotCompleted to GatheredLogs to CompletedBossFight, as B2 does.
                     if (data.b3 == LevelProgression.B3State.NotCompleted)
                     {
                         if (LevelProgression.Instance.LevelData.b3 == LevelProgression.B3State.GatheredLogs)
@@ -381,6 +380,14 @@ namespace Fendavex.RundownExperiment
                         else
                         {
                             data.b3 = LevelProgression.B3State.GatheredLogs;
+                            data.Save();
+                        }
+                    }
+                    else if (data.b3 == LevelProgression.B3State.GatheredLogs)
+                    {
+                        if (LevelProgression.Instance.LevelData.b3 == LevelProgression.B3State.GatheredLogs)
+                        {
+                            data.b3 = LevelProgression.B3State.CompletedBossFight;
                             data.Save();
                         }
                     }

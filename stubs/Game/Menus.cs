@@ -1,6 +1,6 @@
 // Stand-in for the game's menus, HUD and boot flags (CellMenu, global): menu pages and the focus state that shows
-// them, the GUI layers the plug-ins write messages to (they keep what was written), PlayFab's log-in, the item
-// spawner and asset shards being ready, and the game's global settings.
+// them, the GUI layers the plug-ins write messages to (they keep what was written; the warden intel hides after
+// its duration), PlayFab's log-in, the item spawner and asset shards being ready, and the game's global settings.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -49,6 +49,15 @@ public class PUI_WardenIntel : MonoBehaviour
     {
         m_visible = visible;
         m_visibleDuration = duration;
+    }
+
+    // Shown text hides once its duration is over.
+    private void Update()
+    {
+        if (m_visible && (m_visibleDuration -= Time.deltaTime) <= 0f)
+        {
+            m_visible = false;
+        }
     }
 }
 

@@ -76,7 +76,7 @@ namespace Fendavex.RundownExperiment.CustomWeapons
             if (firing)
             {
                 stopFireTime = Clock.Time;
-                decreaseTime = decreaseToOriginalTime - (1f - progress * decreaseToOriginalTime);
+                decreaseTime = decreaseToOriginalTime - (1f - progress) * decreaseToOriginalTime;
                 firing = false;
                 if (!m_weapon.AudioData.TriggerAutoAudioForEachShot)
                 {

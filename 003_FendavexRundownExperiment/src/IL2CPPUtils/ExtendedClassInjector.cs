@@ -391,6 +391,7 @@ internal static partial class ExtendedClassInjector
         {
             if (IsCompleted)
             {
+                continuation();
                 return;
             }
             

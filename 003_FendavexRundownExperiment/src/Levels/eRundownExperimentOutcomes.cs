@@ -21,9 +21,10 @@ namespace Fendavex.RundownExperiment.Levels
         // Methods
         private static IEnumerator B1CompleteRoutine()
         {
-            // The target fog is set once here; the loop below only moves the blend toward it.
+            // The target fog is set once here; the loop below moves the blend toward it from 0.
             FogSettingsDataBlock fog = GameDataBlockBase<FogSettingsDataBlock>.GetBlock(72u);
             LocalPlayerAgentSettings.Current.SetTargetFogSettings(fog);
+            currentFogBlend = 0f;
             // With transitionTime 5, each frame adds Clock.Delta * 0.2, so the blend reaches 1
             // after about five seconds of frames.
             while (currentFogBlend < 1f)

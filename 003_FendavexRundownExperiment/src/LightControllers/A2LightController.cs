@@ -51,8 +51,8 @@ namespace Fendavex.RundownExperiment.LightControllers
             originalColor = light.m_color;
 
             // Brightness scales with the powered share but never drops below 20%. For example, 1
-            // of 10 cells gives 0.2 rather than 0.1.
-            maxIntensity = originalIntensity * Mathf.Clamp(A2Info.cellsPowered / (float)A2Info.maxCells, .2f, 1f);
+            // of 10 cells gives 0.2 rather than 0.1; with no cells the share is 0.
+            maxIntensity = originalIntensity * Mathf.Clamp(A2Info.maxCells > 0 ? A2Info.cellsPowered / (float)A2Info.maxCells : 0f, .2f, 1f);
 
             state = LightState.NONE;
         }

@@ -84,7 +84,7 @@ namespace Fendavex.RundownExperiment.Networking
             }
             S oldState = this.m_currentState;
             this.m_currentState = newState;
-            this.m_replicator.Provider.OnStateChange(oldState, newState, false);
+            this.m_replicator.Provider.OnStateChange(oldState, newState, isRecall);
         }
 
         /// <summary>

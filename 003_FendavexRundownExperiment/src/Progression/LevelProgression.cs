@@ -124,7 +124,7 @@ namespace Fendavex.RundownExperiment.Progression
                         {
                             pRequestProgressionData data = new pRequestProgressionData();
                             data.source.Set(player);
-                            this.SendRequestProgressionData(data);
+                            pack.SendRequestProgressionData(data);
                             ConsoleDebug.WriteLine("Sending request for progression data");
                         }
                     }
@@ -424,6 +424,7 @@ namespace Fendavex.RundownExperiment.Progression
             if (!RetrievedB2Cells)
             {
                 Intel?.SetWardenObjectiveText("> msgCat::Obj.Error\r\n>\r\n<size=200%><color=red>Local scans show no cells in sector. Retrieve cells from <color=orange>EXP::B$2</color></color></size>");
+                Intel?.SetVisible(true, 10f);
             }
         }
 

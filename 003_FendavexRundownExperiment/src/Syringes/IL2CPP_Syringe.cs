@@ -6,7 +6,7 @@ namespace Fendavex.RundownExperiment.Syringes
     {
         public override void OnInject(SyringeFirstPerson syringe)
         {
-            // Heals by the full max health amount through the no-air damage path.
+            // Deals the full max health as no-air damage, which downs the player.
             syringe.Owner.Damage.NoAirDamage(syringe.Owner.Damage.HealthMax);
         }
     }

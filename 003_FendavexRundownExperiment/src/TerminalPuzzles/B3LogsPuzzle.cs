@@ -245,7 +245,7 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
             private B3LogsPuzzle puzzle;
             /// <summary>
             /// Set only after the solve callback runs. Until then, repeated correct uploads keep
-            /// queuing the callback.
+            /// queuing the callback, and only the first one queued solves.
             /// </summary>
             private bool solved;
             public UploadCommand(B3LogsPuzzle puzzle) : base(50, "UPLOAD", "Uploads a log file to the warden.\nUsage: UPLOAD <color=orange><noparse><LOG FILE></noparse></color>")
@@ -284,7 +284,8 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                                     var onEOQ = terminal.m_command.OnEndOfQueue;
                                     Il2CppSystem.Action action = (System.Action)(() =>
                                     {
-                                        puzzle.OnPuzzleSolved?.Invoke();
+                                        if (!solved)
+                                            puzzle.OnPuzzleSolved?.Invoke();
                                         solved = true;
                                     });
                                     if (onEOQ == null)

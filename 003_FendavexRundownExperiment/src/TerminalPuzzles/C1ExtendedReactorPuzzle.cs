@@ -177,9 +177,8 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                     LG_DistributeItem distr = null;
                     AIGraph.AIG_CourseNode course = null;
                     LG_DistributionJobUtils.TryGetExistingZoneFunctionDistribution(codeZone, ExpeditionFunction.ComputerTerminal, Builder.SessionSeedRandom.Value("CODE_TERMINAL"), codeWeight.Weights, ref distr, ref course, false, "");
-                    // distr can stay null if no distribution is found. This line would then throw
-                    // before the null check.
-                    var term = distr.TryCast<LG_ComputerTerminal>();
+                    // distr stays null if no distribution is found, and the terminal stays unset.
+                    var term = distr?.TryCast<LG_ComputerTerminal>();
                     if (term != null)
                     {
                         codeTerm = term;
@@ -193,7 +192,7 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                     LG_DistributeItem distr = null;
                     AIGraph.AIG_CourseNode course = null;
                     LG_DistributionJobUtils.TryGetExistingZoneFunctionDistribution(uploadZone, ExpeditionFunction.ComputerTerminal, Builder.SessionSeedRandom.Value("UPLOAD_TERMINAL"), uploadWeight.Weights, ref distr, ref course, false, "");
-                    var term = distr.TryCast<LG_ComputerTerminal>();
+                    var term = distr?.TryCast<LG_ComputerTerminal>();
                     if (term != null)
                     {
                         uploadTerm = term;

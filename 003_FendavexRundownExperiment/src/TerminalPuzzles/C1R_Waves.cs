@@ -64,9 +64,8 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                 }
             }
 
-            // Because update is clamped to waveTime, this is only true when waveTime is negative.
-            // Otherwise the update value never exceeds waveTime.
-            if (update > waveTime)
+            // update is clamped to waveTime, so the round ends once it reaches it.
+            if (update >= waveTime)
             {
                 reactor.ChangeState(C1RStateName.VerifyAndUpload);
             }

@@ -49,12 +49,23 @@ namespace Fendavex.RundownExperiment.CoolStuff.LoadTasks
                 yield return null;
             }
 
-            // Result rethrows any request failure. When that happens the coroutine stops and
-            // m_done stays false, so the task never finishes.
+            // A failed request or read ends the check without a comparison, so loading goes on.
+            if (requestTask.IsFaulted)
+            {
+                Log.Warn("Version check failed: " + requestTask.Exception.GetBaseException().Message);
+                m_done = true;
+                yield break;
+            }
             var response = (HttpWebResponse)requestTask.Result;
             var sr = new StreamReader(response.GetResponseStream());
             var readTask = sr.ReadToEndAsync();
             while (!readTask.IsCompleted) yield return null;
+            if (readTask.IsFaulted)
+            {
+                Log.Warn("Version check failed: " + readTask.Exception.GetBaseException().Message);
+                m_done = true;
+                yield break;
+            }
             var newestJSON = readTask.Result;
             VersionInfo newest = VersionInfo.Parse(newestJSON);
 
@@ -82,37 +93,45 @@ namespace Fendavex.RundownExperiment.CoolStuff.LoadTasks
 
             if (needsUpdate)
             {
-                string updateInfoPath = Path.Combine(updaterPath, "update-info.txt");
-                // The file holds four lines: a mode flag, the target version, the game data path
-                // and the plugins folder.
-                if (!File.Exists(updateInfoPath))
+                // A hand-off that fails is logged, and loading goes on.
+                try
                 {
-                    File.WriteAllText(updateInfoPath, "AUTO_UPDATE_ON_OPEN\n" + newest.Version.ToString() + "-" + newest.State.ToString() + "\n" + ConfigManager.GameDataPath + "\n" + pluginsPath);
-                }
-                else
-                {
-                    try
-                    {
-                        // Keeps the existing first line, the mode flag, and rewrites the other
-                        // three lines. If reading fails, the file is rewritten with the default
-                        // flag.
-                        string[] contents = Encoding.UTF8.GetString(File.ReadAllBytes(updateInfoPath)).Split(new char[] { '\n' });
-                        string firstLine = contents.Length == 0 ? "AUTO_UPDATE_ON_OPEN" : contents[0];
-                        File.WriteAllText(updateInfoPath, firstLine + "\n" + newest.Version.ToString() + "-" + newest.State.ToString() + "\n" + ConfigManager.GameDataPath + "\n" + pluginsPath);
-                    }
-                    catch (Exception e)
+                    string updateInfoPath = Path.Combine(updaterPath, "update-info.txt");
+                    // The file holds four lines: a mode flag, the target version, the game data path
+                    // and the plugins folder.
+                    if (!File.Exists(updateInfoPath))
                     {
                         File.WriteAllText(updateInfoPath, "AUTO_UPDATE_ON_OPEN\n" + newest.Version.ToString() + "-" + newest.State.ToString() + "\n" + ConfigManager.GameDataPath + "\n" + pluginsPath);
                     }
-                }
+                    else
+                    {
+                        try
+                        {
+                            // Keeps the existing first line, the mode flag, and rewrites the other
+                            // three lines. If reading fails, the file is rewritten with the default
+                            // flag.
+                            string[] contents = Encoding.UTF8.GetString(File.ReadAllBytes(updateInfoPath)).Split(new char[] { '\n' });
+                            string firstLine = contents.Length == 0 ? "AUTO_UPDATE_ON_OPEN" : contents[0];
+                            File.WriteAllText(updateInfoPath, firstLine + "\n" + newest.Version.ToString() + "-" + newest.State.ToString() + "\n" + ConfigManager.GameDataPath + "\n" + pluginsPath);
+                        }
+                        catch (Exception e)
+                        {
+                            File.WriteAllText(updateInfoPath, "AUTO_UPDATE_ON_OPEN\n" + newest.Version.ToString() + "-" + newest.State.ToString() + "\n" + ConfigManager.GameDataPath + "\n" + pluginsPath);
+                        }
+                    }
 
-                // UseShellExecute is true here, so CreateNoWindow has no effect and the updater
-                // window opens normally.
-                var startInfo = new ProcessStartInfo(Path.Combine(updaterPath, "RundownExperimentUpdater.exe"));
-                startInfo.UseShellExecute = true;
-                startInfo.CreateNoWindow = true;
-                startInfo.WindowStyle = ProcessWindowStyle.Normal;
-                Process.Start(startInfo);
+                    // UseShellExecute is true here, so CreateNoWindow has no effect and the updater
+                    // window opens normally.
+                    var startInfo = new ProcessStartInfo(Path.Combine(updaterPath, "RundownExperimentUpdater.exe"));
+                    startInfo.UseShellExecute = true;
+                    startInfo.CreateNoWindow = true;
+                    startInfo.WindowStyle = ProcessWindowStyle.Normal;
+                    Process.Start(startInfo);
+                }
+                catch (Exception e)
+                {
+                    Log.Error("Failed to hand the update to the updater: " + e.Message);
+                }
             }
             m_done = true;
         }

@@ -147,13 +147,12 @@ namespace Fendavex.RundownExperiment.CustomObjectives.C1
 				// An empty group makes Range return 0, and indexing list[0] then throws.
 				int index = Builder.SessionSeedRandom.Range(0, list.Count, "C1.Placement.CodeZone");
 				C1Placement c1Placement = list[index];
-				// A layer or zone that is missing skips the group without adding an entry, so the
-				// parsed list can be shorter than CodeZones and the indexes no longer line up.
-				if (Builder.CurrentFloor.TryGetLayer(c1Placement.Layer, out LG_Layer layer) && layer.m_zonesByLocalIndex.TryGetValue(c1Placement.ZoneIndex, out LG_Zone zone))
+				// A layer or zone that is missing, or a zone with no spawned terminals, skips the
+				// group without adding an entry, so the parsed list can be shorter than CodeZones
+				// and the indexes no longer line up.
+				if (Builder.CurrentFloor.TryGetLayer(c1Placement.Layer, out LG_Layer layer) && layer.m_zonesByLocalIndex.TryGetValue(c1Placement.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
 				{
 					Il2CppSystem.Collections.Generic.List<LG_ComputerTerminal> terminalsSpawnedInZone = zone.TerminalsSpawnedInZone;
-					// A zone with no spawned terminals gives index 0 on an empty list, which
-					// throws.
 					LG_ComputerTerminal terminal = terminalsSpawnedInZone[Builder.SessionSeedRandom.Range(0, terminalsSpawnedInZone.Count, "C1.Placement.CodeZone.Terminal")];
 					ParsedCodeZones.Add(new C1ParsedPlacement(c1Placement, terminal));
 				}
@@ -167,7 +166,7 @@ namespace Fendavex.RundownExperiment.CustomObjectives.C1
 				C1Placement c1Placement2 = list2[index];
 				if (Builder.CurrentFloor.TryGetLayer(c1Placement2.Layer, out LG_Layer layer))
 				{
-					if (layer.m_zonesByLocalIndex.TryGetValue(c1Placement2.ZoneIndex, out LG_Zone zone))
+					if (layer.m_zonesByLocalIndex.TryGetValue(c1Placement2.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
 					{
 						Il2CppSystem.Collections.Generic.List<LG_ComputerTerminal> terminalsSpawnedInZone = zone.TerminalsSpawnedInZone;
 						LG_ComputerTerminal terminal = terminalsSpawnedInZone[Builder.SessionSeedRandom.Range(0, terminalsSpawnedInZone.Count, "C1.Placement.UploadZone.Terminal")];
@@ -182,7 +181,7 @@ namespace Fendavex.RundownExperiment.CustomObjectives.C1
 				List<C1Placement> list3 = ManagementZones[i3];
 				int index = Builder.SessionSeedRandom.Range(0, list3.Count, "C1.Placement.ManagementZone");
 				C1Placement c1Placement3 = list3[index];
-				if (Builder.CurrentFloor.TryGetLayer(c1Placement3.Layer, out LG_Layer layer) && layer.m_zonesByLocalIndex.TryGetValue(c1Placement3.ZoneIndex, out LG_Zone zone))
+				if (Builder.CurrentFloor.TryGetLayer(c1Placement3.Layer, out LG_Layer layer) && layer.m_zonesByLocalIndex.TryGetValue(c1Placement3.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
 				{
 					Il2CppSystem.Collections.Generic.List<LG_ComputerTerminal> terminalsSpawnedInZone = zone.TerminalsSpawnedInZone;
 					LG_ComputerTerminal terminal = terminalsSpawnedInZone[Builder.SessionSeedRandom.Range(0, terminalsSpawnedInZone.Count, "C1.Placement.ManagementZone.Terminal")];

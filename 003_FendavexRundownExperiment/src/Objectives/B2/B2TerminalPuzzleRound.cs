@@ -234,9 +234,8 @@ namespace Fendavex.RundownExperiment.Objectives.B2
             codes[attemptIndex] = GenerateCode();
             SetupCodeTerminalForAttempt(roundIndex, puzzle, attemptIndex);
 
-            // Reads codeTerminals directly, so a failed terminal search throws
-            // NullReferenceException here.
-            Debug.Log($"Code for attempt {attemptIndex + 1} ({codeTerminals[attemptIndex].ItemKey}): {codes[attemptIndex]}");
+            // A failed terminal search leaves no terminal to name.
+            Debug.Log($"Code for attempt {attemptIndex + 1} ({codeTerminals[attemptIndex]?.ItemKey}): {codes[attemptIndex]}");
         }
 
         /// <summary>

@@ -129,7 +129,8 @@ public class ReplicatorWrapper {
                 sb2.Append(customPack.Index);
             }
             else if (packA is SNet_Packet netPack) {
-                sb.Append(netPack.GetIl2CppType().GetGenericArguments()[0].Name);
+                var genericArguments = netPack.GetIl2CppType().GetGenericArguments();
+                sb.Append(genericArguments.Length > 0 ? genericArguments[0].Name : netPack.GetIl2CppType().Name);
                 sb2.Append(netPack.Index);
             }
         }
