@@ -247,10 +247,11 @@ namespace Fendavex.Tests
         }
 
         /// <summary>
-        /// Tier C's first level: the reactor in Zone_2, and Zone_3, behind a security door from Zone_0, with a
-        /// terminal; the game spawns the reactor on the floor, then builds the navigation info.
+        /// Tier C's first level: the reactor in Zone_2 (of the main layer, or of another layer whose objective it is),
+        /// and Zone_3, behind a security door from Zone_0, with a terminal; the game spawns the reactor on the floor,
+        /// then builds the navigation info.
         /// </summary>
-        private RundownExperiment.Objectives.C1.C1ReactorPuzzle BuildReactor()
+        private RundownExperiment.Objectives.C1.C1ReactorPuzzle BuildReactor(LG_LayerType reactorLayer = LG_LayerType.MainLayer)
         {
             Generate(0, (eWardenObjectiveType)101, eLocalZoneIndex.Zone_2, eRundownTier.TierC, 0);
             Builder.CurrentFloor = new GameObject("Floor").AddComponent<LG_Floor>();
@@ -264,9 +265,18 @@ namespace Fendavex.Tests
             SecurityDoor(layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_0], eLocalZoneIndex.Zone_3);
             LG_Factory.InjectJob(new LG_FunctionMarkerBuilder { m_node = zone3.m_areas[0].m_courseNode, m_function = ExpeditionFunction.Terminal }, LG_Factory.BatchName.FunctionMarkers);
 
+            var reactorZone = layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_2];
+            if (reactorLayer != LG_LayerType.MainLayer)
+            {
+                var other = new LG_Layer { m_type = reactorLayer };
+                Builder.CurrentFloor.m_layers.Add(other);
+                reactorZone = other.AddZone(eLocalZoneIndex.Zone_2, 300);
+                reactorZone.transform.SetParent(Builder.CurrentFloor.transform, true);
+                WardenObjectiveManager.Current.m_activeWardenObjectives[reactorLayer] = WardenObjectiveManager.ActiveWardenObjective(LG_LayerType.MainLayer);
+            }
             var reactor = new GameObject("Reactor").AddComponent<LG_WardenObjective_Reactor>();
             reactor.transform.SetParent(Builder.CurrentFloor.transform, true);
-            reactor.SpawnNode = layer.m_zonesByLocalIndex[eLocalZoneIndex.Zone_2].m_areas[0].m_courseNode;
+            reactor.SpawnNode = reactorZone.m_areas[0].m_courseNode;
             reactor.m_terminalPrefab = new GameObject("ReactorTerminal");
             reactor.m_terminalAlign = reactor.transform;
             reactor.m_terminalItemComp = reactor.gameObject.AddComponent<iTerminalItem>();
@@ -320,8 +330,13 @@ namespace Fendavex.Tests
             Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Prep, reactor.Status);
             // Round start unlocks the door into the code's zone.
             Assert.NotEqual(eDoorStatus.Closed, doors[eLocalZoneIndex.Zone_3].m_sync.GetCurrentSyncState().status);
-            Seconds(16);
+            // 5 s of prep and 10 of warm-up: a slow frame's overrun is taken off the next state.
+            for (int i = 0; i < 5; i++)
+            {
+                EngineLoop.Tick(3f);
+            }
             Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Waves, reactor.Status);
+            Seconds(1);
             Assert.Equal((48u, 1u), (Mastermind.Mastermind.Current.m_events.Values.Last().m_settingsID, Mastermind.Mastermind.Current.m_events.Values.Last().m_populationID));
             Seconds(21);
             Assert.Equal(RundownExperiment.Objectives.C1.eC1ReactorStatus.Verification, reactor.Status);
@@ -338,6 +353,14 @@ namespace Fendavex.Tests
             Assert.Contains("VALIDATED DEBUG CODE", Upload(reactor, rightCode: true));
             Assert.True(reactor.Solved);
             Assert.Equal(eWardenObjectiveInteractionType.ActivateProximitySensor, WardenObjectiveManager.Current.m_interactions.Last().type);
+        }
+
+        [Fact]
+        public void C1ReactorInAnotherLayerIsThatLayersItem()
+        {
+            BuildReactor(LG_LayerType.SecondaryLayer);
+            Assert.Single(WardenObjectiveManager.Current.m_objectiveItemCollection[LG_LayerType.SecondaryLayer]);
+            Assert.Empty(WardenObjectiveManager.Current.m_objectiveItemCollection[LG_LayerType.MainLayer]);
         }
 
         [Fact]

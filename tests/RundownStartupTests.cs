@@ -80,6 +80,38 @@ namespace Fendavex.Tests
         }
 
         [Fact]
+        public void IntroVideoComesBackWhenTheSkipKeyIsLetGoEarly()
+        {
+            var managerType = Internal("CoolStuff.IntroManager");
+            var manager = new GameObject("Intro").AddComponent(managerType);
+            managerType.GetField("allItems", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(Internal("UI.UI_IntroBase"))));
+            var videoType = Internal("UI.UI_IntroVideo");
+            videoType.GetMethod("Create", BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { manager });
+            var video = (Component)manager.gameObject.GetComponentsInChildren<MonoBehaviour>().First(b => b.GetType() == videoType);
+            var player = video.GetComponent<UnityEngine.Video.VideoPlayer>();
+            var render = (UnityEngine.UI.RawImage)videoType.GetField("render", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(video);
+            video.gameObject.SetActive(true);
+            videoType.GetMethod("Setup").Invoke(video, null);
+            // A ten second clip.
+            player.clip.frameCount = 600;
+            try
+            {
+                Input.PressKey(KeyCode.Space);
+                GameBoot.Frames(60);
+                Assert.Equal(0.5f, render.color.a, 1);
+                Input.ReleaseKey(KeyCode.Space);
+                GameBoot.Frames(60);
+                Assert.Equal(1f, render.color.a);
+            }
+            finally
+            {
+                Input.ReleaseKey(KeyCode.Space);
+                player.clip.frameCount = 0;
+                UnityEngine.Object.Destroy(manager.gameObject);
+            }
+        }
+
+        [Fact]
         public void BundleGivesTheVersionAndTheChangelog()
         {
             var info = Static("CoolStuff.CustomAssetLoader", "Resources").GetType().GetField("RundownExperiment").GetValue(Static("CoolStuff.CustomAssetLoader", "Resources"));
@@ -101,11 +133,11 @@ namespace Fendavex.Tests
             Directory.CreateDirectory(release);
             try
             {
-                bool Check(string published)
+                bool Check(string published, string newLine = "\n")
                 {
                     if (published != null)
                     {
-                        File.WriteAllText(Path.Combine(release, "version.txt"), $"Version: {published}\nBuild Date: 2-12-2026\nBuild Time: 10:00:00.000");
+                        File.WriteAllText(Path.Combine(release, "version.txt"), $"Version: {published}{newLine}Build Date: 2-12-2026{newLine}Build Time: 10:00:00.000");
                     }
                     ReleaseServer.Serve(release);
                     var task = Activator.CreateInstance(Internal("CoolStuff.LoadTasks.VersionCheckTask"), true);
@@ -119,8 +151,9 @@ namespace Fendavex.Tests
                 Assert.False(File.Exists(updateInfo));
 
                 File.WriteAllText(updateInfo, "MANUAL\nold\nold\nold");
-                // The updater can't start here; the check still ends.
-                Assert.True(Check("2.1.0-beta"));
+                // Windows line endings and blank lines are read too. The updater can't start here; the check
+                // still ends.
+                Assert.True(Check("2.1.0-beta", "\r\n\r\n"));
                 var lines = File.ReadAllText(updateInfo).Split('\n');
                 Assert.Equal(new[] { "MANUAL", "2.1.0-beta", MTFO.Managers.ConfigManager.GameDataPath, Path.GetDirectoryName(Rundown.Location) }, lines);
             }

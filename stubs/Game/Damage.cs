@@ -132,6 +132,8 @@ public class Dam_EnemyDamageBase : IDamageable
 
     public void InstantDead(bool sync) => TakeDamage(Health);
 
+    public void ExplosionDamage(float dam, Vector3 sourcePos, Vector3 force) => TakeDamage(dam);
+
     private void TakeDamage(float damage)
     {
         Health -= damage;

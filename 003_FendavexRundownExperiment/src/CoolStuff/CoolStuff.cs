@@ -262,13 +262,12 @@ namespace Fendavex.RundownExperiment.CoolStuff
         /// <summary>
         /// A line without ':' throws even here, so malformed lines are not reported by a false
         /// return. Keys that are missing keep their zero defaults, and zero is not a valid DateTime
-        /// month or day, so the constructor below throws if "Build Date" is absent.
+        /// month or day, so a missing "Build Date" returns false.
         /// </summary>
         public static bool TryParse(string text, out VersionInfo output)
         {
-            // The "\n\r" separator never matches a Windows "\r\n" pair. Trim() on the key and
-            // value removes the leftover '\r'.
-            string[] lines = text.Split(new string[] { "\n", "\n\r" }, StringSplitOptions.RemoveEmptyEntries);
+            // Windows "\r\n" pairs split as one separator, so a blank line leaves an empty entry.
+            string[] lines = text.Split(new string[] { "\n", "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             System.Version version = null;
             VersionState state = VersionState.alpha;
             int day = 0;
@@ -314,7 +313,15 @@ namespace Fendavex.RundownExperiment.CoolStuff
             }
 
             // DateTime throws when a field is out of range, for example month 13 or hour 25.
-            output = new VersionInfo(version, state, new DateTime(year, month, day, hour, minute, second, millisecond));
+            try
+            {
+                output = new VersionInfo(version, state, new DateTime(year, month, day, hour, minute, second, millisecond));
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                output = null;
+                return false;
+            }
             return true;
         }
 
@@ -324,7 +331,7 @@ namespace Fendavex.RundownExperiment.CoolStuff
         /// </summary>
         public static VersionInfo Parse(string text)
         {
-            string[] lines = text.Split(new string[] { "\n", "\n\r" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = text.Split(new string[] { "\n", "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             System.Version version = null;
             VersionState state = VersionState.alpha;
             int day = 0;

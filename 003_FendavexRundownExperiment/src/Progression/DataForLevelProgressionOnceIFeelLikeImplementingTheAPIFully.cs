@@ -148,10 +148,9 @@ namespace Fendavex.RundownExperiment.Progression
         public class CustomLightSettings
         {
             /// <summary>
-            /// One settings object here, but the sample JSON writes IntensitySettings as an array,
-            /// so Newtonsoft.Json would fail to read the sample into these types as they stand.
+            /// The sample JSON writes IntensitySettings as an array.
             /// </summary>
-            public LightIntensitySettings IntensitySettings { get; set; }
+            public List<LightIntensitySettings> IntensitySettings { get; set; }
             public bool DisableLightAnimators { get; set; }
         }
 

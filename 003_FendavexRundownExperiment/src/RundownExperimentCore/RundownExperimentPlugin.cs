@@ -101,9 +101,9 @@ namespace RundownExperimentCore
             }
             catch (Exception e)
             {
-                // A failure here (for example from GetTypes) only logs the stack trace, and
-                // loading continues without the remaining patches.
-                Log.LogError($"Failed getting patches: " + e.StackTrace);
+                // A failure here (for example from GetTypes) is logged, and loading continues
+                // without the remaining patches.
+                Log.LogError($"Failed getting patches: " + e);
             }
             if (UnhollowerBaseLib.Il2CppClassPointerStore<CellMenu.CM_PopupOverlay>.NativeClassPtr == IntPtr.Zero)
             {

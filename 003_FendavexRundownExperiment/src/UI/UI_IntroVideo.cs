@@ -62,6 +62,9 @@ namespace Fendavex.RundownExperiment.UI
                     {
                         fadeOutTime -= Time.deltaTime * 2f;
                         if (fadeOutTime < 0) fadeOutTime = 0;
+                        var color = render.color;
+                        color.a = Mathf.Clamp01(1.0f - (fadeOutTime / 2.0f));
+                        render.color = color;
                     }
                 }
             }

@@ -85,6 +85,12 @@ namespace Fendavex.RundownExperiment.Utilities
 							break;
 					}
 
+					// Stored after the exit event and before the enter event, so exit handlers read
+					// the old state through CurrentState and enter handlers the new one. A handler
+					// that sets CurrentState itself runs a nested transition from the new state,
+					// and its result stands.
+					currentState = value;
+
 					// Enter event.
 					switch (value)
 					{
@@ -140,12 +146,6 @@ namespace Fendavex.RundownExperiment.Utilities
 							OnExpeditionAbortEnter?.Invoke();
 							break;
 					}
-
-					// Stored only after both events, so handlers of the exit and the enter event
-					// still read the old state through CurrentState. If a handler throws, the
-					// state stays unchanged. A handler that sets CurrentState itself runs a nested
-					// transition from the old state, and this line then overwrites that result.
-					currentState = value;
 				}
 			}
 		}
@@ -323,6 +323,7 @@ namespace Fendavex.RundownExperiment.Utilities
 		public static List<LG_ComputerTerminal> GetTerminalsInLayer(LG_Layer layer)
 		{
 			var result = new List<LG_ComputerTerminal>();
+			if (layer == null) return result;
 			for (int i = 0; i < layer.m_zones.Count; i++)
 			{
 				result.AddRange(GetTerminalsInZone(layer.m_zones[i]));
@@ -335,6 +336,7 @@ namespace Fendavex.RundownExperiment.Utilities
 		public static List<LG_ComputerTerminal> GetTerminalsInZone(LG_Zone zone)
 		{
 			var result = new List<LG_ComputerTerminal>();
+			if (zone == null) return result;
 			// A zone whose spawned-terminal list is null contributes nothing, and null entries in
 			// the list are skipped.
 			if (zone.TerminalsSpawnedInZone != null)
@@ -356,6 +358,7 @@ namespace Fendavex.RundownExperiment.Utilities
 		public static List<LG_ComputerTerminal> GetTerminalsInArea(LG_Area area)
 		{
 			var result = new List<LG_ComputerTerminal>();
+			if (area == null) return result;
 			// Terminals are taken from the area's zone and kept only when their spawn node lies in
 			// this exact area instance.
 			var zone = area.m_zone;

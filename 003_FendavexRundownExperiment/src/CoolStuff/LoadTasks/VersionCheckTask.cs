@@ -56,8 +56,8 @@ namespace Fendavex.RundownExperiment.CoolStuff.LoadTasks
                 m_done = true;
                 yield break;
             }
-            var response = (HttpWebResponse)requestTask.Result;
-            var sr = new StreamReader(response.GetResponseStream());
+            using var response = (HttpWebResponse)requestTask.Result;
+            using var sr = new StreamReader(response.GetResponseStream());
             var readTask = sr.ReadToEndAsync();
             while (!readTask.IsCompleted) yield return null;
             if (readTask.IsFaulted)

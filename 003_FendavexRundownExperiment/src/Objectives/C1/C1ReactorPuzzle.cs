@@ -413,7 +413,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
 
             WardenObjectiveManager.SetObjectiveTextFragment(ConnectedReactor.SpawnNode.LayerType, eWardenTextFragment.S02X00_Gather, ConnectedReactor.m_itemKey);
             m_objectiveItem = new ObjectiveItem(this);
-            CustomObjectiveManager.RegisterObjectiveItemForCollection(LG_LayerType.MainLayer, m_objectiveItem);
+            CustomObjectiveManager.RegisterObjectiveItemForCollection(ConnectedReactor.SpawnNode.LayerType, m_objectiveItem);
 
             ConnectedReactor.m_terminal = GOUtil.SpawnChildAndGetComp<LG_ComputerTerminal>(ConnectedReactor.m_terminalPrefab, ConnectedReactor.m_terminalAlign);
             ConnectedReactor.m_terminal.Setup();
@@ -422,11 +422,11 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             // SetupRounds finishes for every round before any round gets OnGenerationComplete.
             SetupRounds();
 
-            // With no rounds configured, the objective item is reported as solved straight away.
-            if(Rounds.Count == 0)
+            // With no rounds configured, the master reports the objective item solved straight away.
+            if(Rounds.Count == 0 && NET.IsMaster)
             {
                 // Edge case, solve right away
-                CustomObjectiveManager.OnLocalPlayerSolvedObjectiveItem(LG_LayerType.MainLayer, m_objectiveItem);
+                CustomObjectiveManager.OnLocalPlayerSolvedObjectiveItem(ConnectedReactor.SpawnNode.LayerType, m_objectiveItem);
             }
 
             m_reactorStartupCommand = new ReactorStartupCommand(this);
@@ -693,7 +693,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
 
         /// <summary>
         /// Builds a rising power level for 15 seconds, cuts the lights, waits 10 seconds and then
-        /// explodes. The RTPC value is the elapsed seconds times 100, so 0.5 s gives 50.
+        /// explodes. The RTPC value rises from 0 to 100 over the 15 seconds, so 7.5 s gives 50.
         /// </summary>
         private IEnumerator OverheatEventSequence(bool isMaster)
         {
@@ -702,7 +702,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             float startTime = Time.time;
             while (Time.time - startTime < 15f)
             {
-                ConnectedReactor.m_sound.SetRTPCValue(GAME_PARAMETERS.REACTOR_POWER, (Time.time - startTime) * 100);
+                ConnectedReactor.m_sound.SetRTPCValue(GAME_PARAMETERS.REACTOR_POWER, (Time.time - startTime) / 15f * 100);
                 yield return null;
             }
 
@@ -732,10 +732,10 @@ namespace Fendavex.RundownExperiment.Objectives.C1
                     }
                     else if (agent[i].Type == AgentType.Enemy)
                     {
-                        var player = agent[i].TryCast<PlayerAgent>();
-                        if (player != null)
+                        var enemy = agent[i].TryCast<Enemies.EnemyAgent>();
+                        if (enemy != null)
                         {
-                            player.Damage.ExplosionDamage(1000f, ConnectedReactor.transform.position, Vector3.one * 5000f);
+                            enemy.Damage.ExplosionDamage(1000f, ConnectedReactor.transform.position, Vector3.one * 5000f);
                         }
                     }
                 }
@@ -785,7 +785,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             var terminals = GameInfo.GetTerminalsInZone(zone);
             if (terminals.Count == 0)
             {
-                Debug.LogError($"Failed to build code terminal as there are no terminals in the zone (alias: {zone.Alias}, localIndex: {zone.LocalIndex})");
+                Debug.LogError($"Failed to build code terminal as there are no terminals in the zone (alias: {zone?.Alias}, localIndex: {zone?.LocalIndex})");
                 return null;
             }
 
@@ -823,7 +823,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             var terminals = GameInfo.GetTerminalsInZone(zone);
             if (terminals.Count == 0)
             {
-                Debug.LogError($"Failed to build management terminal as there are no terminals in the zone (alias: {zone.Alias}, localIndex: {zone.LocalIndex})");
+                Debug.LogError($"Failed to build management terminal as there are no terminals in the zone (alias: {zone?.Alias}, localIndex: {zone?.LocalIndex})");
                 return null;
             }
 
@@ -862,7 +862,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             var terminals = GameInfo.GetTerminalsInZone(zone);
             if(terminals.Count == 0)
             {
-                Debug.LogError($"Failed to build upload terminal as there are no terminals in the zone (alias: {zone.Alias}, localIndex: {zone.LocalIndex})");
+                Debug.LogError($"Failed to build upload terminal as there are no terminals in the zone (alias: {zone?.Alias}, localIndex: {zone?.LocalIndex})");
                 return null;
             }
 

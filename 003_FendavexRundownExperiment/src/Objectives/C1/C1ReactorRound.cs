@@ -425,8 +425,8 @@ namespace Fendavex.RundownExperiment.Objectives.C1
         }
 
         /// <summary>
-        /// running turns true if at least one spawn succeeds; a second call while running starts
-        /// nothing new but resets the start time.
+        /// On the master, running turns true if at least one spawn succeeds; a second call while
+        /// running starts nothing new but resets the start time.
         /// </summary>
         public void Spawn(float offset)
         {
@@ -438,8 +438,11 @@ namespace Fendavex.RundownExperiment.Objectives.C1
                         running = true;
                         eventIDS.Add(outSeed);
                     }
+            // A client spawns nothing but tracks the wave's time as the master does.
+            if (!NET.IsMaster)
+                running = true;
             if (running)
-                m_spawnTime = Time.time + offset;
+                m_spawnTime = Time.time - offset;
         }
 
         /// <summary>

@@ -126,7 +126,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             Round.Code.OnPreparing();
             Round.Management.OnPreparing();
 
-            m_startTime = Time.time + offset;
+            m_startTime = Time.time - offset;
             Round.Settings.PrepSettings.Activate(Round.Reactor);
         }
 
@@ -223,7 +223,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             Round.Code.OnVerification();
             Round.Management.OnVerification();
 
-            m_startTime = Time.time + offset;
+            m_startTime = Time.time - offset;
             Round.Reactor.ConnectedReactor.m_sound.Post(AK.EVENTS.REACTOR_POWER_LEVEL_3_TO_2_TRANSITION);
             Round.Settings.VerificationSettings.Activate(Round.Reactor);
         }
@@ -306,7 +306,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             Round.Code.OnWarmup();
             Round.Management.OnWarmup();
 
-            m_startTime = Time.time + offset;
+            m_startTime = Time.time - offset;
             Round.Reactor.ConnectedReactor.m_sound.Post(AK.EVENTS.REACTOR_POWER_LEVEL_1_LOOP);
             Round.Reactor.ConnectedReactor.m_sound.SetRTPCValue(AK.GAME_PARAMETERS.REACTOR_POWER, 0);
             Round.Settings.WarmUpSettings.Activate(Round.Reactor);
@@ -419,7 +419,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             Round.Upload.OnWaves();
             Round.Code.OnWaves();
             Round.Management.OnWaves();
-            m_startTime = Time.time + offset;
+            m_startTime = Time.time - offset;
             m_waveIndex = -1;
             m_waveOffset = offset;
             Round.Reactor.ConnectedReactor.m_sound.Post(AK.EVENTS.REACTOR_POWER_LEVEL_1_TO_3_TRANSITION);

@@ -46,7 +46,7 @@ public struct pCustomPlayer
         if (pRep.TryGetID(out var wrapper) && wrapper != null && wrapper.ReplicatorSupplier != null)
         {
             // Get agent
-            var playerSync = wrapper.ReplicatorSupplier.Cast<PlayerSync>();
+            var playerSync = wrapper.ReplicatorSupplier.TryCast<PlayerSync>();
             if (playerSync != null)
             {
                 comp = playerSync.m_agent;
