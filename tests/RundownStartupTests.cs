@@ -41,17 +41,27 @@ namespace Fendavex.Tests
             Assert.Equal(eCM_MenuPage.Startup, FocusStateManager.CurrentPage);
         }
 
-        [Fact]
-        public void LoadingRingFillsByTasksDoneAndTheCurrentOnesProgress()
+        /// <summary>
+        /// An intro item made by a new intro manager, shown and set up.
+        /// </summary>
+        private static Component IntroItem(string name)
         {
             var managerType = Internal("CoolStuff.IntroManager");
             var manager = new GameObject("Intro").AddComponent(managerType);
             managerType.GetField("allItems", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(Internal("UI.UI_IntroBase"))));
-            var loadingType = Internal("UI.UI_IntroLoading");
-            loadingType.GetMethod("Create", BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { manager });
-            var loading = (Component)manager.gameObject.GetComponentsInChildren<MonoBehaviour>().First(b => b.GetType() == loadingType);
-            loading.gameObject.SetActive(true);
-            loadingType.GetMethod("Setup").Invoke(loading, null);
+            var type = Internal("UI." + name);
+            type.GetMethod("Create", BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { manager });
+            var item = (Component)manager.gameObject.GetComponentsInChildren<MonoBehaviour>().First(b => b.GetType() == type);
+            item.gameObject.SetActive(true);
+            type.GetMethod("Setup").Invoke(item, null);
+            return item;
+        }
+
+        [Fact]
+        public void LoadingRingFillsByTasksDoneAndTheCurrentOnesProgress()
+        {
+            var loading = IntroItem("UI_IntroLoading");
+            var loadingType = loading.GetType();
             var ring = (UnityEngine.UI.Image)loadingType.GetField("sliderImage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loading);
 
             var fills = new System.Collections.Generic.List<float>();
@@ -82,16 +92,9 @@ namespace Fendavex.Tests
         [Fact]
         public void IntroVideoComesBackWhenTheSkipKeyIsLetGoEarly()
         {
-            var managerType = Internal("CoolStuff.IntroManager");
-            var manager = new GameObject("Intro").AddComponent(managerType);
-            managerType.GetField("allItems", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(Internal("UI.UI_IntroBase"))));
-            var videoType = Internal("UI.UI_IntroVideo");
-            videoType.GetMethod("Create", BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { manager });
-            var video = (Component)manager.gameObject.GetComponentsInChildren<MonoBehaviour>().First(b => b.GetType() == videoType);
+            var video = IntroItem("UI_IntroVideo");
             var player = video.GetComponent<UnityEngine.Video.VideoPlayer>();
-            var render = (UnityEngine.UI.RawImage)videoType.GetField("render", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(video);
-            video.gameObject.SetActive(true);
-            videoType.GetMethod("Setup").Invoke(video, null);
+            var render = (UnityEngine.UI.RawImage)video.GetType().GetField("render", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(video);
             // A ten second clip.
             player.clip.frameCount = 600;
             try
@@ -107,7 +110,7 @@ namespace Fendavex.Tests
             {
                 Input.ReleaseKey(KeyCode.Space);
                 player.clip.frameCount = 0;
-                UnityEngine.Object.Destroy(manager.gameObject);
+                UnityEngine.Object.Destroy(video.transform.parent.gameObject);
             }
         }
 
