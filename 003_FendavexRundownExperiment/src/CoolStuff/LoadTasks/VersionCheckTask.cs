@@ -50,22 +50,12 @@ namespace Fendavex.RundownExperiment.CoolStuff.LoadTasks
             }
 
             // A failed request or read ends the check without a comparison, so loading goes on.
-            if (requestTask.IsFaulted)
-            {
-                Log.Warn("Version check failed: " + requestTask.Exception.GetBaseException().Message);
-                m_done = true;
-                yield break;
-            }
+            if (Failed(requestTask)) yield break;
             using var response = (HttpWebResponse)requestTask.Result;
             using var sr = new StreamReader(response.GetResponseStream());
             var readTask = sr.ReadToEndAsync();
             while (!readTask.IsCompleted) yield return null;
-            if (readTask.IsFaulted)
-            {
-                Log.Warn("Version check failed: " + readTask.Exception.GetBaseException().Message);
-                m_done = true;
-                yield break;
-            }
+            if (Failed(readTask)) yield break;
             var newestJSON = readTask.Result;
             VersionInfo newest = VersionInfo.Parse(newestJSON);
 
@@ -134,6 +124,19 @@ namespace Fendavex.RundownExperiment.CoolStuff.LoadTasks
                 }
             }
             m_done = true;
+        }
+
+        /// <summary>
+        /// A faulted task is logged and finishes the check.
+        /// </summary>
+        private bool Failed(System.Threading.Tasks.Task task)
+        {
+            if (task.IsFaulted)
+            {
+                Log.Warn("Version check failed: " + task.Exception.GetBaseException().Message);
+                m_done = true;
+            }
+            return task.IsFaulted;
         }
 
         public override float GetProgress()
