@@ -20,7 +20,7 @@ namespace MultiComplexes
         /// </summary>
         public static bool Prefix(LG_LoadComplexDataSetResourcesJob __instance, ref bool __result)
         {
-            LG_Factory.DEBUG_LOG(10, "LG_LoadComplexDataSetResources " + __instance.GetName());
+            LG_Factory.DEBUG_LOG(LG_Factory.LogDetailLevel.Highest, "LG_LoadComplexDataSetResources " + __instance.GetName());
 
             // The load starts only on the first poll. Later polls only read the done flag.
             if (!__instance.m_loadingStarted)
@@ -48,8 +48,7 @@ namespace MultiComplexes
                     // completes the job.
                     case Expedition.Complex.Expedition_Start:
                         Debug.Log("FROM PATCH: LG_LoadComplexDataSetResources -> SERVICE & MINING");
-                        Action onServiceLoad = null;
-                        onServiceLoad = (Action)(() =>
+                        Action onServiceLoad = () =>
                             {
                                 Debug.Log("FROM PATCH: Loaded SERVICE");
                                 // Once the last bundle is in, the pooled per-sub-style arrays are
@@ -66,31 +65,26 @@ namespace MultiComplexes
                                 {
                                     __instance.ComplexAssetBundleLoaded();
                                 }
-                            })
-                            ;
+                            };
 
-                        Action onTechLoad = null;
-                        onTechLoad = (Action)(() =>
+                        Action onTechLoad = () =>
                             {
                                 Debug.Log("FROM PATCH: Loaded TECH");
                                 // The service load runs last, so its callback is the one that
                                 // finishes the job.
                                 AssetShards.AssetShardManager.LoadAllShardsForBundleAsync(AssetBundleName.COMPLEX_SERVICE,
                                     onServiceLoad);
-                            })
-                            ;
+                            };
 
-                        Action p = null;
-                        p = (Action)(() =>
+                        Action onMiningLoad = () =>
                             {
                                 Debug.Log("FROM PATCH: Loaded MINING");
                                 AssetShards.AssetShardManager.LoadAllShardsForBundleAsync(AssetBundleName.COMPLEX_TECH,
                                     onTechLoad);
-                            })
-                            ;
+                            };
                         // Starts the chain. This poll returns at once, and the job completes later
                         // from onServiceLoad.
-                        AssetShards.AssetShardManager.LoadAllShardsForBundleAsync(AssetBundleName.COMPLEX_MINING, p);
+                        AssetShards.AssetShardManager.LoadAllShardsForBundleAsync(AssetBundleName.COMPLEX_MINING, onMiningLoad);
 
 
                         // Marked as started here because this case returns before the shared code

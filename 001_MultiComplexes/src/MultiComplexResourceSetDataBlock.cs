@@ -244,11 +244,11 @@ namespace MultiComplexes
             }
 
             Debug.Log("Add " + subComplex);
-            var dataBlock = new SubComplexDefinition(subComplex);
-            this.definitions.Add(dataBlock);
-            dataBlock.PopulateInitialResourceArrays();
-            dataBlock.PopulateFullResourceArrays();
-            return dataBlock;
+            var definition = new SubComplexDefinition(subComplex);
+            this.definitions.Add(definition);
+            definition.PopulateInitialResourceArrays();
+            definition.PopulateFullResourceArrays();
+            return definition;
         }
 
         /// <summary>

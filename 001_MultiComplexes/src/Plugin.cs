@@ -12,7 +12,8 @@ namespace MultiComplexes
         public const string VERSION = "1.0.0";
 
         /// <summary>
-        /// Not read anywhere in the code shown here.
+        /// Turns on the floor, plug, tile and prefab patches for a multi-complex set; the gate
+        /// build and the bundle load do not read it.
         /// </summary>
         public static readonly bool OVERRIDE_BASE_GENERATION = false;
 

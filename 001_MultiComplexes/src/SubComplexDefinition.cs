@@ -143,7 +143,6 @@ public class SubComplexDefinition
 
         SmallWeakGates = new();
         SmallSecurityGates = new();
-        SmallSecurityGates = new();
         SmallApexGates = new();
         SmallBulkheadGates = new();
         SmallWallCaps = new();
@@ -152,7 +151,6 @@ public class SubComplexDefinition
 
         MediumWeakGates = new();
         MediumSecurityGates = new();
-        MediumSecurityGates = new();
         MediumApexGates = new();
         MediumBulkheadGates = new();
         MediumWallCaps = new();
@@ -160,7 +158,6 @@ public class SubComplexDefinition
         MediumWallAndDestroyedCaps = new();
 
         LargeWeakGates = new();
-        LargeSecurityGates = new();
         LargeSecurityGates = new();
         LargeApexGates = new();
         LargeBulkheadGates = new();
@@ -196,8 +193,7 @@ public class SubComplexDefinition
     /// </summary>
     public void PopulateInitialResourceArrays()
     {
-        List<string> paths;
-        LoadFromAssetShards(ref m_elevatorShafts_1x1, ElevatorShafts_1x1, out paths);
+        LoadFromAssetShards(ref m_elevatorShafts_1x1, ElevatorShafts_1x1);
     }
     /// <summary>
     /// Each call replaces every array with a fresh one sized to its list. Items added to a list
@@ -250,12 +246,9 @@ public class SubComplexDefinition
         LoadFromAssetShards(ref m_ladders_Top, Ladders_Top);
         LoadFromAssetShards(ref m_ladders_Bottom, Ladders_Bottom);
 
-        List<string> pathsExit;
-        LoadFromAssetShards(ref m_customGeomorphs_Exit_1x1, CustomGeomorphs_Exit_1x1, out pathsExit);
-        List<string> pathsObjective;
-        LoadFromAssetShards(ref m_customGeomorphs_Objective_1x1, CustomGeomorphs_Objective_1x1, out pathsObjective);
-        List<string> pathsChallenge;
-        LoadFromAssetShards(ref m_customGeomorphs_Challenge_1x1, CustomGeomorphs_Challenge_1x1, out pathsChallenge);
+        LoadFromAssetShards(ref m_customGeomorphs_Exit_1x1, CustomGeomorphs_Exit_1x1, out List<string> pathsExit);
+        LoadFromAssetShards(ref m_customGeomorphs_Objective_1x1, CustomGeomorphs_Objective_1x1, out List<string> pathsObjective);
+        LoadFromAssetShards(ref m_customGeomorphs_Challenge_1x1, CustomGeomorphs_Challenge_1x1, out List<string> pathsChallenge);
 
         // The dictionary is rebuilt from scratch, so paths dropped from the lists since the last
         // load disappear.
@@ -408,10 +401,7 @@ public class SubComplexDefinition
             if (random < len1)
                 return resourceArray1[random];
             else
-            {
-                int index = random - len1;
-                return resourceArray2[index];
-            }
+                return resourceArray2[random - len1];
         }
         else
         {

@@ -298,8 +298,6 @@ namespace LevelGeneration
             return true;
         }
 
-        public static void DEBUG_LOG(int detailLevel, string message) => Debug.Log(message);
-
         public static void DEBUG_LOG(LogDetailLevel detailLevel, string message) => Debug.Log(message);
 
         // The game's selectors and spawners place the props and markers inside a prefab, which the stand-in has not.

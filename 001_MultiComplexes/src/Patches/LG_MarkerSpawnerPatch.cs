@@ -26,7 +26,7 @@ namespace MultiComplexes.Patches
         {
             if (Plugin.OVERRIDE_BASE_GENERATION && MultiComplexResourceSetDataBlock.TryGet(Builder.ComplexResourceSetBlock, out var multiComplexDataBlock))
             {
-                __result = __Invoke(__instance, 
+                __result = SpawnRandomPrefab(__instance, 
                     multiComplexDataBlock, 
                     func, 
                     randomSel, 
@@ -46,7 +46,7 @@ namespace MultiComplexes.Patches
         /// Picks a weighted random prefab for the function, places it, and applies snapped and
         /// noisy yaw. Returns false only when neither the function nor None has compositions.
         /// </summary>
-        public static bool __Invoke(LG_MarkerSpawner instance, MultiComplexResourceSetDataBlock datablock, GameData.ExpeditionFunction func, 
+        public static bool SpawnRandomPrefab(LG_MarkerSpawner instance, MultiComplexResourceSetDataBlock datablock, GameData.ExpeditionFunction func, 
             float randomSel, 
             float randomRot, 
             float randomRotNoise, 
@@ -87,18 +87,16 @@ namespace MultiComplexes.Patches
                     {
                         // randomRot in [0,1] becomes a whole number of snap steps. Example: snap
                         // 90 with randomRot 0.6 gives round(2.4)=2 steps, which is 180 degrees.
-                        int num = Mathf.RoundToInt(Mathf.RoundToInt(randomRot * (360f / instance.m_rotSnap)) * instance.m_rotSnap);
-                        instance.m_localRotation *= Quaternion.Euler(Vector3.up * num);
-                        GameObject gameObject = instance.m_spawnedGO;
-                        gameObject.name = gameObject.name + "_rot_" + num;
+                        int snappedRot = Mathf.RoundToInt(Mathf.RoundToInt(randomRot * (360f / instance.m_rotSnap)) * instance.m_rotSnap);
+                        instance.m_localRotation *= Quaternion.Euler(Vector3.up * snappedRot);
+                        instance.m_spawnedGO.name += "_rot_" + snappedRot;
                     }
 
                     if (instance.m_rotNoise > 0.0)
                     {
-                        float num2 = instance.m_rotNoise * randomRotNoise;
-                        instance.m_localRotation *= Quaternion.Euler(Vector3.up * num2);
-                        GameObject gameObject2 = instance.m_spawnedGO;
-                        gameObject2.name = gameObject2.name + "_rotNoise_" + num2;
+                        float rotNoise = instance.m_rotNoise * randomRotNoise;
+                        instance.m_localRotation *= Quaternion.Euler(Vector3.up * rotNoise);
+                        instance.m_spawnedGO.name += "_rotNoise_" + rotNoise;
                     }
 
                     instance.m_spawnedGO.transform.localRotation = instance.m_localRotation;
@@ -109,8 +107,7 @@ namespace MultiComplexes.Patches
                         instance.m_spawnedGO.transform.SetParent(instance.m_producerSource.transform, worldPositionStays: true);
                     }
 
-                    GameObject gameObject3 = instance.m_spawnedGO;
-                    gameObject3.name = gameObject3.name + "_GO_UID:" + instance.m_UID;
+                    instance.m_spawnedGO.name += "_GO_UID:" + instance.m_UID;
                 }
                 else if (expeditionFunction != 0)
                 {

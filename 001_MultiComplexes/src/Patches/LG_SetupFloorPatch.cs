@@ -12,13 +12,13 @@ namespace MultiComplexes.Patches
         {
             if (Plugin.OVERRIDE_BASE_GENERATION && MultiComplexResourceSetDataBlock.TryGet(Builder.ComplexResourceSetBlock, out var multiComplexDataBlock))
             {
-                __result = RunMethodThingy(__instance, multiComplexDataBlock);
+                __result = SetupFloor(__instance, multiComplexDataBlock);
                 return false;
             } else
                 return true;
         }
 
-        public static bool RunMethodThingy(LG_SetupFloor instance, MultiComplexResourceSetDataBlock datablock)
+        public static bool SetupFloor(LG_SetupFloor instance, MultiComplexResourceSetDataBlock datablock)
         {
             UnityEngine.Debug.Log(Deb.LG("LG_SetupFloor.Build"));
 

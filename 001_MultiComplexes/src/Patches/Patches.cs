@@ -12,7 +12,7 @@ namespace MultiComplexes.Patches
     /// overload exactly or the patch binds to nothing.
     /// </summary>
     [HarmonyPatch(typeof(ComplexResourceSetDataBlock), nameof(ComplexResourceSetDataBlock.GetRandomPrefab), typeof(Il2CppReferenceArray<Il2CppReferenceArray<GameObject>>), typeof(Expedition.SubComplex))]
-    class ComplexResourceSetDataBlock_DoOtherShitFIrstPatch
+    class ComplexResourceSetDataBlock_GetRandomPrefabPatch
     {
         public static bool Prefix(ComplexResourceSetDataBlock __instance, ref GameObject __result, Il2CppReferenceArray<Il2CppReferenceArray<GameObject>> resourceArray, Expedition.SubComplex subcomplex)
         {
@@ -44,14 +44,14 @@ namespace MultiComplexes.Patches
         {
             if(MultiComplexResourceSetDataBlock.TryGet(Builder.ComplexResourceSetBlock, out var complex))
             {
-                __result = RunMethodThingy(__instance, complex);
+                __result = BuildGate(__instance, complex);
                 return false;
             }
 
             return true;
         }
 
-        public static bool RunMethodThingy(LG_BuildGateJob instance, MultiComplexResourceSetDataBlock datablock)
+        public static bool BuildGate(LG_BuildGateJob instance, MultiComplexResourceSetDataBlock datablock)
         {
             // Gates can be reached by more than one build job; the processed flag makes the second
             // call a no-op that still reports success.
@@ -60,7 +60,7 @@ namespace MultiComplexes.Patches
             instance.m_gate.m_wasProcessed = true;
 
             // Set Connections
-            if ((bool)instance.m_plug)
+            if (instance.m_plug)
             {
                 // Connection data is copied from the plug before the blocked check below, so
                 // ExpanderStatus reflects the plug's state when deciding whether to cap.
@@ -108,8 +108,6 @@ namespace MultiComplexes.Patches
                         else
                         {
                             GameObject doorPrefab = null;
-                            // Computed but not used by any branch below.
-                            LG_Area oppositeArea = instance.m_gate.GetOppositeArea(instance.m_gate.ProgressionSourceArea);
 
                             // Forced gate kinds take priority over zone-source logic, and all use
                             // the All sub-area entry instead of the zone's own.
@@ -229,16 +227,16 @@ namespace MultiComplexes.Patches
                 // treated as security doors and get a puzzle or simple lock.
                 if (!(!instance.m_gate.ForceSecurityGate && !instance.m_gate.ForceApexGate) || instance.m_gate.m_isZoneSource)
                 {
-                    LG_SecurityDoor lg_SecurityDoor = door.TryCast<LG_SecurityDoor>();
+                    LG_SecurityDoor securityDoor = door.TryCast<LG_SecurityDoor>();
                     // A value of 0 means the target zone has no chained puzzle, so a plain lock
                     // job is queued instead.
                     uint chainedPuzzleToEnter = instance.m_gate.m_linksTo.m_zone.m_settings.m_zoneData.ChainedPuzzleToEnter;
                     if (chainedPuzzleToEnter != 0u)
-                        LG_Factory.InjectJob(new LG_BuildChainedPuzzleDoorLockJob(lg_SecurityDoor, chainedPuzzleToEnter), LG_Factory.BatchName.Door);
+                        LG_Factory.InjectJob(new LG_BuildChainedPuzzleDoorLockJob(securityDoor, chainedPuzzleToEnter), LG_Factory.BatchName.Door);
                     else
-                        LG_Factory.InjectJob(new LG_SimpleDoorLockJob(lg_SecurityDoor), LG_Factory.BatchName.Door);
+                        LG_Factory.InjectJob(new LG_SimpleDoorLockJob(securityDoor), LG_Factory.BatchName.Door);
                     if (instance.m_gate.m_linksTo.m_zone.m_settings.m_zoneData.ActiveEnemyWave.HasActiveEnemyWave)
-                        lg_SecurityDoor.SetupActiveEnemyWaveData(instance.m_gate.m_linksTo.m_zone.m_settings.m_zoneData.ActiveEnemyWave);
+                        securityDoor.SetupActiveEnemyWaveData(instance.m_gate.m_linksTo.m_zone.m_settings.m_zoneData.ActiveEnemyWave);
                 }
                 else
                 {
@@ -295,13 +293,13 @@ namespace MultiComplexes.Patches
         {
             // Cap style picks the prefab: AllDestroyed, AllDestroyedWithWall, else a plain wall
             // cap, each looked up by the gate's own sub-area.
-            GameObject gameObject= GameObject.Instantiate(
+            GameObject cap = GameObject.Instantiate(
                 instance.m_gate.CapStyle == eGateCapStyle.AllDestroyed ? datablock.GetGateDestroyedCap(instance.m_gate.Type, (ExtendedSubComplex)instance.m_gate.m_subComplex) :
                 instance.m_gate.CapStyle == eGateCapStyle.AllDestroyedWithWall ? datablock.GetGateWallAndDestroyedCap(instance.m_gate.Type, (ExtendedSubComplex)instance.m_gate.m_subComplex) :
                 datablock.GetGateWallCap(instance.m_gate.Type,(ExtendedSubComplex)instance.m_gate.m_subComplex),
                 instance.m_gate.transform.position, instance.m_gate.transform.rotation,
                 instance.m_gate.transform);
-            instance.SetupSpawners(gameObject);
+            instance.SetupSpawners(cap);
             // Culling across the capped opening is built from both linked areas.
             LG_Factory.InjectJob(new C_BuildCap(instance.m_gate, instance.m_gate.m_linksFrom, instance.m_gate.m_linksTo), LG_Factory.BatchName.Cull);
         }
@@ -311,16 +309,16 @@ namespace MultiComplexes.Patches
         /// </summary>
         private static void SetupSpawners(LG_BuildGateJob instance, MultiComplexResourceSetDataBlock datablock, GameObject gateGO)
         {
-            if (!((UnityEngine.Object)gateGO != (UnityEngine.Object)null))
+            if (gateGO == null)
                 return;
             LG_Factory.FindAndBuildSelectorsAndSpawners(gateGO, false);
-            foreach (LG_MarkerProducer componentsInChild in gateGO.GetComponentsInChildren<LG_MarkerProducer>())
+            foreach (LG_MarkerProducer producer in gateGO.GetComponentsInChildren<LG_MarkerProducer>())
             {
-                if (!componentsInChild.DestroyedInHiearchy)
-                    LG_MarkerFactory.Register(new LG_MarkerSpawner(componentsInChild, true));
+                if (!producer.DestroyedInHiearchy)
+                    LG_MarkerFactory.Register(new LG_MarkerSpawner(producer, true));
             }
-            foreach (iLG_SpawnedInNodeHandler componentsInChild in gateGO.GetComponentsInChildren<iLG_SpawnedInNodeHandler>())
-                componentsInChild.SpawnNode = instance.m_gate.CoursePortal.GetNodeLowestZoneID();
+            foreach (iLG_SpawnedInNodeHandler handler in gateGO.GetComponentsInChildren<iLG_SpawnedInNodeHandler>())
+                handler.SpawnNode = instance.m_gate.CoursePortal.GetNodeLowestZoneID();
         }
 
         private static void CalcOpenAtStart(LG_BuildGateJob instance, MultiComplexResourceSetDataBlock datablock)
@@ -329,7 +327,7 @@ namespace MultiComplexes.Patches
             if (instance.m_gate.m_isZoneSource)
                 return;
             // Forced-open wins; otherwise one seeded roll against the weak door open chance.
-            instance.m_gate.m_isTraversableFromStart = instance.m_gate.ForceOpenFromStart || (double)Builder.BuildSeedRandom.Value("LG_BuildGateJob") < (double)RundownManager.ActiveExpeditionBalanceData.WeakDoorUnlockedChanceForOpen;
+            instance.m_gate.m_isTraversableFromStart = instance.m_gate.ForceOpenFromStart || Builder.BuildSeedRandom.Value("LG_BuildGateJob") < RundownManager.ActiveExpeditionBalanceData.WeakDoorUnlockedChanceForOpen;
         }
     }
 
@@ -340,22 +338,22 @@ namespace MultiComplexes.Patches
         {
             if(Plugin.OVERRIDE_BASE_GENERATION && MultiComplexResourceSetDataBlock.TryGet(Builder.ComplexResourceSetBlock, out var complex))
             {
-                __result = RunMethodThingy(__instance, complex);
+                __result = BuildPlug(__instance, complex);
                 return false;
             }
 
             return true;
         }
 
-        public static bool RunMethodThingy(LG_BuildPlugJob instance, MultiComplexResourceSetDataBlock datablock)
+        public static bool BuildPlug(LG_BuildPlugJob instance, MultiComplexResourceSetDataBlock datablock)
         {
-            LG_Factory.DEBUG_LOG(10, "LG_BuildPlugJob.Build");
+            LG_Factory.DEBUG_LOG(LG_Factory.LogDetailLevel.Highest, "LG_BuildPlugJob.Build");
             // Plugs come in pairs, so the job for the second plug of a pair usually finds it
             // already processed.
             if (instance.m_plug.m_wasProcessed)
                 return true;
 
-            if ((bool)instance.m_plug.m_pariedWith)
+            if (instance.m_plug.m_pariedWith)
             {
                 // Custom or zone-source partners build the shared connector themselves, so this
                 // plug spawns nothing.
@@ -401,8 +399,7 @@ namespace MultiComplexes.Patches
                         // Mining-type areas are DigSite, Refinery, Storage and Gardens; tech is
                         // DataCenter and Lab; service is Floodways. The first word of the
                         // transition name is this plug's group.
-                        var pariedwith = instance.m_plug.m_pariedWith.m_subComplex;
-                        switch (pariedwith)
+                        switch (instance.m_plug.m_pariedWith.m_subComplex)
                         {
                             case Expedition.SubComplex.DataCenter:
                             case Expedition.SubComplex.Lab:
@@ -491,12 +488,12 @@ namespace MultiComplexes.Patches
             LG_Gate gate = instance.m_plug.GetGate();
             // The zone whose source expander is this plug gets the gate as its source gate,
             // checked on the target side first.
-            if ((bool)instance.m_plug.m_isZoneSource)
+            if (instance.m_plug.m_isZoneSource)
             {
                 gate.m_isZoneSource = true;
-                if ((UnityEngine.Object)instance.m_plug.m_linksTo.m_zone.m_sourceExpander == (UnityEngine.Object)instance.m_plug)
+                if (instance.m_plug.m_linksTo.m_zone.m_sourceExpander == instance.m_plug)
                     instance.m_plug.m_linksTo.m_zone.m_sourceGate = gate;
-                else if ((UnityEngine.Object)instance.m_plug.m_linksFrom.m_zone.m_sourceExpander == (UnityEngine.Object)instance.m_plug)
+                else if (instance.m_plug.m_linksFrom.m_zone.m_sourceExpander == instance.m_plug)
                     instance.m_plug.m_linksFrom.m_zone.m_sourceGate = gate;
                 else
                     Debug.LogError("ERROR : SourceExpander " + instance.m_plug.name + " failed to find its Zone!");
@@ -504,7 +501,7 @@ namespace MultiComplexes.Patches
 
             //Gate Links
             gate.m_needsBorderLinks = true;
-            ((LG_ZoneExpander)gate).m_linksFrom = instance.m_plug.m_linksFrom;
+            gate.m_linksFrom = instance.m_plug.m_linksFrom;
             // Contains checks keep a gate from being listed twice when both plugs of a pair reach
             // here.
             if (!instance.m_plug.m_linksFrom.m_gates.Contains(gate))
@@ -518,7 +515,7 @@ namespace MultiComplexes.Patches
                 Debug.DrawLine(instance.m_plug.transform.position, instance.m_plug.m_linksTo.Position, new Color(0.5f, 1f, 0f, 0.25f), 10000f);
             }
 
-            if ((UnityEngine.Object)spawnedPlug != (UnityEngine.Object)null)
+            if (spawnedPlug != null)
             {
                 // The gate inside the spawned prefab gets its build job queued in the PlugToGate
                 // batch with the flip flag, so door orientation matches the placed piece.
@@ -535,12 +532,12 @@ namespace MultiComplexes.Patches
 
         public static GameObject SpawnPlug(LG_Plug plug, GameObject prefab, Vector3 spawnPos, Quaternion spawnRot, string goNameAdd)
         {
-            GameObject gameObject = GameObject.Instantiate(prefab, spawnPos, spawnRot);
+            GameObject spawnedPlug = GameObject.Instantiate(prefab, spawnPos, spawnRot);
             // Parented after spawning with world position kept, so the given position and rotation
             // stay in world space.
-            gameObject.transform.SetParent(plug.transform, true);
-            gameObject.name += goNameAdd;
-            return gameObject;
+            spawnedPlug.transform.SetParent(plug.transform, true);
+            spawnedPlug.name += goNameAdd;
+            return spawnedPlug;
         }
 
         public static void BuildGateFromPlugDoorAlign(LG_Plug plug, bool plugIsFlipped)
@@ -549,17 +546,17 @@ namespace MultiComplexes.Patches
             // untouched.
             if (plug.ExpanderStatus != LG_ZoneExpanderStatus.ConnectedZone)
                 return;
-            LG_Gate componentInChildren = plug.GetComponentInChildren<LG_Gate>();
-            if (!((UnityEngine.Object)componentInChildren != (UnityEngine.Object)null))
+            LG_Gate gate = plug.GetComponentInChildren<LG_Gate>();
+            if (gate == null)
                 return;
 
-            componentInChildren.m_isZoneSource = plug.m_isZoneSource;
-            componentInChildren.m_isPartOfBacktracking = plug.m_isPartOfBacktracking;
-            componentInChildren.m_linksFrom = plug.m_linksFrom;
-            componentInChildren.m_linksTo = plug.m_linksTo;
-            componentInChildren.m_needsBorderLinks = true;
+            gate.m_isZoneSource = plug.m_isZoneSource;
+            gate.m_isPartOfBacktracking = plug.m_isPartOfBacktracking;
+            gate.m_linksFrom = plug.m_linksFrom;
+            gate.m_linksTo = plug.m_linksTo;
+            gate.m_needsBorderLinks = true;
 
-            LG_Factory.InjectJob(new LG_BuildGateJob(componentInChildren, plug, plugIsFlipped), LG_Factory.BatchName.PlugToGate);
+            LG_Factory.InjectJob(new LG_BuildGateJob(gate, plug, plugIsFlipped), LG_Factory.BatchName.PlugToGate);
         }
     }
 }

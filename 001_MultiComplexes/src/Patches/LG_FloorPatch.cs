@@ -11,14 +11,14 @@ namespace MultiComplexes.Patches
     /// otherwise the game's own method runs unchanged.
     /// </summary>
     [HarmonyPatch(typeof(LG_Floor), nameof(LG_Floor.FindExternalArea))]
-    public class LG_FloorPatch2
+    public class LG_FloorPatch
     {
         public static bool Prefix(LG_Floor __instance, ref bool __result, LG_Zone zone, LG_Plug plug, LG_Area sourceArea, out LG_Area area, out bool createdGeoMorph, bool allowedToAddGeomorph)
         {
             // Returning false skips the original method, so __result and both out values must be
             // set here.
             if (Plugin.OVERRIDE_BASE_GENERATION && MultiComplexResourceSetDataBlock.TryGet(Builder.ComplexResourceSetBlock, out var multiComplexDataBlock)){
-                __result = RunMethodThingy(__instance, multiComplexDataBlock, zone, plug, sourceArea, out area, out createdGeoMorph, allowedToAddGeomorph);
+                __result = FindExternalArea(__instance, multiComplexDataBlock, zone, plug, sourceArea, out area, out createdGeoMorph, allowedToAddGeomorph);
                 return false;
             } else
             {
@@ -35,7 +35,7 @@ namespace MultiComplexes.Patches
         /// Returns false when no external cell exists, when a new tile is needed but not allowed,
         /// or when the link fails.
         /// </summary>
-        public static bool RunMethodThingy(LG_Floor instance, MultiComplexResourceSetDataBlock datablock, LG_Zone zone, LG_Plug plug, LG_Area sourceArea, out LG_Area area, out bool createdGeoMorph, bool allowedToAddGeomorph)
+        public static bool FindExternalArea(LG_Floor instance, MultiComplexResourceSetDataBlock datablock, LG_Zone zone, LG_Plug plug, LG_Area sourceArea, out LG_Area area, out bool createdGeoMorph, bool allowedToAddGeomorph)
         {
             LG_Factory.DEBUG_LOG(LG_Factory.LogDetailLevel.Highest, $"LG_Floor.FindExternalArea. zone: {zone.gameObject.name} sourceArea: {sourceArea.gameObject.name} plug: {plug.gameObject.name} allowedToAddGeomorph: {allowedToAddGeomorph}");
 
@@ -98,8 +98,8 @@ namespace MultiComplexes.Patches
                                     case eWantedZoneHeighs.NonLowest:
                                         // Steps one level up or down by coin flip. Example: Mid
                                         // (1) with x = 0.7 gives 0.
-                                        int num = (x >= 0.5) ? (-1) : (1);
-                                        int value = (int)(altitude + num);
+                                        int step = (x >= 0.5) ? (-1) : (1);
+                                        int value = (int)(altitude + step);
                                         // Out-of-range results wrap to the opposite end instead of
                                         // clamping: -1 becomes AboveMid and 3 becomes BelowMid.
                                         if (value < 0)
@@ -192,16 +192,15 @@ namespace MultiComplexes.Patches
                 // prefab comes from the data block.
                 if (zone.m_settings.HasCustomGeomorphPrefab)
                 {
-                    GameObject gameObject = LevelGeneration.LG_LevelBuilder.Current.PlaceRoot(instance, newTile, zone.m_settings.CustomGeomorphPrefab, true, plug.transform.forward, zone.m_settings.m_zoneData.SubComplex).gameObject;
-                    zone.m_settings.CustomGeomorphInstance = gameObject;
-                    iLG_CustomGeomorphLogic[] componentsInChildren = zone.m_settings.CustomGeomorphInstance.GetComponentsInChildren<iLG_CustomGeomorphLogic>();
-                    for (int i = 0; i < componentsInChildren.Length; i++)
+                    zone.m_settings.CustomGeomorphInstance = LevelGeneration.LG_LevelBuilder.Current.PlaceRoot(instance, newTile, zone.m_settings.CustomGeomorphPrefab, true, plug.transform.forward, zone.m_settings.m_zoneData.SubComplex).gameObject;
+                    iLG_CustomGeomorphLogic[] customLogics = zone.m_settings.CustomGeomorphInstance.GetComponentsInChildren<iLG_CustomGeomorphLogic>();
+                    for (int i = 0; i < customLogics.Length; i++)
                     {
-                        componentsInChildren[i].SpawnedOnFloor();
+                        customLogics[i].SpawnedOnFloor();
                         // Each custom logic component queues its own build job and post-culling
                         // job in the batches named here.
-                        LG_Factory.InjectJob(new LG_CustomGeomorphBuildJob(componentsInChildren[i]), LG_Factory.BatchName.Geo_AreaSetup);
-                        LG_Factory.InjectJob(new LG_CustomGeomorphPostCullingJob(componentsInChildren[i]), LG_Factory.BatchName.Geo_CullCheck);
+                        LG_Factory.InjectJob(new LG_CustomGeomorphBuildJob(customLogics[i]), LG_Factory.BatchName.Geo_AreaSetup);
+                        LG_Factory.InjectJob(new LG_CustomGeomorphPostCullingJob(customLogics[i]), LG_Factory.BatchName.Geo_CullCheck);
                     }
                     UnityEngine.Debug.DrawRay(plug.transform.position, plug.transform.forward * 10f, UnityEngine.Color.magenta, 1000f);
                 }
@@ -223,10 +222,9 @@ namespace MultiComplexes.Patches
 
                 createdGeoMorph = true;
 
-                GameObject obj = connectGeo.gameObject;
                 // The global step counter keeps names unique across every geomorph placed on any
                 // floor.
-                obj.name = obj.name + "_ID_" + LG_Floor.m_geoStepID;
+                connectGeo.gameObject.name += "_ID_" + LG_Floor.m_geoStepID;
                 LG_Floor.m_geoStepID++;
             }
 
