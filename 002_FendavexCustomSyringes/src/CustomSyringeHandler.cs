@@ -41,7 +41,7 @@ public static class CustomSyringeHandler
             // The first call moves NONE to SETUP; a wrapper not kept in the list restarts here
             // every call.
             state++;
-            SyringeFirstPerson __4__this = enumerator.__4__this;
+            SyringeFirstPerson syringeItem = enumerator.__4__this;
             // don't do anything if the syringe isn't ours
             if (syringe != null)
             {
@@ -55,8 +55,8 @@ public static class CustomSyringeHandler
                 }
                 else if (state == SyringeState.INJECT)
                 {
-                    __4__this.Owner.FPItemHolder.ItemHiddenTrigger = true;
-                    syringe!.OnInject(__4__this);
+                    syringeItem.Owner.FPItemHolder.ItemHiddenTrigger = true;
+                    syringe.OnInject(syringeItem);
                     // Yielding this pause with result true keeps the coroutine alive for the
                     // cleanup step.
                     enumerator.__2__current = new WaitForSeconds(0.7f);
@@ -78,9 +78,9 @@ public static class CustomSyringeHandler
                     }
                     // Cleanup step ends the coroutine with result false and clears the used
                     // consumable slot.
-                    __4__this.FPItemHolder?.SetItemAnimWeightOverrides(false, 0f);
+                    syringeItem.FPItemHolder?.SetItemAnimWeightOverrides(false, 0f);
                     PlayerBackpackManager.ClearLocalSlot(InventorySlot.Consumable, true, true);
-                    __4__this.m_applyTriggered = false;
+                    syringeItem.m_applyTriggered = false;
                     result = false;
                     return false;
                 }
