@@ -53,12 +53,12 @@ public static class GameInfo
                 var lobby = SNet.Lobby;
                 if (lobby != null)
                 {
-                    GearIDRange tempMemory = null;
-                    if (Gear.GearManager.TryGetGear(gearPlayfabInstanceID, ref tempMemory))
+                    GearIDRange gearIDRange = null;
+                    if (Gear.GearManager.TryGetGear(gearPlayfabInstanceID, ref gearIDRange))
                     {
                         Console.WriteLine("> Found SNET lobby and gear");
 
-                        var itemData = GameData.GameDataBlockBase<ItemDataBlock>.GetBlock(tempMemory.GetCompID(eGearComponent.BaseItem));
+                        var itemData = GameData.GameDataBlockBase<ItemDataBlock>.GetBlock(gearIDRange.GetCompID(eGearComponent.BaseItem));
                         // Skips to the next restriction entry, not the next level, when the item
                         // block is missing.
                         if (itemData == null) { continue; }
@@ -86,7 +86,7 @@ public static class GameInfo
 
                                     // Counts each player once, by checking only the slot the item
                                     // belongs to.
-                                    if (backpack.HasGear(tempMemory, itemData.inventorySlot)) { ++currentEquips; }
+                                    if (backpack.HasGear(gearIDRange, itemData.inventorySlot)) { ++currentEquips; }
                                 }
 
                                 // MaxInstances 0 skips the count entirely, which means unlimited.
@@ -135,10 +135,10 @@ public static class GameInfo
                     var lobby = SNet.Lobby;
                     if (lobby != null)
                     {
-                        GearIDRange tempMemory = null;
-                        if (Gear.GearManager.TryGetGear(gearPlayfabInstanceID, ref tempMemory))
+                        GearIDRange gearIDRange = null;
+                        if (Gear.GearManager.TryGetGear(gearPlayfabInstanceID, ref gearIDRange))
                         {
-                            var itemData = GameData.GameDataBlockBase<ItemDataBlock>.GetBlock(tempMemory.GetCompID(eGearComponent.BaseItem));
+                            var itemData = GameData.GameDataBlockBase<ItemDataBlock>.GetBlock(gearIDRange.GetCompID(eGearComponent.BaseItem));
                             if (itemData != null)
                             {
                                 // See if this is restricted for this level
@@ -153,7 +153,7 @@ public static class GameInfo
                                         PlayerBackpack backpack = null;
                                         if (!PlayerBackpackManager.TryGetBackpack(player, ref backpack)) { continue; }
 
-                                        if (backpack.HasGear(tempMemory, itemData.inventorySlot)) { ++currentEquips; }
+                                        if (backpack.HasGear(gearIDRange, itemData.inventorySlot)) { ++currentEquips; }
                                     }
 
                                     if (currentEquips >= wlGear.MaxInstances)
@@ -209,9 +209,9 @@ public static class GameInfo
     private static void RemoveBannedGearFromSlot(PlayerBackpack pack, InventorySlot slot)
     {
         // If the currently equipped weapon is banned
-        if (pack.TryGetBackpackItem(slot, out var fakeGear))
+        if (pack.TryGetBackpackItem(slot, out var equippedItem))
         {
-            if (IsGearBannedForLevel(fakeGear.GearIDRange.PlayfabItemInstanceId))
+            if (IsGearBannedForLevel(equippedItem.GearIDRange.PlayfabItemInstanceId))
             {
                 // Get all weapons for slot
                 var allGear = Gear.GearManager.GetAllGearForSlot(slot);

@@ -48,21 +48,19 @@ internal static class Patches
                 {
                     Console.WriteLine("Found valid player data");
 
-                    var existingData = localPlayer.PlayerData;
+                    var playerData = localPlayer.PlayerData;
                     var newData = levelInfo.Data;
 
-                    // PlayerData is copied into a local, then assigned back, so the changed fields
-                    // take effect.
-                    var tempMemory = existingData;
-
-                    tempMemory.health = newData.health;
-                    tempMemory.healthRegenStartDelayAfterDamage = newData.healthRegenStartDelayAfterDamage;
-                    tempMemory.healthRegenRelMax = newData.healthRegenRelMax;
-                    tempMemory.healthRegenDelay = newData.healthRegenDelay;
-                    tempMemory.healthRegenPerSecond = newData.healthRegenPerSecond;
+                    // The agent's player data gets the override's values and is assigned back to
+                    // the agent.
+                    playerData.health = newData.health;
+                    playerData.healthRegenStartDelayAfterDamage = newData.healthRegenStartDelayAfterDamage;
+                    playerData.healthRegenRelMax = newData.healthRegenRelMax;
+                    playerData.healthRegenDelay = newData.healthRegenDelay;
+                    playerData.healthRegenPerSecond = newData.healthRegenPerSecond;
 
 
-                    localPlayer.PlayerData = tempMemory;
+                    localPlayer.PlayerData = playerData;
                 }
             }
         }
@@ -104,7 +102,7 @@ internal static class Patches
     }
 
     [HarmonyPatch(typeof(PlayerBackpackManager), nameof(PlayerBackpackManager.EquipLocalGear))]
-    private static class NoEquipPatch2
+    private static class ReplaceBannedGearPatch
     {
         /// <summary>
         /// Swaps a banned item for the first unbanned item in its slot before the original equip
