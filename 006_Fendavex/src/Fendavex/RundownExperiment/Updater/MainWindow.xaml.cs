@@ -135,7 +135,7 @@ namespace Fendavex.RundownExperiment.Updater
             {
                 gtfoClosed = true;
             }
-            var task = new System.Threading.Tasks.Task(() =>
+            var task = new Task(() =>
             {
                 while (!gtfoClosed)
                     Thread.Sleep(1000);

@@ -17,10 +17,7 @@ namespace Fendavex.RundownExperiment.Updater
             {
                 string destinationPath = Path.GetFullPath(Path.Combine(folderPath ?? "", entry.FullName));
                 if (!destinationPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
-                {
-                    zip.Dispose();
                     throw new IOException("Zip entry '" + entry.FullName + "' is outside of the target folder.");
-                }
                 string directoryName = Path.GetDirectoryName(entry.FullName);
                 CreateDirectoryIfNotExist(folderPath, directoryName);
                 // A directory entry has no name and no content; its folder is made above.
@@ -28,7 +25,6 @@ namespace Fendavex.RundownExperiment.Updater
                     continue;
                 entry.ExtractToFile(destinationPath, true);
             }
-            zip.Dispose();
         }
         private static void CreateDirectoryIfNotExist(string folderPath, string directoryPath)
         {
@@ -63,9 +59,7 @@ namespace Fendavex.RundownExperiment.Updater
                 downloadRequest.Method = "GET";
                 info.SetProgress(0.33f);
                 info.NewOperation("Download " + zipName + " zip");
-                var responseTask = downloadRequest.GetResponseAsync();
-                await responseTask;
-                using var downloadResponse = (HttpWebResponse)responseTask.Result;
+                using var downloadResponse = await downloadRequest.GetResponseAsync();
                 using var downloadStream = downloadResponse.GetResponseStream();
 
                 int bufferSize = 1024;
