@@ -148,11 +148,11 @@ namespace Fendavex.RundownExperiment
 
 
             // The sound plays only when A2-dependent controllers exist, the A2 generator is not
-            // done, and the level is neither A1 nor past index 5. With the OnGenerating mapping,
-            // index 5 is B3, so C-tier and later levels are left out.
-            if (LightControllerBase.GetControllers<A2DependentLightController>().Count > 0 && !LevelProgression.Instance.CompletedA2Generator && GameInfo.CurrentExpedition != CurrentExpedition.A1 && (int)GameInfo.CurrentExpedition < 6)
+            // done, and the level is neither A1 nor C1 or later, so C-tier and later levels are
+            // left out.
+            if (LightControllerBase.GetControllers<A2DependentLightController>().Count > 0 && !LevelProgression.Instance.CompletedA2Generator && GameInfo.CurrentExpedition != CurrentExpedition.A1 && GameInfo.CurrentExpedition < CurrentExpedition.C1)
             {
-                LightControllerBase.m_sound.Post(1479064690u);
+                LightControllerBase.m_sound.Post(LightControllerBase.LIGHTS_OFF);
             }
 
             var extendedTerminals = ExtendedTerminal.GetExtendedTerminals();
@@ -196,11 +196,11 @@ namespace Fendavex.RundownExperiment
                 var d = doors[i];
                 if (d.m_sync.Pointer == doorPtr)
                 {
-                    var l = d.m_locks;
+                    var locks = d.m_locks;
                     bool open = false;
-                    if (l != null)
+                    if (locks != null)
                     {
-                        var puzzle = l.ChainedPuzzleToSolve;
+                        var puzzle = locks.ChainedPuzzleToSolve;
                         if (puzzle != null)
                         {
                             var triggerAlarmOnActivate = puzzle.Data.TriggerAlarmOnActivate;
@@ -415,22 +415,22 @@ namespace Fendavex.RundownExperiment
             switch (expDat.tier)
             {
                 case eRundownTier.TierA:
-                    // Maps tier plus index onto one enum. With offsets A=1, B=3, C=6, D=8 and
-                    // E=10, tier B index 2 gives 5 (B3). Tiers with more expeditions than the gap
-                    // to the next offset would overlap it.
-                    GameInfo.CurrentExpedition = (CurrentExpedition)(1 + expDat.expeditionIndex);
+                    // Maps tier plus index onto one enum, counted from the tier's first level: tier
+                    // B index 2 gives B3. Tiers with more expeditions than the gap to the next
+                    // tier's first level would overlap it.
+                    GameInfo.CurrentExpedition = CurrentExpedition.A1 + expDat.expeditionIndex;
                     break;
                 case eRundownTier.TierB:
-                    GameInfo.CurrentExpedition = (CurrentExpedition)(3 + expDat.expeditionIndex);
+                    GameInfo.CurrentExpedition = CurrentExpedition.B1 + expDat.expeditionIndex;
                     break;
                 case eRundownTier.TierC:
-                    GameInfo.CurrentExpedition = (CurrentExpedition)(6 + expDat.expeditionIndex);
+                    GameInfo.CurrentExpedition = CurrentExpedition.C1 + expDat.expeditionIndex;
                     break;
                 case eRundownTier.TierD:
-                    GameInfo.CurrentExpedition = (CurrentExpedition)(8 + expDat.expeditionIndex);
+                    GameInfo.CurrentExpedition = CurrentExpedition.D1 + expDat.expeditionIndex;
                     break;
                 case eRundownTier.TierE:
-                    GameInfo.CurrentExpedition = (CurrentExpedition)(10 + expDat.expeditionIndex);
+                    GameInfo.CurrentExpedition = CurrentExpedition.E1 + expDat.expeditionIndex;
                     break;
             }
 
@@ -542,7 +542,7 @@ namespace Fendavex.RundownExperiment
                                 controller.SwitchToTurnOffState();
                             }
 
-                            LightControllerBase.m_sound.Post(1479064690u);
+                            LightControllerBase.m_sound.Post(LightControllerBase.LIGHTS_OFF);
 
                             var door1 = LevelProgression.GetSecurityDoor(LG_LayerType.MainLayer, eLocalZoneIndex.Zone_7, eLocalZoneIndex.Zone_3);
                             door1?.m_sync?.AttemptDoorInteraction(eDoorInteractionType.Open, 0f, 0f, default(Vector3), null);

@@ -29,9 +29,9 @@ internal static class CustomAssetLoader
         // the file is missing, m_resources is null and the loop below throws.
         m_resources = AssetBundle.LoadFromFile(Path.Combine(folder, "resources"));
 
-        foreach (var ressource in m_resources.GetAllAssetNames())
+        foreach (var resource in m_resources.GetAllAssetNames())
         {
-            Log.Warn(ressource);
+            Log.Warn(resource);
         }
         
         Resources = new ResourcesBundleInfo(m_resources);

@@ -94,12 +94,12 @@ internal static class UIUtil
         
         // With stretched anchors, the size delta is minus the summed insets; for example, left 10
         // and right 30 give a width delta of -40 and an x offset of (10-30)/2 = -10.
-        var mmin = new Vector2(-(left + right), -(top + bottom));
-        var rmin = new Vector2((left - right) / 2, (bottom - top) / 2);
+        var sizeDelta = new Vector2(-(left + right), -(top + bottom));
+        var anchoredPosition = new Vector2((left - right) / 2, (bottom - top) / 2);
 
         rect.pivot = pivot;
-        rect.anchoredPosition = rmin;
-        rect.sizeDelta = mmin;
+        rect.anchoredPosition = anchoredPosition;
+        rect.sizeDelta = sizeDelta;
         rect.localRotation = Quaternion.Euler(rotation);
         rect.localScale = scale;
         

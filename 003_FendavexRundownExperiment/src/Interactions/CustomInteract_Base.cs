@@ -58,9 +58,9 @@ namespace Fendavex.RundownExperiment.Interactions
         /// </summary>
         public virtual void PlayerSetSelected(bool selected, PlayerAgent agent)
         {
-            bool flag = selected && !GuiManager.InteractionLayer.InteractPromptVisible;
-            if (this.IsSelected != selected || flag)
-                this.OnSelectedChange(selected, agent, flag);
+            bool forceUpdate = selected && !GuiManager.InteractionLayer.InteractPromptVisible;
+            if (this.IsSelected != selected || forceUpdate)
+                this.OnSelectedChange(selected, agent, forceUpdate);
             this.IsSelected = selected;
         }
 

@@ -120,7 +120,7 @@ namespace Fendavex.RundownExperiment.Interactions
             {
                 this.m_interactionTimer += Clock.Delta;
                 this.OnTimerUpdate(Mathf.Min(this.InteractionTimerRel, 1f));
-                if ((double)this.m_interactionTimer > (double)this.InteractDuration)
+                if (this.m_interactionTimer > this.InteractDuration)
                 {
                     this.SetTimerActive(false);
                     return true;
@@ -152,7 +152,7 @@ namespace Fendavex.RundownExperiment.Interactions
                 // Measured against the position and look direction recorded when the timer
                 // started.
                 float magnitude = (this.m_triggerStartAgentWorldPos - this.m_interactionSourceAgent.Position).magnitude;
-                if ((double)Vector3.Dot(this.m_interactionSourceAgent.FPSCamera.Forward, this.m_triggerStartAgentLookDir) < (double)this.m_minCamDotAllowed || (double)magnitude > (double)this.m_maxMoveDisAllowed)
+                if (Vector3.Dot(this.m_interactionSourceAgent.FPSCamera.Forward, this.m_triggerStartAgentLookDir) < this.m_minCamDotAllowed || magnitude > this.m_maxMoveDisAllowed)
                     return false;
             }
             return true;
@@ -193,11 +193,11 @@ namespace Fendavex.RundownExperiment.Interactions
                 this.m_triggerStartAgentWorldPos = this.m_interactionSourceAgent.Position;
                 this.m_triggerStartAgentLookDir = this.m_interactionSourceAgent.FPSCamera.Forward;
             }
-            else if ((double)this.InteractionTimerRel > 0.99000000953674316)
+            else if (this.InteractionTimerRel > 0.99f)
             {
-                float num = 0.1f;
-                GuiManager.InteractionLayer.TimerFlash(num);
-                CoroutineHandler.Add(HideTimerRoutine(num * 2), false);
+                float flashDuration = 0.1f;
+                GuiManager.InteractionLayer.TimerFlash(flashDuration);
+                CoroutineHandler.Add(HideTimerRoutine(flashDuration * 2), false);
             }
             else
             {

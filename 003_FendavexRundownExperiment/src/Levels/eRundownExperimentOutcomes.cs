@@ -51,7 +51,7 @@ namespace Fendavex.RundownExperiment.Levels
                 RundownExperiment.Utils.CoroutineHandler.Add(B1CompleteRoutine());
             }
 
-            var LevelProgInstance = RundownExperiment.Progression.LevelProgression.Instance;
+            var levelProgression = RundownExperiment.Progression.LevelProgression.Instance;
 
             // Door unlocks run only on the master so the door state is changed once and synced to
             // the other clients.
@@ -64,7 +64,7 @@ namespace Fendavex.RundownExperiment.Levels
 
                 // Which lockdown door opens depends on whether the logs were retrieved in an
                 // earlier mission; exactly one of the two doors is unlocked.
-                if (LevelProgInstance.RetrievedB3Logs)
+                if (levelProgression.RetrievedB3Logs)
                 {
                     Console.WriteLine("> Disabled b3 lockdown");
 
@@ -103,18 +103,17 @@ namespace Fendavex.RundownExperiment.Levels
         {
             // Only the first cluster found is tracked; with no cluster both counters stay at zero
             // and later power events are ignored.
-            LG_PowerGeneratorCluster lG_PowerGeneratorCluster = UnityEngine.Object.FindObjectOfType<LG_PowerGeneratorCluster>();
-            cluster = lG_PowerGeneratorCluster;
+            cluster = UnityEngine.Object.FindObjectOfType<LG_PowerGeneratorCluster>();
 
-            if (lG_PowerGeneratorCluster != null)
+            if (cluster != null)
             {
-                maxCells = lG_PowerGeneratorCluster.m_generators.Count;
+                maxCells = cluster.m_generators.Count;
                 cellsPowered = 0;
                 // Generators already powered when the level loads are counted with isDropIn set,
                 // so the counters catch up without showing the intel message again.
-                foreach (LG_PowerGenerator_Core lG_PowerGenerator_Core in lG_PowerGeneratorCluster.m_generators)
+                foreach (LG_PowerGenerator_Core generator in cluster.m_generators)
                 {
-                    if (lG_PowerGenerator_Core.m_stateReplicator.State.status == ePowerGeneratorStatus.Powered)
+                    if (generator.m_stateReplicator.State.status == ePowerGeneratorStatus.Powered)
                     {
                         OnGeneratorPowered(true);
                     }
@@ -171,14 +170,14 @@ namespace Fendavex.RundownExperiment.Levels
         {
             // Every security door on the floor is scanned and the ones leading into Zone_7 are
             // opened on objective completion.
-            Il2CppArrayBase<LG_SecurityDoor> componentsInChildren = LevelGeneration.Builder.CurrentFloor.GetComponentsInChildren<LG_SecurityDoor>();
-            for (int i = 0; i < componentsInChildren.Length; i++)
+            Il2CppArrayBase<LG_SecurityDoor> doors = LevelGeneration.Builder.CurrentFloor.GetComponentsInChildren<LG_SecurityDoor>();
+            for (int i = 0; i < doors.Length; i++)
             {
-                LG_SecurityDoor lG_SecurityDoor = componentsInChildren[i];
-                ExpeditionZoneData linkedToZoneData = lG_SecurityDoor.LinkedToZoneData;
+                LG_SecurityDoor door = doors[i];
+                ExpeditionZoneData linkedToZoneData = door.LinkedToZoneData;
                 if (linkedToZoneData.LocalIndex == eLocalZoneIndex.Zone_7)
                 {
-                    lG_SecurityDoor.m_sync.AttemptDoorInteraction(eDoorInteractionType.Open);
+                    door.m_sync.AttemptDoorInteraction(eDoorInteractionType.Open);
                 }
             }
 
@@ -208,14 +207,14 @@ namespace Fendavex.RundownExperiment.Levels
                     // result through door sync.
                     if (localPlayer.Owner.IsMaster)
                     {
-                        Il2CppArrayBase<LG_SecurityDoor> componentsInChildren = LevelGeneration.Builder.CurrentFloor.GetComponentsInChildren<LG_SecurityDoor>();
-                        for (int i = 0; i < componentsInChildren.Length; i++)
+                        Il2CppArrayBase<LG_SecurityDoor> doors = LevelGeneration.Builder.CurrentFloor.GetComponentsInChildren<LG_SecurityDoor>();
+                        for (int i = 0; i < doors.Length; i++)
                         {
-                            LG_SecurityDoor lG_SecurityDoor = componentsInChildren[i];
-                            ExpeditionZoneData linkedToZoneData = lG_SecurityDoor.LinkedToZoneData;
+                            LG_SecurityDoor door = doors[i];
+                            ExpeditionZoneData linkedToZoneData = door.LinkedToZoneData;
                             if (linkedToZoneData.LocalIndex == eLocalZoneIndex.Zone_5 || linkedToZoneData.LocalIndex == eLocalZoneIndex.Zone_6)
                             {
-                                lG_SecurityDoor.m_sync.AttemptDoorInteraction(eDoorInteractionType.Close);
+                                door.m_sync.AttemptDoorInteraction(eDoorInteractionType.Close);
                             }
                         }
                     }
@@ -343,12 +342,12 @@ namespace Fendavex.RundownExperiment.Levels
             // All B1 lights go off before the sound sequence starts.
             var controllers = LightControllers.LightControllerBase.GetControllers<LightControllers.B1LightController>();
 
-            for (int ControllerIndex = 0; ControllerIndex < controllers.Count; ControllerIndex++)
+            for (int i = 0; i < controllers.Count; i++)
             {
-                controllers[ControllerIndex].SwitchToTurnOffState();
+                controllers[i].SwitchToTurnOffState();
             }
 
-            RundownExperiment.LightControllers.LightControllerBase.m_sound.Post(1479064690U);
+            RundownExperiment.LightControllers.LightControllerBase.m_sound.Post(RundownExperiment.LightControllers.LightControllerBase.LIGHTS_OFF);
 
             // The waits pace the sounds, the door opening and the warning: 2 s, 5 s, then 2 s.
             yield return new WaitForSeconds(2f);
@@ -386,7 +385,7 @@ namespace Fendavex.RundownExperiment.Levels
                     {
                         Console.WriteLine("FOUND BOSS!");
 
-                        NM_NoiseData nm_NoiseData = new NM_NoiseData
+                        NM_NoiseData noiseData = new NM_NoiseData
                         {
                             noiseMaker = null,
                             position = enemy.Position,
@@ -399,7 +398,7 @@ namespace Fendavex.RundownExperiment.Levels
                             raycastFirstNode = false
                         };
 
-                        NoiseManager.MakeNoise(nm_NoiseData);
+                        NoiseManager.MakeNoise(noiseData);
                         break;
                     }
                 }
@@ -427,13 +426,13 @@ namespace Fendavex.RundownExperiment.Levels
                     {
                         Console.WriteLine("Changing fog settings...");
                         LocalPlayerAgentSettings.Current.SetTargetFogSettings(GameDataBlockBase<FogSettingsDataBlock>.GetBlock(targetFogId));
-                        // temp records whether a transition was already running; if one is,
-                        // resetting the blend to 0 restarts it instead of starting a second
-                        // coroutine.
-                        var temp = transDone;
+                        // wasDone records whether the last transition had finished; if one is still
+                        // running, resetting the blend to 0 restarts it instead of starting a
+                        // second coroutine.
+                        var wasDone = transDone;
                         currentFogBlend = 0f;
                         transDone = false;
-                        if (temp == true)
+                        if (wasDone == true)
                         {
                             RundownExperiment.Utils.CoroutineHandler.Add(FogTransitionCoroutine());
                         }
@@ -445,9 +444,9 @@ namespace Fendavex.RundownExperiment.Levels
                     {
                         var controllers = LightControllers.LightControllerBase.GetControllers<LightControllers.B1LightController>();
 
-                        for(int ControllerIndex = 0; ControllerIndex < controllers.Count; ControllerIndex++)
+                        for(int i = 0; i < controllers.Count; i++)
                         {
-                            controllers[ControllerIndex].SwitchToDimInState();
+                            controllers[i].SwitchToDimInState();
                         }
 
                         RundownExperiment.Progression.LevelProgression.Intel.SetWardenObjectiveText("> msgCat::Obj.Notice\r\n>\r\n<size=200%><color=orange>NOTICE: HOSTILE BIOMASS NEAR SECTOR</color></size>");
@@ -468,12 +467,12 @@ namespace Fendavex.RundownExperiment.Levels
     {
         public static void OnLevelLoad()
         {
-            var LevelProgInstance = RundownExperiment.Progression.LevelProgression.Instance;
+            var levelProgression = RundownExperiment.Progression.LevelProgression.Instance;
             if (SNet.IsMaster)
             {
                 // The main-layer door needs both the cells from this mission and the fixed fog
                 // from B1; missing either opens the secondary entrance instead.
-                if (LevelProgInstance.RetrievedB2Cells && LevelProgInstance.FixedFogB1)
+                if (levelProgression.RetrievedB2Cells && levelProgression.FixedFogB1)
                 {
                     RundownExperiment.Progression.LevelProgression.UnlockSecurityDoor
                     (

@@ -158,13 +158,13 @@ namespace Fendavex.RundownExperiment.LightControllers
             for (int i = 0; i < controllers.Count; i++)
             {
                 var controller = controllers[i];
-                if (controller is A2LightController cluster)
+                if (controller is A2LightController a2Controller)
                 {
-                    cluster.light.ChangeColor(cluster.originalColor);
-                    cluster.light.ChangeIntensity(cluster.originalIntensity);
-                    cluster.state = LightState.ALARM_IN;
-                    cluster.time = 0f;
-                    cluster.maxTime = 2f;
+                    a2Controller.light.ChangeColor(a2Controller.originalColor);
+                    a2Controller.light.ChangeIntensity(a2Controller.originalIntensity);
+                    a2Controller.state = LightState.ALARM_IN;
+                    a2Controller.time = 0f;
+                    a2Controller.maxTime = 2f;
                 }
             }
         }
@@ -178,13 +178,13 @@ namespace Fendavex.RundownExperiment.LightControllers
             for (int i = 0; i < controllers.Count; i++)
             {
                 var controller = controllers[i];
-                if (controller is A2LightController cluster)
+                if (controller is A2LightController a2Controller)
                 {
-                    cluster.state = LightState.FLASHING;
-                    cluster.time = 0f;
+                    a2Controller.state = LightState.FLASHING;
+                    a2Controller.time = 0f;
 
                     if (A2Info.maxCells > 0 && A2Info.cellsPowered != A2Info.maxCells)
-                        cluster.light.ChangeIntensity(0f);
+                        a2Controller.light.ChangeIntensity(0f);
                 }
             }
         }

@@ -51,10 +51,10 @@ namespace Fendavex.RundownExperiment.LightControllers
         /// </summary>
         public static void InitializeList<T>() where T : LightControllerBase
         {
-            var array = FindObjectsOfType<LG_Light>();
-            for (int i = 0; i < array.Length; i++)
+            var lights = FindObjectsOfType<LG_Light>();
+            for (int i = 0; i < lights.Length; i++)
             {
-                var controller = array[i].gameObject.AddComponent<T>();
+                var controller = lights[i].gameObject.AddComponent<T>();
                 controller.OnCreate();
                 controllers.Add(controller);
             }
@@ -80,8 +80,8 @@ namespace Fendavex.RundownExperiment.LightControllers
             for (int i = 0; i < controllers.Count; i++)
             {
                 var controller = controllers[i];
-                if (controller is T @class)
-                    list.Add(@class);
+                if (controller is T match)
+                    list.Add(match);
             }
 
             return list;

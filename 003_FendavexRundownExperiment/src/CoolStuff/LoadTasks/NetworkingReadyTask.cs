@@ -15,8 +15,8 @@ namespace Fendavex.RundownExperiment.CoolStuff.LoadTasks
         {
             // The error code is required by the call's ref parameter, and it is not read
             // afterwards.
-            SNetwork.E_NetworkErrorCodes t = 0;
-            if (GameStateManager.CurrentState.PlayerHasNetworkReadyToEnterLobby(ref t))
+            SNetwork.E_NetworkErrorCodes errorCode = 0;
+            if (GameStateManager.CurrentState.PlayerHasNetworkReadyToEnterLobby(ref errorCode))
             {
                 m_ready = true;
             }

@@ -52,12 +52,11 @@ namespace Fendavex.RundownExperiment.CoolStuff.LoadTasks
             // A failed request or read ends the check without a comparison, so loading goes on.
             if (Failed(requestTask)) yield break;
             using var response = (HttpWebResponse)requestTask.Result;
-            using var sr = new StreamReader(response.GetResponseStream());
-            var readTask = sr.ReadToEndAsync();
+            using var reader = new StreamReader(response.GetResponseStream());
+            var readTask = reader.ReadToEndAsync();
             while (!readTask.IsCompleted) yield return null;
             if (Failed(readTask)) yield break;
-            var newestJSON = readTask.Result;
-            VersionInfo newest = VersionInfo.Parse(newestJSON);
+            VersionInfo newest = VersionInfo.Parse(readTask.Result);
 
             Log.Message("Current version: " + current.Version.ToString() + "-" + current.State.ToString());
             Log.Message("Newest version: " + newest.Version.ToString() + "-" + newest.State.ToString());
