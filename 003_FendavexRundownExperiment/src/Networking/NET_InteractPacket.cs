@@ -23,12 +23,12 @@ namespace Fendavex.RundownExperiment.Networking
         /// </summary>
         public override void HandleBytes(byte[] bytes, int offset) {
             I interaction = Activator.CreateInstance<I>();
-            int num = Marshal.SizeOf<I>(interaction);
-            if (bytes == null || offset < 0 || bytes.Length - offset < num)
+            int size = Marshal.SizeOf<I>(interaction);
+            if (bytes == null || offset < 0 || bytes.Length - offset < size)
                 return;
-            IntPtr ptr = Marshal.AllocHGlobal(num);
+            IntPtr ptr = Marshal.AllocHGlobal(size);
             try {
-                Marshal.Copy(bytes, offset, ptr, num);
+                Marshal.Copy(bytes, offset, ptr, size);
                 interaction = (I)Marshal.PtrToStructure(ptr, interaction.GetType());
             }
             finally {

@@ -33,15 +33,15 @@ namespace Fendavex.RundownExperiment.Networking
         public override void HandleBytes(byte[] bytes, int offset)
         {
             S newState = Activator.CreateInstance<S>();
-            int num = Marshal.SizeOf<S>(newState);
-            if (bytes == null || offset < 0 || bytes.Length - offset < num)
+            int size = Marshal.SizeOf<S>(newState);
+            if (bytes == null || offset < 0 || bytes.Length - offset < size)
             {
                 return;
             }
-            IntPtr ptr = Marshal.AllocHGlobal(num);
+            IntPtr ptr = Marshal.AllocHGlobal(size);
             try
             {
-                Marshal.Copy(bytes, offset, ptr, num);
+                Marshal.Copy(bytes, offset, ptr, size);
                 newState = (S)Marshal.PtrToStructure(ptr, newState.GetType());
             }
             finally

@@ -51,8 +51,8 @@ namespace Fendavex.RundownExperiment.Networking
             if (bytes.Length < 2 + offset)
                 return false;
 
-            ushort ID = BitConverter.ToUInt16(bytes, offset);
-            if (ID != Key)
+            ushort key = BitConverter.ToUInt16(bytes, offset);
+            if (key != Key)
                 return false;
 
             offset += 2;

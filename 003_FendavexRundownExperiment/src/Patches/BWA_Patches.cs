@@ -18,18 +18,18 @@ namespace Fendavex.RundownExperiment.Patches
         {
             if (TryRegisterType<BWA_IncreasingFireRate>())
             {
-                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnWield", null, null, null, "OnWieldPatch", null, null, null, null, null);
-                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnUnWield", null, null, null, "OnUnWieldPatch", null, null, null, null, null);
+                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnWield", postfix: "OnWieldPatch");
+                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnUnWield", postfix: "OnUnWieldPatch");
                 
-                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnStopFiring", null, null, null, "OnStopFiringPatch", null, null, null, null, null);
-                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnStartFiring", null, null, null, "OnStartFiringPatch", null, null, null, null, null);
-                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnFireShotEmptyClip", null, null, null, "OnFireShotEmptyClipPatch", null, null, null, null, null);
-                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnFireShot", null, null, null, "OnFireShotPatch", null, null, null, null, null);
+                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnStopFiring", postfix: "OnStopFiringPatch");
+                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnStartFiring", postfix: "OnStartFiringPatch");
+                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnFireShotEmptyClip", postfix: "OnFireShotEmptyClipPatch");
+                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "OnFireShot", postfix: "OnFireShotPatch");
 
-                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "BurstIsDone", null, "BurstIsDonePatch", null, null, null, null, null, null, null);
-                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "PreFireCheck", null, "PreFireCheckPatch", null, null, null, null, null, null, null);
+                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "BurstIsDone", prefix: "BurstIsDonePatch");
+                CreatePatch(typeof(BulletWeaponArchetype), typeof(BWA_Patches), "PreFireCheck", prefix: "PreFireCheckPatch");
 
-                CreatePatch(typeof(BulletWeapon), typeof(BWA_Patches), "SetupArchetype", null, "SetupArchetypePatch", null, null, null, null, null, null, null);
+                CreatePatch(typeof(BulletWeapon), typeof(BWA_Patches), "SetupArchetype", prefix: "SetupArchetypePatch");
             }
         }
 

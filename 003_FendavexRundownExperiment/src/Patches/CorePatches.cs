@@ -17,37 +17,37 @@ namespace Fendavex.RundownExperiment.Patches
         public override void Patch()
         {
             //Register All Hooks
-            CreatePatch(typeof(GS_Startup), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnStartup", null, null, null, null, null);
+            CreatePatch(typeof(GS_Startup), typeof(RundownExperimentHooks), "Enter", postfix: "OnStartup");
             // Each state's Enter gets a postfix that runs the matching RundownExperimentHooks
             // handler after the game has entered that state.
-            CreatePatch(typeof(GS_Offline), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnOffline", null, null, null, null, null);
-            CreatePatch(typeof(GS_ExpeditionFail), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnExpeditionFail", null, null, null, null, null);
-            CreatePatch(typeof(GS_ExpeditionSuccess), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnExpeditionSuccess", null, null, null, null, null);
-            CreatePatch(typeof(GS_InLevel), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnInLevel", null, null, null, null, null);
-            CreatePatch(typeof(GS_AfterLevel), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnInAfterLevel", null, null, null, null, null);
-            CreatePatch(typeof(GS_Generating), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnGenerating", null, null, null, null, null);
-            CreatePatch(typeof(GS_ReadyToStopElevatorRide), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnReadyToStopElevatorRide", null, null, null, null, null);
-            CreatePatch(typeof(GS_Lobby), typeof(RundownExperimentHooks), "Enter", null, null, null, "OnEnterLobby", null, null, null, null, null);
+            CreatePatch(typeof(GS_Offline), typeof(RundownExperimentHooks), "Enter", postfix: "OnOffline");
+            CreatePatch(typeof(GS_ExpeditionFail), typeof(RundownExperimentHooks), "Enter", postfix: "OnExpeditionFail");
+            CreatePatch(typeof(GS_ExpeditionSuccess), typeof(RundownExperimentHooks), "Enter", postfix: "OnExpeditionSuccess");
+            CreatePatch(typeof(GS_InLevel), typeof(RundownExperimentHooks), "Enter", postfix: "OnInLevel");
+            CreatePatch(typeof(GS_AfterLevel), typeof(RundownExperimentHooks), "Enter", postfix: "OnInAfterLevel");
+            CreatePatch(typeof(GS_Generating), typeof(RundownExperimentHooks), "Enter", postfix: "OnGenerating");
+            CreatePatch(typeof(GS_ReadyToStopElevatorRide), typeof(RundownExperimentHooks), "Enter", postfix: "OnReadyToStopElevatorRide");
+            CreatePatch(typeof(GS_Lobby), typeof(RundownExperimentHooks), "Enter", postfix: "OnEnterLobby");
 
             //Set Startup Screen
-            CreatePatch(typeof(CellMenu.CM_StartupScreen), typeof(CorePatches), "SetText", null, "SetStartupText", null, null, null, null, null, null, null);
+            CreatePatch(typeof(CellMenu.CM_StartupScreen), typeof(CorePatches), "SetText", prefix: "SetStartupText");
 
             //Elevator Fixes
-            CreatePatch(typeof(ElevatorCargoCage), typeof(RundownExperimentHooks), "SpawnObjectiveItemsInLandingArea", null, "PreventObjectivesFromSpawning", null, null, null, null, null, null, null);
+            CreatePatch(typeof(ElevatorCargoCage), typeof(RundownExperimentHooks), "SpawnObjectiveItemsInLandingArea", prefix: "PreventObjectivesFromSpawning");
             // Extend and retract share one prefix, so both arm motions are handled the same way.
-            CreatePatch(typeof(ElevatorCage), typeof(RundownExperimentHooks), "ExtendCargoArm", null, "PreventArmExtension", null, null, null, null, null, null, null);
-            CreatePatch(typeof(ElevatorCage), typeof(RundownExperimentHooks), "RetractCargoArm", null, "PreventArmExtension", null, null, null, null, null, null, null);
+            CreatePatch(typeof(ElevatorCage), typeof(RundownExperimentHooks), "ExtendCargoArm", prefix: "PreventArmExtension");
+            CreatePatch(typeof(ElevatorCage), typeof(RundownExperimentHooks), "RetractCargoArm", prefix: "PreventArmExtension");
 
             //E1 Fixes
-            CreatePatch(typeof(LevelGeneration.LG_PowerGenerator_Core), typeof(RundownExperimentHooks), "OnStateChange", null, null, null, "OnPowerGeneratorStateChange", null, null, null, null, null);
+            CreatePatch(typeof(LevelGeneration.LG_PowerGenerator_Core), typeof(RundownExperimentHooks), "OnStateChange", postfix: "OnPowerGeneratorStateChange");
 
             //Timer For A2
-            CreatePatch(typeof(WardenObjectiveManager), typeof(RundownExperimentHooks), "OnStateChange", null, null, null, "OnWardenObjectiveStateChange", null, null, null, null, null);
+            CreatePatch(typeof(WardenObjectiveManager), typeof(RundownExperimentHooks), "OnStateChange", postfix: "OnWardenObjectiveStateChange");
 
             // The melee hooks (attack-hit exit, item 160 tags) are the Patches/Gear classes.
 
             //Bypass Level Retry Screen (this is so scuffed)
-            CreatePatch(typeof(WardenObjectiveManager), typeof(RundownExperimentHooks), "CheckExpeditionFailed", null, "CheckExpeditionFailed", null, null, null, null, null, null, null);
+            CreatePatch(typeof(WardenObjectiveManager), typeof(RundownExperimentHooks), "CheckExpeditionFailed", prefix: "CheckExpeditionFailed");
 
 
 
@@ -82,14 +82,12 @@ namespace Fendavex.RundownExperiment.Patches
             // button. Otherwise the fixed flavour text is shown.
             if (RundownExperimentCoreMain.failedToLoad)
             {
-                txt = $"<b><size=150%><color=red>AN INTERNAL ERROR WITH RUNDOWN EXPERIMENT PLUGIN.</color>\r\nYou can still continue, but shit will break</size></b>\r\n\r\n" +
-                $"<size=150%>Error Message: <color=orange>{RundownExperimentCoreMain.errorMessage}"
-                ;
+                txt = RundownExperimentCoreMain.LOAD_FAIL_MESSAGE + RundownExperimentCoreMain.errorMessage;
 
                 __instance.m_btnStart.SetText("START GAME ANYWAY");
             }
             else
-                txt = $"<b>Attempting to connect to server...</b>\r\n<size=80%><color=red>Request timed out... retrying...</color>\r\n<color=red>Request timed out... retrying...</color>\r\n<color=red>Request timed out... retrying...</color>\r\n<color=yellow>Failed to connect to server... returning to fallback...</color></size>\r\n\r\n<color=orange>Warning: Experimental Version Detected.\r\n\r\n<b>ARE YOU SURE WHAT YOU ARE DOING IS WORTH IT?</b></color>";
+                txt = RundownExperimentCoreMain.NORMAL_WELCOME_MESSAGE;
 
 
         }

@@ -15,9 +15,9 @@ namespace Fendavex.RundownExperiment.Objectives.C1
         /// Runs for each placement list, but every puzzle gets the same zone, so the last list's
         /// pick wins.
         /// </summary>
-        public static bool BuildAss(LG_LateGeomorphBuildJob instance)
+        public static bool Build(LG_LateGeomorphBuildJob instance)
         {
-            var puz = C1ReactorPuzzle.puzzles;
+            var puzzles = C1ReactorPuzzle.puzzles;
             var settings = RundownManager.ActiveExpedition.MainLayerData.ObjectiveData.ZonePlacementDatas;
             if (settings.Count == 0)
             {
@@ -37,9 +37,9 @@ namespace Fendavex.RundownExperiment.Objectives.C1
                     // an equal share; for example Count 3 draws 0–29 and gives index 0–2.
                     pick = zoneSettings[LevelGeneration.Builder.SessionSeedRandom.Range(0, zoneSettings.Count * 10, "LG_DistributeC1PuzzleJob.PickSettings") / 10].LocalIndex;
                 }
-                foreach (var p in puz)
+                foreach (var puzzle in puzzles)
                 {
-                    p.ValidZone = pick;
+                    puzzle.ValidZone = pick;
                 }
             }
             return true;

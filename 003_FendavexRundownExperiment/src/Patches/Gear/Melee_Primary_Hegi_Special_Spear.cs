@@ -64,9 +64,9 @@ namespace Fendavex.RundownExperiment.Patches.Gear
                         // A ray is cast toward the enemy's eyes. The tag applies only if the first
                         // thing hit belongs to that same enemy, so enemies hidden by walls or by
                         // other enemies are skipped.
-                        if (Physics.Raycast(pos, (enemyAgent.EyePosition - pos).normalized , out var ray, 100f, LayerManager.MASK_BULLETWEAPON_RAY))
+                        if (Physics.Raycast(pos, (enemyAgent.EyePosition - pos).normalized , out var hit, 100f, LayerManager.MASK_BULLETWEAPON_RAY))
                         {
-                            var obj = ray.collider.gameObject;
+                            var obj = hit.collider.gameObject;
                             var tagged = obj.GetComponentInChildren<EnemyAgent>() ?? obj.GetComponentInParent<EnemyAgent>();
                             if (tagged != null)
                             {

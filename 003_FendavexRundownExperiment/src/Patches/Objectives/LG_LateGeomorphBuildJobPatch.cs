@@ -18,9 +18,9 @@ namespace Fendavex.RundownExperiment.Patches.Objectives
             // native object may be a different instance.
             if(__instance != null && LG_DistributeC1PuzzleJob.JobInstance == __instance.Pointer)
             {
-                // Whatever BuildAss returns goes back to the factory as Build's result, so its
+                // Whatever Build returns goes back to the factory as Build's result, so its
                 // value decides whether the job counts as built.
-                __result = LG_DistributeC1PuzzleJob.BuildAss(__instance);
+                __result = LG_DistributeC1PuzzleJob.Build(__instance);
                 return false;
             }
 

@@ -101,9 +101,9 @@ public class ReplicatorWrapper {
             // Carries each element one slot forward; every moved custom packet gets its index
             // bumped and its send buffer header refreshed.
             for (int i = customPacket.Index + 1; i < allPackets.Count; i++) {
-                if (current is CustomSNet_Packet packet1) {
-                    packet1.Index++;
-                    packet1.RefreshBytes();
+                if (current is CustomSNet_Packet shiftedPacket) {
+                    shiftedPacket.Index++;
+                    shiftedPacket.RefreshBytes();
                 }
 
                 var next = allPackets[i];
@@ -113,33 +113,33 @@ public class ReplicatorWrapper {
         }
         m_packets.Add(packet);
         
-        StringBuilder sb = new StringBuilder();
-        StringBuilder sb2 = new StringBuilder();
-        sb.Append("[");
-        sb2.Append("[");
+        StringBuilder names = new StringBuilder();
+        StringBuilder indexes = new StringBuilder();
+        names.Append("[");
+        indexes.Append("[");
         for (int i = 0; i < allPackets.Count; i++) {
             if (i > 0) {
-                sb.Append(", ");
-                sb2.Append(", ");
+                names.Append(", ");
+                indexes.Append(", ");
             }
             
-            var packA = allPackets[i];
-            if (packA is CustomSNet_Packet customPack) {
-                sb.Append(customPack.GetType().GenericTypeArguments[0].Name);
-                sb2.Append(customPack.Index);
+            var entry = allPackets[i];
+            if (entry is CustomSNet_Packet customPack) {
+                names.Append(customPack.GetType().GenericTypeArguments[0].Name);
+                indexes.Append(customPack.Index);
             }
-            else if (packA is SNet_Packet netPack) {
+            else if (entry is SNet_Packet netPack) {
                 var genericArguments = netPack.GetIl2CppType().GetGenericArguments();
-                sb.Append(genericArguments.Length > 0 ? genericArguments[0].Name : netPack.GetIl2CppType().Name);
-                sb2.Append(netPack.Index);
+                names.Append(genericArguments.Length > 0 ? genericArguments[0].Name : netPack.GetIl2CppType().Name);
+                indexes.Append(netPack.Index);
             }
         }
 
-        sb.Append("]");
-        sb2.Append("]");
+        names.Append("]");
+        indexes.Append("]");
         
-        Console.WriteLine("> Current packet list: " + sb);
-        Console.WriteLine("> Current packet list's indexes: " + sb2);
+        Console.WriteLine("> Current packet list: " + names);
+        Console.WriteLine("> Current packet list's indexes: " + indexes);
 
     }
 
@@ -317,10 +317,10 @@ public class ReplicatorWrapper {
         }
 
         public override void Patch() {
-            CreatePatch(typeof(SNet_Replicator), typeof(ReplicatorWrapper),"AddPacket" , null, nameof(AddPacketHook));
-            CreatePatch(typeof(SNet_Replicator), typeof(ReplicatorWrapper), "RevieveBytes", null, nameof(RevieveBytesHook));
-            CreatePatch(typeof(SNet_Replication), typeof(ReplicatorWrapper),"RecallBytes" , null, nameof(RecallBytesHook));
-            CreatePatch(typeof(SNet_Replicator), typeof(ReplicatorWrapper),"Despawn" , null, nameof(DespawnHook));
+            CreatePatch(typeof(SNet_Replicator), typeof(ReplicatorWrapper), "AddPacket", prefix: nameof(AddPacketHook));
+            CreatePatch(typeof(SNet_Replicator), typeof(ReplicatorWrapper), "RevieveBytes", prefix: nameof(RevieveBytesHook));
+            CreatePatch(typeof(SNet_Replication), typeof(ReplicatorWrapper), "RecallBytes", prefix: nameof(RecallBytesHook));
+            CreatePatch(typeof(SNet_Replicator), typeof(ReplicatorWrapper), "Despawn", prefix: nameof(DespawnHook));
         }
     }
 }

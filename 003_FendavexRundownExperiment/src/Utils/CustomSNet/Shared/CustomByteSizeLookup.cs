@@ -14,12 +14,12 @@ public class CustomByteSizeLookup
 
     public static void RegisterTypeSize<T>(int size) where T : struct
     {
-        var manSize = Marshal.SizeOf<T>();
+        var marshalledSize = Marshal.SizeOf<T>();
         
         // A registered size must match Marshal.SizeOf, or packets of that type would be framed
         // wrong.
-        if (manSize != size)
-            throw new Exception("ByteSizeLookup : RegisterTypeSize " + typeof(T) + " had size " + size + " when actual size is " + manSize);
+        if (marshalledSize != size)
+            throw new Exception("ByteSizeLookup : RegisterTypeSize " + typeof(T) + " had size " + size + " when actual size is " + marshalledSize);
         
         List<Type> types;
         if (!s_sizeToTypes.TryGetValue(size, out types))

@@ -104,7 +104,7 @@ public class CustomSNet_Packet<T> : CustomSNet_Packet where T : struct, ICustomP
     public void Send(T data, SNet_ChannelType type, SNet_Player player) {
         s_marshaller.MarshalToBytes(data, m_internalBytes, 3);
         
-        SNet.GetSendSettings(ref type, out SNet_SendGroup dc, out SNet_SendQuality quality, out int channel);
+        SNet.GetSendSettings(ref type, out _, out SNet_SendQuality quality, out int channel);
         
         
         ConsoleDebug.WriteLine("> Sending data to " + player.NickName + ", data: " + JsonConvert.SerializeObject(data));
@@ -117,7 +117,7 @@ public class CustomSNet_Packet<T> : CustomSNet_Packet where T : struct, ICustomP
         Marshal.StructureToPtr(data, s_marshaller.m_intPtr, true);
         Marshal.Copy(s_marshaller.m_intPtr, m_internalBytes, 3, s_marshaller.Size);
 
-        SNet.GetSendSettings(ref type, out SNet_SendGroup group, out SNet_SendQuality dc, out int channel);
+        SNet.GetSendSettings(ref type, out SNet_SendGroup group, out _, out int channel);
 
         if (player != null)
             SNet.Core.SendBytes(m_internalBytes, customQuality, channel, player);
@@ -169,7 +169,7 @@ public class CustomSNet_Packet<T> : CustomSNet_Packet where T : struct, ICustomP
         s_marshaller.MarshalToData(bytes, ref m_data);
 
         // Get source
-        if (m_data.GetSource().TryGet(out var player2))
+        if (m_data.GetSource().TryGet(out _))
         {
             // Get callback source
             ConsoleDebug.WriteLine("Successfully got agent");
