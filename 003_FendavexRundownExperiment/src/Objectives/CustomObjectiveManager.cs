@@ -383,10 +383,10 @@ namespace Fendavex.RundownExperiment.Objectives
             }
 
             // handle the objective item status changed
-            bool OtherItemActivated = (newIndex > 0 && oldIndex != newIndex);
+            bool otherItemActivated = (newIndex > 0 && oldIndex != newIndex);
             // The item index in the state is 1-based, and 0 means no item; the item only changes
             // when this index changes.
-            if (OtherItemActivated)
+            if (otherItemActivated)
             {
                 int itemIndex = newIndex - 1;
                 if (instance.m_objectiveItemCollection[layer].Count > itemIndex)
@@ -417,7 +417,7 @@ namespace Fendavex.RundownExperiment.Objectives
             bool forceCurrentLayerUpdate = newState.forceUpdate && WardenObjectiveManager.m_localLayer == (int)newState.forceUpdateFromLayer;
             // The GUI also refreshes on recall, on item change, or when a forced update comes from
             // the local player's layer.
-            if (oldSub != newSub || forceCurrentLayerUpdate || OtherItemActivated || isRecall)
+            if (oldSub != newSub || forceCurrentLayerUpdate || otherItemActivated || isRecall)
             {
                 WardenObjectiveManager.m_lastSubObjectiveUpdateTime[layer] = Clock.Time;
                 instance.UpdateObjectiveGUI(layer, newState, false, true);

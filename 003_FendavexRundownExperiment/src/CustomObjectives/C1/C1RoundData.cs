@@ -143,34 +143,34 @@ namespace Fendavex.RundownExperiment.CustomObjectives.C1
 			int i = 0;
 			while (CodeInOtherZone && i < CodeZones.Count)
 			{
-				List<C1Placement> list = CodeZones[i];
-				// An empty group makes Range return 0, and indexing list[0] then throws.
-				int index = Builder.SessionSeedRandom.Range(0, list.Count, "C1.Placement.CodeZone");
-				C1Placement c1Placement = list[index];
+				List<C1Placement> codeGroup = CodeZones[i];
+				// An empty group makes Range return 0, and indexing codeGroup[0] then throws.
+				int index = Builder.SessionSeedRandom.Range(0, codeGroup.Count, "C1.Placement.CodeZone");
+				C1Placement codePlacement = codeGroup[index];
 				// A layer or zone that is missing, or a zone with no spawned terminals, skips the
 				// group without adding an entry, so the parsed list can be shorter than CodeZones
 				// and the indexes no longer line up.
-				if (Builder.CurrentFloor.TryGetLayer(c1Placement.Layer, out LG_Layer layer) && layer.m_zonesByLocalIndex.TryGetValue(c1Placement.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
+				if (Builder.CurrentFloor.TryGetLayer(codePlacement.Layer, out LG_Layer layer) && layer.m_zonesByLocalIndex.TryGetValue(codePlacement.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
 				{
 					Il2CppSystem.Collections.Generic.List<LG_ComputerTerminal> terminalsSpawnedInZone = zone.TerminalsSpawnedInZone;
 					LG_ComputerTerminal terminal = terminalsSpawnedInZone[Builder.SessionSeedRandom.Range(0, terminalsSpawnedInZone.Count, "C1.Placement.CodeZone.Terminal")];
-					ParsedCodeZones.Add(new C1ParsedPlacement(c1Placement, terminal));
+					ParsedCodeZones.Add(new C1ParsedPlacement(codePlacement, terminal));
 				}
 				i++;
 			}
 			ParsedUploadZones = new List<C1ParsedPlacement>();
 			for (int i2 = 0; UploadInOtherZone && i2 < UploadZones.Count; i2++)
 			{
-				List<C1Placement> list2 = UploadZones[i2];
-				int index = Builder.SessionSeedRandom.Range(0, list2.Count, "C1.Placement.UploadZone");
-				C1Placement c1Placement2 = list2[index];
-				if (Builder.CurrentFloor.TryGetLayer(c1Placement2.Layer, out LG_Layer layer))
+				List<C1Placement> uploadGroup = UploadZones[i2];
+				int index = Builder.SessionSeedRandom.Range(0, uploadGroup.Count, "C1.Placement.UploadZone");
+				C1Placement uploadPlacement = uploadGroup[index];
+				if (Builder.CurrentFloor.TryGetLayer(uploadPlacement.Layer, out LG_Layer layer))
 				{
-					if (layer.m_zonesByLocalIndex.TryGetValue(c1Placement2.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
+					if (layer.m_zonesByLocalIndex.TryGetValue(uploadPlacement.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
 					{
 						Il2CppSystem.Collections.Generic.List<LG_ComputerTerminal> terminalsSpawnedInZone = zone.TerminalsSpawnedInZone;
 						LG_ComputerTerminal terminal = terminalsSpawnedInZone[Builder.SessionSeedRandom.Range(0, terminalsSpawnedInZone.Count, "C1.Placement.UploadZone.Terminal")];
-						ParsedUploadZones.Add(new C1ParsedPlacement(c1Placement2, terminal));
+						ParsedUploadZones.Add(new C1ParsedPlacement(uploadPlacement, terminal));
 					}
 				}
 			}
@@ -178,14 +178,14 @@ namespace Fendavex.RundownExperiment.CustomObjectives.C1
 			int i3 = 0;
 			while (ManageInOtherZone && i3 < ManagementZones.Count)
 			{
-				List<C1Placement> list3 = ManagementZones[i3];
-				int index = Builder.SessionSeedRandom.Range(0, list3.Count, "C1.Placement.ManagementZone");
-				C1Placement c1Placement3 = list3[index];
-				if (Builder.CurrentFloor.TryGetLayer(c1Placement3.Layer, out LG_Layer layer) && layer.m_zonesByLocalIndex.TryGetValue(c1Placement3.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
+				List<C1Placement> managementGroup = ManagementZones[i3];
+				int index = Builder.SessionSeedRandom.Range(0, managementGroup.Count, "C1.Placement.ManagementZone");
+				C1Placement managementPlacement = managementGroup[index];
+				if (Builder.CurrentFloor.TryGetLayer(managementPlacement.Layer, out LG_Layer layer) && layer.m_zonesByLocalIndex.TryGetValue(managementPlacement.ZoneIndex, out LG_Zone zone) && zone.TerminalsSpawnedInZone.Count > 0)
 				{
 					Il2CppSystem.Collections.Generic.List<LG_ComputerTerminal> terminalsSpawnedInZone = zone.TerminalsSpawnedInZone;
 					LG_ComputerTerminal terminal = terminalsSpawnedInZone[Builder.SessionSeedRandom.Range(0, terminalsSpawnedInZone.Count, "C1.Placement.ManagementZone.Terminal")];
-					ParsedManagementZones.Add(new C1ParsedPlacement(c1Placement3, terminal));
+					ParsedManagementZones.Add(new C1ParsedPlacement(managementPlacement, terminal));
 				}
 				i3++;
 			}

@@ -165,8 +165,8 @@ namespace Fendavex.RundownExperiment.Objectives.B2
             Terminal.AddCustomCommand(new AdminVerifyCommand(this));
             Terminal.AddCustomCommand(new DisableLockdownCommand(this));
 
-            B2PuzzleComponent m_component = this.Terminal.Terminal.gameObject.AddComponent<B2PuzzleComponent>();
-            m_component.Setup(this);
+            B2PuzzleComponent component = this.Terminal.Terminal.gameObject.AddComponent<B2PuzzleComponent>();
+            component.Setup(this);
 
             // Created last so the state packet exists once the terminal and component are in
             // place.

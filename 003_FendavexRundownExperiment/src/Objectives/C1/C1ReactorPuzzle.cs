@@ -1,7 +1,6 @@
 using AK;
 using LevelGeneration;
 using SNetwork;
-using System;
 using Fendavex.CustomTerminalPuzzles;
 using Fendavex.RundownExperiment.IL2CPP;
 using Fendavex.RundownExperiment.Networking;
@@ -10,7 +9,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography.X509Certificates;
 using UnhollowerBaseLib.Attributes;
 using UnhollowerRuntimeLib;
 using UnityEngine;
@@ -337,7 +335,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             } else
             {
                 Log.Warn($"Reactor puzzle spawned in " + ValidZone.ToString());
-                if (WardenObjectiveManager.ActiveWardenObjective(ConnectedReactor.SpawnNode.LayerType).Type == (eWardenObjectiveType)101)
+                if (WardenObjectiveManager.ActiveWardenObjective(ConnectedReactor.SpawnNode.LayerType).Type == (eWardenObjectiveType)eCustomObjectiveType.RealisticReactor)
                 {
                     SetupAsObjective();
                 }
@@ -666,7 +664,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
                 m_isSolved = true;
                 RoundIndex = -1;
                 // Only the master reports the solve, so it is sent once and not once per client.
-                if ((CustomLevelProgression.Networking.NET.IsMaster))
+                if (NET.IsMaster)
                 {
                     CustomObjectiveManager.OnLocalPlayerSolvedObjectiveItem(ConnectedReactor.SpawnNode.LayerType, m_objectiveItem);
                 }
@@ -719,20 +717,20 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             // client.
             if (isMaster)
             {
-                var agent = FindObjectsOfType<Agent>();
-                for (var i = 0; i < agent.Length; i++)
+                var agents = FindObjectsOfType<Agent>();
+                for (var i = 0; i < agents.Length; i++)
                 {
-                    if (agent[i].Type == AgentType.Player)
+                    if (agents[i].Type == AgentType.Player)
                     {
-                        var player = agent[i].TryCast<PlayerAgent>();
+                        var player = agents[i].TryCast<PlayerAgent>();
                         if (player != null)
                         {
                             player.Damage.ExplosionDamage(1000f, ConnectedReactor.transform.position, Vector3.one * 5000f);
                         }
                     }
-                    else if (agent[i].Type == AgentType.Enemy)
+                    else if (agents[i].Type == AgentType.Enemy)
                     {
-                        var enemy = agent[i].TryCast<Enemies.EnemyAgent>();
+                        var enemy = agents[i].TryCast<Enemies.EnemyAgent>();
                         if (enemy != null)
                         {
                             enemy.Damage.ExplosionDamage(1000f, ConnectedReactor.transform.position, Vector3.one * 5000f);

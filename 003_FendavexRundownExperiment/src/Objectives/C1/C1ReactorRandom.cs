@@ -5,7 +5,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
     public class C1ReactorRandom : IRandom
     {
         private float[] m_values;
-        private readonly int m_valuesSIZE;
+        private readonly int m_valuesSize;
         private int m_seed;
         private int m_subseed;
         private int m_step = 0;
@@ -34,16 +34,16 @@ namespace Fendavex.RundownExperiment.Objectives.C1
         public C1ReactorRandom(int valuesSize = 2024)
         {
             SeedDebugger = GOUtil.CreateChildWithComponent<LG_SeedDebugger>(null, "C1ReactorPuzzle.Round > SEED DEBUGGER ");                
-            m_valuesSIZE = valuesSize;
+            m_valuesSize = valuesSize;
         }
 
         private void PopulateWithSeed()
         {
             // The same seed always gives the same table, which keeps the puzzle repeatable.
-            var C1r = new System.Random(Seed);
-            m_values = new float[m_valuesSIZE];
+            var random = new System.Random(Seed);
+            m_values = new float[m_valuesSize];
 
-            for (var i = 0; i < m_values.Length; i++) m_values[i] = (float)C1r.NextDouble();
+            for (var i = 0; i < m_values.Length; i++) m_values[i] = (float)random.NextDouble();
         }
 
         public float Value(string debugTag = "NO_TAG")
@@ -51,7 +51,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             // Advances before reading, so the first value after setting SubSeed s comes from index
             // s+1.
             m_step++;
-            m_step %= m_valuesSIZE;
+            m_step %= m_valuesSize;
 
             SeedDebugger.RegisterFloatValueGrab(debugTag);
             return m_values[m_step];
@@ -60,7 +60,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
         /// <summary>
         /// Reads without advancing the step. A negative index throws.
         /// </summary>
-        public float Value(int customIndex) => m_values[customIndex % m_valuesSIZE];
+        public float Value(int customIndex) => m_values[customIndex % m_valuesSize];
 
         public float Range(float a, float b, string debugTag = "NO_TAG")
         {

@@ -42,8 +42,8 @@ namespace Fendavex.RundownExperiment.Objectives.C1
         public virtual bool Verification => m_stateName == C1ReactorRoundStateName.Verification;
         public C1ReactorRoundStateName CurrentStateName => m_stateName;
         /// <summary>
-        /// Throws if the state value is 4 or higher (for example Failed, if it sits past
-        /// Verification), since the array holds only five slots.
+        /// Throws if the state value is 5 or higher (Failed, which sits past Verification), since
+        /// the array holds only five slots.
         /// </summary>
         public C1RR_Base CurrentState => states[(int)m_stateName];
 
@@ -274,7 +274,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             Round = round;
             Terminal = Round.Reactor.GetManagementTerminal(Round.Reactor.Random);
             if (Terminal == null)
-                Terminal = new C1ReactorPuzzle.ReactorTerminalInfo((C1ReactorPuzzle)round.Reactor);
+                Terminal = new C1ReactorPuzzle.ReactorTerminalInfo(round.Reactor);
             Terminal.OnTerminalSetup();
         }
     }
@@ -399,7 +399,7 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             DisplayIP = round.Settings.VerificationSettings.DisplayIP;
             Terminal = Round.Reactor.GetUploadTerminal(Round.Reactor.Random);
             if (Terminal == null)
-                Terminal = new C1ReactorPuzzle.ReactorTerminalInfo((C1ReactorPuzzle)round.Reactor);
+                Terminal = new C1ReactorPuzzle.ReactorTerminalInfo(round.Reactor);
             Terminal.OnTerminalSetup();
         }
     }
@@ -430,13 +430,13 @@ namespace Fendavex.RundownExperiment.Objectives.C1
         /// </summary>
         public void Spawn(float offset)
         {
-            ushort outSeed = 0;
+            ushort eventID = 0;
             if (!running && NET.IsMaster)
                 foreach (var settings in Settings.Spawns)
-                    if (Mastermind.Mastermind.Current.TriggerSurvivalWave(Reactor.ConnectedReactor.SpawnNode, settings.SettingsID, settings.PopulationID, ref outSeed, SurvivalWaveSpawnType.InRelationToClosestAlivePlayer, Settings.Delay, true, false, default(Vector3)))
+                    if (Mastermind.Mastermind.Current.TriggerSurvivalWave(Reactor.ConnectedReactor.SpawnNode, settings.SettingsID, settings.PopulationID, ref eventID, SurvivalWaveSpawnType.InRelationToClosestAlivePlayer, Settings.Delay, true, false, default(Vector3)))
                     {
                         running = true;
-                        eventIDS.Add(outSeed);
+                        eventIDS.Add(eventID);
                     }
             // A client spawns nothing but tracks the wave's time as the master does.
             if (!NET.IsMaster)

@@ -13,15 +13,15 @@ namespace Fendavex.RundownExperiment.Objectives.C1
             {
                 if (value != null)
                 {
-                    var str = value.Split('.');
-                    if (str.Length == 4)
+                    var parts = value.Split('.');
+                    if (parts.Length == 4)
                     {
                         // A part that does not parse as 0–255 becomes 0, because TryParse writes 0
                         // when it fails.
-                        byte.TryParse(str[0], out first);
-                        byte.TryParse(str[1], out second);
-                        byte.TryParse(str[2], out third);
-                        byte.TryParse(str[3], out fourth);
+                        byte.TryParse(parts[0], out first);
+                        byte.TryParse(parts[1], out second);
+                        byte.TryParse(parts[2], out third);
+                        byte.TryParse(parts[3], out fourth);
                     }
                 }
             } 

@@ -79,15 +79,15 @@ namespace Fendavex.RundownExperiment.Objectives.D2
                 {
                     // Green and blue fall from 255 to 0 as rads rise, fading white toward red. At
                     // 150 of 300 the byte is 127, or "7f".
-                    var byteP1 = (byte)(255 - Mathf.Lerp(0f, 255f, rad.Value / MAX_RADS));
-                    var colorP1 = $"{colorHexes[byteP1 / 16]}{colorHexes[byteP1 % 16]}";
+                    var greenBlue = (byte)(255 - Mathf.Lerp(0f, 255f, rad.Value / MAX_RADS));
+                    var greenBlueHex = $"{colorHexes[greenBlue / 16]}{colorHexes[greenBlue % 16]}";
                     // Rounds to four decimal places for display.
-                    var radP1 = Mathf.Round(rad.Value * 10000) / 10000f;
+                    var roundedRads = Mathf.Round(rad.Value * 10000) / 10000f;
 
                     GuiManager.InteractionLayer.MessageVisible = true;
                     GuiManager.InteractionLayer.TimerVisible = true;
-                    GuiManager.InteractionLayer.SetMessage($"<color=#ff{colorP1}{colorP1}>{((Rad)radP1).ToString(true)}/{MAX_RADS} Rad</color>", ePUIMessageStyle.Default, -1);
-                    GuiManager.InteractionLayer.SetTimer(radP1 / MAX_RADS);
+                    GuiManager.InteractionLayer.SetMessage($"<color=#ff{greenBlueHex}{greenBlueHex}>{((Rad)roundedRads).ToString(true)}/{MAX_RADS} Rad</color>", ePUIMessageStyle.Default, -1);
+                    GuiManager.InteractionLayer.SetTimer(roundedRads / MAX_RADS);
                 }
             }
         }

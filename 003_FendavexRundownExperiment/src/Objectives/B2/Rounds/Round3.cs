@@ -84,12 +84,12 @@ namespace Fendavex.RundownExperiment.Objectives.B2.Rounds
             m_roundStartTime = Time.time;
 
             var terminal = CurrentCodeTerminal;
-            var c = CurrentCode;
+            var code = CurrentCode;
             var emailString = string.Concat(
                 "<b>ADMIN VERIFICATION</b> <noparse><**************@*******.com></noparse>\r\n",
                 "To: **************@*******.com\r\n\r\n",
                 "<color=#555><b>THIS IS AN AUTOMATED MESSAGE, DO NOT REPLY</b>\r\n\r\n",
-                $"Your admin verification code is: <color=orange>{c.ToUpper()}</color></color>");
+                $"Your admin verification code is: <color=orange>{code.ToUpper()}</color></color>");
 
             var emailData = new GameData.TerminalLogFileData
             {
