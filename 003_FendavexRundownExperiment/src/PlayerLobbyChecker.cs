@@ -45,39 +45,39 @@ namespace Fendavex.RundownExperiment
                     return;
             }
 
-            var update = lobby.Players;
+            var currentPlayers = lobby.Players;
 
             // Runs parallel to oldPlayers and marks which known IDs are still present in this
             // frame.
-            List<bool> oldCheckIfJoinedBeforeUpdate = new List<bool>();
+            List<bool> stillPresent = new List<bool>();
 
             for(int x = 0; x < oldPlayers.Count; x++)
-                oldCheckIfJoinedBeforeUpdate.Add(false);
+                stillPresent.Add(false);
             
 
             // checks who joined.
-            for (int x = 0; x < update.Count; x++)
+            for (int x = 0; x < currentPlayers.Count; x++)
             {
-                var id = update[x].Lookup;
+                var id = currentPlayers[x].Lookup;
 
-                bool joined = false;
+                bool alreadyKnown = false;
                 for (int y = 0; y < oldPlayers.Count; y++)
                 {
                     if (oldPlayers[y] == id)
                     {
-                        joined = true;
-                        oldCheckIfJoinedBeforeUpdate[y] = true;
+                        alreadyKnown = true;
+                        stillPresent[y] = true;
                         break;
                     }
                     
                 }
 
-                if (!joined)
+                if (!alreadyKnown)
                 {
                     oldPlayers.Add(id);
                     // The new player is marked present so the leave pass does not remove them
                     // straight away.
-                    oldCheckIfJoinedBeforeUpdate.Add(true);
+                    stillPresent.Add(true);
                     OnPlayerStateChange(id, true);
                 }
             }
@@ -88,13 +88,13 @@ namespace Fendavex.RundownExperiment
             int increment = 1;
             // When an entry is removed, increment is 0, so the same index is checked again. This
             // keeps neighbouring removals from being skipped.
-            for (int x = 0; x < oldCheckIfJoinedBeforeUpdate.Count; x += increment, increment = 1)
+            for (int x = 0; x < stillPresent.Count; x += increment, increment = 1)
             {
-                if (!oldCheckIfJoinedBeforeUpdate[x])
+                if (!stillPresent[x])
                 {
                     OnPlayerStateChange(oldPlayers[x], false);
                     oldPlayers.RemoveAt(x);
-                    oldCheckIfJoinedBeforeUpdate.RemoveAt(x);
+                    stillPresent.RemoveAt(x);
                     increment = 0; // prevents skipping checks (should there be multiple players to remove)
                 }
             }

@@ -105,13 +105,13 @@ namespace Fendavex.RundownExperiment.CustomWeapons {
 			bool hit = false;
 			if (gameObject != null) {
 				IDamageable damageable = null;
-				ColliderMaterial component = gameObject.GetComponent<ColliderMaterial>();
-				// This always works out to false, so the impact effect is never local-only.
-				bool localOnly = weaponRayData.owner == null && 0 != 0;
-				bool vfxCulling = (LayerManager.MASK_VALID_FOR_DECALS & gameObject.gameObject.layer) == 0;
-				if (component != null) {
-					FX_Manager.PlayEffect(localOnly, (FX_GroupName)component.MaterialId, null, weaponRayData.rayHit.point, Quaternion.LookRotation(weaponRayData.rayHit.normal), vfxCulling);
-					damageable = component.Damageable;
+				ColliderMaterial colliderMaterial = gameObject.GetComponent<ColliderMaterial>();
+				// The impact effect is never local-only.
+				bool localOnly = false;
+				bool vfxCulling = (LayerManager.MASK_VALID_FOR_DECALS & gameObject.layer) == 0;
+				if (colliderMaterial != null) {
+					FX_Manager.PlayEffect(localOnly, (FX_GroupName)colliderMaterial.MaterialId, null, weaponRayData.rayHit.point, Quaternion.LookRotation(weaponRayData.rayHit.normal), vfxCulling);
+					damageable = colliderMaterial.Damageable;
 				} else FX_Manager.PlayEffect(localOnly, FX_GroupName.Concrete, null, weaponRayData.rayHit.point, Quaternion.LookRotation(weaponRayData.rayHit.normal), vfxCulling);
 				if (doDamage) {
 					float distance = weaponRayData.rayHit.distance + additionalDis;
@@ -149,7 +149,7 @@ namespace Fendavex.RundownExperiment.CustomWeapons {
 			if (spawnGlue) {
 				ProjectileManager.WantToSpawnStaticGlue(gpId, weaponRayData.rayHit.point, glueData);
 			}
-			return doDamage & hit;
+			return doDamage && hit;
 		}
 
 		/// <summary>

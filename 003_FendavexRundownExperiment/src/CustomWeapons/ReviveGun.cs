@@ -33,7 +33,7 @@ namespace Fendavex.RundownExperiment.CustomWeapons {
 				obj = hitData.rayHit.collider.gameObject;
 				return true;
 			} else {
-				obj = owner.FPSCamera?.CameraRayObject ?? null;
+				obj = owner.FPSCamera?.CameraRayObject;
 				return obj != null;
 			}
 		}

@@ -55,7 +55,7 @@ namespace Fendavex.RundownExperiment.CustomWeapons {
 				bool again = true;
 				// Each pass adds at most one enemy, and the loop stops once a pass finds no new
 				// reachable one.
-				while (limit > 0 & again) {
+				while (limit > 0 && again) {
 					Collider[] cols = Physics.OverlapSphere(position, maxRadius, LayerManager.MASK_BULLETWEAPON_RAY);
 					again = false;
 					for (int i = 0; i < cols.Length; i++) {

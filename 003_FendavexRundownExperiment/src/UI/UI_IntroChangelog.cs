@@ -55,10 +55,10 @@ namespace Fendavex.RundownExperiment.UI
 			var offsetMin = rt.offsetMin;
 			var offsetMax = rt.offsetMax;
 
-			var TMP = gameobj.AddComponent<TextMeshProUGUI>();
-			TMP.text = "<size=50%><color=#888>:// ORDERS FROM WARDEN</color>\n\n</size><size=150%><b>Changelog for <color=orange>Rundown Experiment</color></b></size>\n<color=#ccc><size=90%>" + CoolStuff.CustomAssetLoader.Resources.RundownExperiment.changelog.text + "</size></color>\n\n<u>Press any key to start playing</u>";
-			TMP.font = CoolStuff.CustomAssetLoader.Resources.RundownExperiment.Resources.Fonts.stardosstencil_bold_sdf;
-			TMP.fontSize = 20;
+			var text = gameobj.AddComponent<TextMeshProUGUI>();
+			text.text = "<size=50%><color=#888>:// ORDERS FROM WARDEN</color>\n\n</size><size=150%><b>Changelog for <color=orange>Rundown Experiment</color></b></size>\n<color=#ccc><size=90%>" + CoolStuff.CustomAssetLoader.Resources.RundownExperiment.changelog.text + "</size></color>\n\n<u>Press any key to start playing</u>";
+			text.font = CoolStuff.CustomAssetLoader.Resources.RundownExperiment.Resources.Fonts.stardosstencil_bold_sdf;
+			text.fontSize = 20;
 
             rt.offsetMin = offsetMin;
 			rt.offsetMax = offsetMax;

@@ -26,7 +26,7 @@ namespace Fendavex.RundownExperiment.UI
 
             // A Stack runs the last pushed task first, so a task pushed below runs before
             // VersionCheckTask.
-            queue = new Stack<LoadTask>();
+            tasks = new Stack<LoadTask>();
             m_startupAssetsLoaded = false;
             m_enemyAssetsLoaded = false;
             m_sharedAssetsLoaded = false;
@@ -39,23 +39,23 @@ namespace Fendavex.RundownExperiment.UI
             AssetShards.AssetShardManager.OnEnemyAssetsLoaded += (Il2CppSystem.Action)(() => m_enemyAssetsLoaded = true);
             AssetShards.AssetShardManager.OnStartupAssetsLoaded += (Il2CppSystem.Action)(() => m_startupAssetsLoaded = true);
 
-            queue.Push(new VersionCheckTask());
+            tasks.Push(new VersionCheckTask());
 
             if (Globals.Global.SkipIntro)
             {
-                queue.Push(new NetworkingTask(this));
+                tasks.Push(new NetworkingTask(this));
             }
             else if (Globals.Global.ShowStartupScreen)
             {
-                queue.Push(new PlayfabTask(this));
+                tasks.Push(new PlayfabTask(this));
             }
 
-            // queueSize is fixed here, so each finished task adds 1/queueSize to the fill. With 2
+            // taskCount is fixed here, so each finished task adds 1/taskCount to the fill. With 2
             // tasks, one popped and the current one at 0.5: (2 - 1 + 0.5) / 2 = 0.75.
-            m_loading = queue.Count > 0;
-            queueSize = queue.Count;
+            m_loading = tasks.Count > 0;
+            taskCount = tasks.Count;
 
-            // With an empty queue, Update does nothing, so the fade-out has to start here instead.
+            // With an empty stack, Update does nothing, so the fade-out has to start here instead.
             if (!m_loading)
             {
                 CoroutineHandler.Add(FadeOutEnumerator(0.5f, 1f), false);
@@ -262,7 +262,7 @@ namespace Fendavex.RundownExperiment.UI
         public static void Create(IntroManager manager)
         {
             // A 128x128 container centred on the manager. It is created inactive.
-            GameObject loadingTrove = UIUtil.Instantiate(manager.gameObject,
+            GameObject loadingRoot = UIUtil.Instantiate(manager.gameObject,
                     align: UIAlign.MiddleCenter,
                     pos: new Vector3(0, 0, 0),
                     size: new Vector2(128, 128),
@@ -274,10 +274,10 @@ namespace Fendavex.RundownExperiment.UI
                     name: "Loading");
 
 
-            loadingTrove.SetActive(false);
+            loadingRoot.SetActive(false);
 
             GameObject bgCircle = UIUtil.Instantiate(
-                loadingTrove,
+                loadingRoot,
                 name: "BG Circle",
                 align: UIAlign.StretchStretch,
                 pos: new Vector3(0, 0, 0),
@@ -307,7 +307,7 @@ namespace Fendavex.RundownExperiment.UI
             bgCircleImage.pixelsPerUnitMultiplier = 1f;
 
             GameObject loadingCircle = UIUtil.Instantiate(
-                loadingTrove,
+                loadingRoot,
                 name: "Loading Circle",
                 align: UIAlign.StretchStretch,
                 pos: new Vector3(0, 0, 0),
@@ -336,7 +336,7 @@ namespace Fendavex.RundownExperiment.UI
             loadingImage.useSpriteMesh = false;
             loadingImage.pixelsPerUnitMultiplier = 1f;
 
-            var loader = loadingTrove.AddComponent<UI_IntroLoading>();
+            var loader = loadingRoot.AddComponent<UI_IntroLoading>();
             loader.sliderImage = loadingImage;
             loader.backgroundImage = bgCircleImage;
             manager.Add(loader);
@@ -379,21 +379,21 @@ namespace Fendavex.RundownExperiment.UI
             if (m_loading)
             {
                 // Peek keeps the task on the stack until it reports Finished.
-                var task = queue.Peek();
+                var task = tasks.Peek();
 
                 if (!task.Started)
                     task.Start();
 
                 // The fill is set before Tick, so it shows the progress from before this frame's
                 // tick. Clamp01 stops a task's own progress from spilling into the next slot.
-                sliderImage.fillAmount = (queueSize - queue.Count + Mathf.Clamp01(task.GetProgress())) / queueSize;
+                sliderImage.fillAmount = (taskCount - tasks.Count + Mathf.Clamp01(task.GetProgress())) / taskCount;
 
                 task.Tick();
 
                 if (task.Finished())
                 {
-                    queue.Pop();
-                    if (queue.Count == 0) 
+                    tasks.Pop();
+                    if (tasks.Count == 0) 
                     {
                         // progress is only ever set here. Reaching it stops loading in the same
                         // frame, so Peek is never called on an empty stack.
@@ -414,12 +414,12 @@ namespace Fendavex.RundownExperiment.UI
 
         Image sliderImage;
         Image backgroundImage;
-        Stack<LoadTask> queue;
+        Stack<LoadTask> tasks;
         bool m_startupAssetsLoaded;
         bool m_enemyAssetsLoaded;
         bool m_sharedAssetsLoaded;
         bool m_loading;
-        int queueSize;
+        int taskCount;
         float progress;
         CellSoundPlayer sound;
     }

@@ -72,7 +72,7 @@ namespace Fendavex.RundownExperiment.UI
 
         public static void Create(IntroManager manager)
         {
-            GameObject NavMarkerLayer = UIUtil.Instantiate(
+            GameObject videoLayer = UIUtil.Instantiate(
                    manager.gameObject,
                    name: "Intro Video",
                    align: UIAlign.StretchStretch,
@@ -86,7 +86,7 @@ namespace Fendavex.RundownExperiment.UI
             );
 
             GameObject child = UIUtil.Instantiate(
-                    NavMarkerLayer,
+                    videoLayer,
                     name: "Render Texture",
                     align: UIAlign.StretchStretch,
                     pos: new Vector3(0, 0, 0),
@@ -98,21 +98,21 @@ namespace Fendavex.RundownExperiment.UI
                     scale: Vector3.one
                     );
 
-            RawImage renderTexture = child.AddComponent<RawImage>();
+            RawImage renderImage = child.AddComponent<RawImage>();
 
             // The player stays disabled until BaseSetup enables it; Update ignores the video until
             // then.
-            var videoPlayer = NavMarkerLayer.AddComponent<VideoPlayer>();
+            var videoPlayer = videoLayer.AddComponent<VideoPlayer>();
             videoPlayer.enabled = false;
             videoPlayer.renderMode = VideoRenderMode.RenderTexture;
 
-            var postfix = NavMarkerLayer.AddComponent<UI_IntroVideo>();
-            postfix.intro = CustomAssetLoader.Resources.RundownExperiment.Resources.Videos.intro_video;
-            postfix.player = videoPlayer;
-            postfix.render = renderTexture;
+            var introVideo = videoLayer.AddComponent<UI_IntroVideo>();
+            introVideo.intro = CustomAssetLoader.Resources.RundownExperiment.Resources.Videos.intro_video;
+            introVideo.player = videoPlayer;
+            introVideo.render = renderImage;
 
-            NavMarkerLayer.SetActive(false);
-            manager.Add(postfix);
+            videoLayer.SetActive(false);
+            manager.Add(introVideo);
         }
 
         /// <summary>

@@ -76,10 +76,10 @@ namespace Fendavex.RundownExperiment.Weapons
         {
             if (WeaponManager.TryGetCustomWeaponType(weapon.ArchetypeData?.persistentID ?? 0u, out var weaponType))
             {
-                CustomWeapon weaponinstance = GetOrAddWeapon(weapon, weaponType);
-                if (weaponinstance != null)
+                CustomWeapon weaponInstance = GetOrAddWeapon(weapon, weaponType);
+                if (weaponInstance != null)
                 {
-                    return weaponinstance.OnWield();
+                    return weaponInstance.OnWield();
                 }
             }
             return true;
@@ -89,10 +89,10 @@ namespace Fendavex.RundownExperiment.Weapons
         {
             if (WeaponManager.TryGetCustomWeaponType(weapon.ArchetypeData?.persistentID ?? 0u, out var weaponType))
             {
-                CustomWeapon weaponinstance = GetOrAddWeapon(weapon, weaponType);
-                if (weaponinstance != null)
+                CustomWeapon weaponInstance = GetOrAddWeapon(weapon, weaponType);
+                if (weaponInstance != null)
                 {
-                    weaponinstance.PostOnWield();
+                    weaponInstance.PostOnWield();
                 }
             }
         }
@@ -101,10 +101,10 @@ namespace Fendavex.RundownExperiment.Weapons
         {
             if (WeaponManager.TryGetCustomWeaponType(weapon.ArchetypeData?.persistentID ?? 0u, out var weaponType))
             {
-                CustomWeapon weaponinstance = GetOrAddWeapon(weapon, weaponType);
-                if (weaponinstance != null)
+                CustomWeapon weaponInstance = GetOrAddWeapon(weapon, weaponType);
+                if (weaponInstance != null)
                 {
-                    return weaponinstance.OnUnWield();
+                    return weaponInstance.OnUnWield();
                 }
             }
             return true;
@@ -114,10 +114,10 @@ namespace Fendavex.RundownExperiment.Weapons
         {
             if (WeaponManager.TryGetCustomWeaponType(weapon.ArchetypeData?.persistentID ?? 0u, out var weaponType))
             {
-                CustomWeapon weaponinstance = GetOrAddWeapon(weapon, weaponType);
-                if (weaponinstance != null)
+                CustomWeapon weaponInstance = GetOrAddWeapon(weapon, weaponType);
+                if (weaponInstance != null)
                 {
-                    weaponinstance.PostOnUnWield();
+                    weaponInstance.PostOnUnWield();
                 }
             }
         }
@@ -126,10 +126,10 @@ namespace Fendavex.RundownExperiment.Weapons
         {
             if (WeaponManager.TryGetCustomWeaponType(weapon.ArchetypeData?.persistentID ?? 0u, out var weaponType))
             {
-                CustomWeapon weaponinstance = GetOrAddWeapon(weapon, weaponType);
-                if (weaponinstance != null)
+                CustomWeapon weaponInstance = GetOrAddWeapon(weapon, weaponType);
+                if (weaponInstance != null)
                 {
-                    return weaponinstance.Fire(resetRecoilSimilarity);
+                    return weaponInstance.Fire(resetRecoilSimilarity);
                 }
             }
             return true;
@@ -139,10 +139,10 @@ namespace Fendavex.RundownExperiment.Weapons
         {
             if (WeaponManager.TryGetCustomWeaponType(weapon.ArchetypeData?.persistentID ?? 0u, out var weaponType))
             {
-                CustomWeapon weaponinstance = GetOrAddWeapon(weapon, weaponType);
-                if (weaponinstance != null)
+                CustomWeapon weaponInstance = GetOrAddWeapon(weapon, weaponType);
+                if (weaponInstance != null)
                 {
-                    weaponinstance.PostFire(resetRecoilSimilarity);
+                    weaponInstance.PostFire(resetRecoilSimilarity);
                 }
             }
         }

@@ -76,9 +76,7 @@ namespace Fendavex.RundownExperiment.Weapons
 
                     int groupCount = m_config.groupLimit;
                     bool found = true;
-                    // The non-short-circuit & has the same result as && here, because both
-                    // operands are plain bools.
-                    while (groupCount > 0 & found)
+                    while (groupCount > 0 && found)
                     {
                         // Each hop searches around the last enemy's eye, so the chain spreads
                         // outward from where it last landed.
@@ -99,9 +97,9 @@ namespace Fendavex.RundownExperiment.Weapons
                                 if (Physics.Raycast(sphereOrigo, (enemyAgent.EyePosition - sphereOrigo).normalized, out RaycastHit raycastHit, 100f, LayerManager.MASK_BULLETWEAPON_RAY))
                                 {
                                     GameObject gameObject = raycastHit.collider.gameObject;
-                                    Enemies.EnemyAgent component = gameObject.GetComponentInChildren<Enemies.EnemyAgent>() ?? gameObject.GetComponentInParent<Enemies.EnemyAgent>();
+                                    Enemies.EnemyAgent hitEnemy = gameObject.GetComponentInChildren<Enemies.EnemyAgent>() ?? gameObject.GetComponentInParent<Enemies.EnemyAgent>();
 
-                                    if (component && component.GlobalID == enemyAgent.GlobalID)
+                                    if (hitEnemy && hitEnemy.GlobalID == enemyAgent.GlobalID)
                                     {
                                         found = true;
                                         hitEnemies.Add(enemyAgent);
@@ -116,7 +114,7 @@ namespace Fendavex.RundownExperiment.Weapons
                             }
                         }
                     }
-                    Vector3 postion = owner.Position;
+                    Vector3 position = owner.Position;
                     // Example: 100 total damage over 3 enemies gives 33.3, clamped to 20. Over 8
                     // enemies it gives 12.5. If there are no enemies the loop doesn't run.
                     float damage = Mathf.Clamp(m_config.damageDistribution / hitEnemies.Count, m_config.damageFloor, m_config.damageCeil);
@@ -128,8 +126,8 @@ namespace Fendavex.RundownExperiment.Weapons
                         data.source.Set(owner);
                         // The hit position is relative to the previous link in the chain, so each
                         // hit looks like it comes from the last enemy.
-                        data.localPosition.Set(postion - enemyAgent.Position, 10f);
-                        data.direction.Value = (postion - enemyAgent.Position).normalized;
+                        data.localPosition.Set(position - enemyAgent.Position, 10f);
+                        data.direction.Value = (position - enemyAgent.Position).normalized;
                         data.limbID = 0;
                         enemyAgent.TryPostSound(AK.EVENTS.WELD_SPARK);
                         GuiManager.CrosshairLayer.ShowHitIndicator(enemyAgent.Position, false, false, false);
@@ -149,7 +147,7 @@ namespace Fendavex.RundownExperiment.Weapons
                         if (enemyAgent.Damage.SendLocally())
                             enemyAgent.Damage.ReceiveBulletDamage(data);
 
-                        postion = enemyAgent.Position;
+                        position = enemyAgent.Position;
                     }
                 }
             }
