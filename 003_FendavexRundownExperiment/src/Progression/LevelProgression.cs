@@ -257,9 +257,9 @@ namespace Fendavex.RundownExperiment.Progression
                     Player.PlayerAgent playerAgent = player.PlayerAgent?.TryCast<Player.PlayerAgent>();
                     if (playerAgent != null)
                     {
-                        PlayerAgentPacks firstTime = new PlayerAgentPacks(playerAgent);
-                        playersWithPackets.Add(firstTime);
-                        firstTime.Init();
+                        PlayerAgentPacks newPack = new PlayerAgentPacks(playerAgent);
+                        playersWithPackets.Add(newPack);
+                        newPack.Init();
 
                     }
                 }
@@ -379,13 +379,13 @@ namespace Fendavex.RundownExperiment.Progression
                     {
                         for (int index = 0; index < playersWithPackets.Count; index++)
                         {
-                            PlayerAgentPacks packets = playersWithPackets[index];
-                            if (packets.Owner.Owner.IsMaster)
+                            PlayerAgentPacks hostPack = playersWithPackets[index];
+                            if (hostPack.Owner.Owner.IsMaster)
                             {
                                 for (int i = 0; i < playersWithPackets.Count; i++)
                                 {
                                     PlayerAgentPacks pack = playersWithPackets[i];
-                                    pack.SendProgressionData(data.ToData(packets.Owner), pack.Owner.Owner);
+                                    pack.SendProgressionData(data.ToData(hostPack.Owner), pack.Owner.Owner);
                                 }
                                 break;
                             }
@@ -472,10 +472,10 @@ namespace Fendavex.RundownExperiment.Progression
                     // leads into, not the zone it is built in.
                     if (door != null && (door.DoorType == LevelGeneration.eLG_DoorType.Security || door.DoorType == LevelGeneration.eLG_DoorType.WeakSecurity))
                     {
-                        LevelGeneration.LG_SecurityDoor weakDoor = door.TryCast<LevelGeneration.LG_SecurityDoor>();
-                        if (weakDoor != null && weakDoor.LinkedToZoneData.LocalIndex == doorIndex)
+                        LevelGeneration.LG_SecurityDoor securityDoor = door.TryCast<LevelGeneration.LG_SecurityDoor>();
+                        if (securityDoor != null && securityDoor.LinkedToZoneData.LocalIndex == doorIndex)
                         {
-                            return weakDoor;
+                            return securityDoor;
                         }
                     }
                 }

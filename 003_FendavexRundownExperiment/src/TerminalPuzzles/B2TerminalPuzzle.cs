@@ -451,11 +451,11 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
 
                 foreach (var pair in terminals)
                 {
-                    var i = pair.Value;
+                    var terminalItem = pair.Value;
 
-                    if (i.TerminalItemKey.ToUpper() == param1.ToUpper())
+                    if (terminalItem.TerminalItemKey.ToUpper() == param1.ToUpper())
                     {
-                        item = i;
+                        item = terminalItem;
                         break;
                     }
                 }
@@ -562,11 +562,11 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
 
                 foreach (var pair in terminals)
                 {
-                    var i = pair.Value;
+                    var terminalItem = pair.Value;
 
-                    if (i.TerminalItemKey.ToUpper() == param1.ToUpper())
+                    if (terminalItem.TerminalItemKey.ToUpper() == param1.ToUpper())
                     {
-                        item = i;
+                        item = terminalItem;
                         break;
                     }
                 }

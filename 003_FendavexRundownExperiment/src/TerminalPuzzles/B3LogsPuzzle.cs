@@ -123,18 +123,17 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                         int.TryParse(terminalsRequiredStr, out terminalsRequired);
                     }
                 }
-                string terminalKey = terminal.ItemKey.ToUpper();
                 // Assumes the ExtractItemsCollected fragment exists. The code after the handler
                 // creates it before any solve can happen.
                 var itemReqs = objectiveTextFragments[eWardenTextFragment.ExtractItemsCollected];
-                string noparseTerminalKey = terminal.ItemKey.ToUpper();
+                string terminalKey = terminal.ItemKey.ToUpper();
                 // Only the first occurrence of the key is struck through.
-                var index = itemReqs.IndexOf(noparseTerminalKey);
+                var index = itemReqs.IndexOf(terminalKey);
                 if (index > -1)
                 {
                     // Wraps the key in <s> tags while keeping the surrounding <color> markup, e.g.
                     // "<color=orange><s>KEY</s></color>".
-                    itemReqs = itemReqs.Substring(0, index) + "<s>" + noparseTerminalKey + "</s>" + itemReqs.Substring(index + noparseTerminalKey.Length);
+                    itemReqs = itemReqs.Substring(0, index) + "<s>" + terminalKey + "</s>" + itemReqs.Substring(index + terminalKey.Length);
                 }
                 objectiveTextFragments[eWardenTextFragment.ExtractItemsCollected] = itemReqs;
                 
@@ -163,13 +162,13 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                 }
                 else
                 {
-                    string[] reqSplit = itemReqs.Split(new string[] { ", " }, StringSplitOptions.None);
-                    if (reqSplit.Length == 1)
+                    string[] commaParts = itemReqs.Split(new string[] { ", " }, StringSplitOptions.None);
+                    if (commaParts.Length == 1)
                     {
                         // A single entry, or two joined by " and ", has no commas yet. That case
                         // is told apart by splitting on " and ".
-                        string[] reqSplit2 = itemReqs.Split(new string[] { " and " }, StringSplitOptions.None);
-                        if (reqSplit2.Length == 1)
+                        string[] andParts = itemReqs.Split(new string[] { " and " }, StringSplitOptions.None);
+                        if (andParts.Length == 1)
                         {
                             itemReqs += " and <color=orange>" + terminal.ItemKey.ToUpper() + "</color>";
                         }
@@ -177,15 +176,15 @@ namespace Fendavex.RundownExperiment.TerminalPuzzles
                         {
                             // Only the first two " and " pieces are kept, so a third piece would
                             // be dropped.
-                            itemReqs = reqSplit2[0] + ", " + reqSplit2[1] + ", and <color=orange>" + terminal.ItemKey.ToUpper() + "</color>";
+                            itemReqs = andParts[0] + ", " + andParts[1] + ", and <color=orange>" + terminal.ItemKey.ToUpper() + "</color>";
                         }
                     }
                     else
                     {
                         itemReqs = "";
-                        for (int i = 0; i < reqSplit.Length; i++)
+                        for (int i = 0; i < commaParts.Length; i++)
                         {
-                            var req = reqSplit[i];
+                            var req = commaParts[i];
                             // In a list of three or more, the last entry starts with "and ". That
                             // prefix is stripped so the new key becomes the only "and".
                             if (req.StartsWith("and "))

@@ -49,7 +49,6 @@ namespace Fendavex.RundownExperiment.CustomObjectives.C1 {
 
 			if (WardenObjectiveManager.ActiveWardenObjective(reactor.SpawnNode.LayerType).ChainedPuzzleToActive != 0) {
 				ChainedPuzzleDataBlock block = ChainedPuzzleDataBlock.GetBlock(WardenObjectiveManager.ActiveWardenObjective(reactor.SpawnNode.LayerType).ChainedPuzzleToActive);
-				Vector3 pos = reactor.transform.position;
 				reactor.m_chainedPuzzleToStartSequence = ChainedPuzzles.ChainedPuzzleManager.CreatePuzzleInstance(block, reactor.SpawnNode.m_area, reactor.m_chainedPuzzleAlign.position, reactor.transform);
 				// The puzzle callbacks have to be wrapped as an Il2Cpp Action before they can be
 				// assigned.
@@ -57,7 +56,6 @@ namespace Fendavex.RundownExperiment.CustomObjectives.C1 {
 			}
 			if (WardenObjectiveManager.ActiveWardenObjective(reactor.SpawnNode.LayerType).ChainedPuzzleMidObjective != 0) {
 				ChainedPuzzleDataBlock block2 = ChainedPuzzleDataBlock.GetBlock(WardenObjectiveManager.ActiveWardenObjective(reactor.SpawnNode.LayerType).ChainedPuzzleMidObjective);
-				Vector3 pos = reactor.transform.position;
 				reactor.m_chainedPuzzleMidObjective = ChainedPuzzles.ChainedPuzzleManager.CreatePuzzleInstance(block2, reactor.SpawnNode.m_area, reactor.m_chainedPuzzleAlignMidObjective.position, reactor.transform);
 				reactor.m_chainedPuzzleMidObjective.OnPuzzleSolved = (Il2CppSystem.Action)new Action(reactor.OnMidObjectivePuzzleSolved);
 			}
