@@ -82,16 +82,16 @@ internal class IntroManager : MonoBehaviour
 
     public static void Create()
     {
-        var cObj = new GameObject("Canvas");
-        var canvas = cObj.AddComponent<Canvas>();
+        var canvasObject = new GameObject("Canvas");
+        var canvas = canvasObject.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceOverlay;
         canvas.additionalShaderChannels = AdditionalCanvasShaderChannels.TexCoord1 | AdditionalCanvasShaderChannels.TexCoord2 | AdditionalCanvasShaderChannels.TexCoord3 | AdditionalCanvasShaderChannels.Normal | AdditionalCanvasShaderChannels.Tangent;
         canvas.sortingLayerID = 10;
-        cObj.AddComponent<CanvasScaler>();
-        cObj.AddComponent<GraphicRaycaster>();
+        canvasObject.AddComponent<CanvasScaler>();
+        canvasObject.AddComponent<GraphicRaycaster>();
         
         // Intro
-        var obj = UIUtil.Instantiate(cObj, UIAlign.StretchStretch, new Vector3(0,0,0), new Vector2(0,0), Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector3.zero,  Vector3.one, "Intro");
+        var obj = UIUtil.Instantiate(canvasObject, UIAlign.StretchStretch, new Vector3(0,0,0), new Vector2(0,0), Vector2.zero, Vector2.one, new Vector2(0.5f, 0.5f), Vector3.zero,  Vector3.one, "Intro");
         var darkness = obj.AddComponent<Image>();
         darkness.color = new Color(0, 0, 0, 1);
         darkness.raycastTarget = false;
@@ -110,16 +110,16 @@ internal class IntroManager : MonoBehaviour
         var cam = camObj.AddComponent<Camera>();
         
         // The manager sits on the overlay object so that it persists with the canvas.
-        var mngr = obj.AddComponent<IntroManager>();
-        mngr.allItems = new List<UI_IntroBase>();
-        mngr.camera = cam;
-        mngr.darkness = darkness;
+        var manager = obj.AddComponent<IntroManager>();
+        manager.allItems = new List<UI_IntroBase>();
+        manager.camera = cam;
+        manager.darkness = darkness;
         
         // Elements are shown in the order they are added here: loading, then video, then
         // changelog.
-        UI_IntroLoading.Create(mngr);
-        UI_IntroVideo.Create(mngr);
-        UI_IntroChangelog.Create(mngr);
+        UI_IntroLoading.Create(manager);
+        UI_IntroVideo.Create(manager);
+        UI_IntroChangelog.Create(manager);
         
         // The flags are set before Run so that elements see FirstView as true when the sequence
         // starts.
@@ -129,8 +129,8 @@ internal class IntroManager : MonoBehaviour
         
         // DontDestroyOnLoad on the root canvas keeps the overlay, the manager and the elements
         // alive across scene loads; the camera object is a separate root and is not covered.
-        DontDestroyOnLoad(cObj);
+        DontDestroyOnLoad(canvasObject);
         
-        mngr.Run();
+        manager.Run();
     }
 }
